@@ -1,0 +1,118 @@
+using MyPay.Common.Model.LeaveBalance;
+using MyPay.Core.BusinessLayer.Helper;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+
+namespace MyPay.AndroidApp.Controls.LeaveBalance
+{
+    /// <summary>
+    /// Splits leave types into one header type and a list of the remaining types, with balance
+    /// texts for each.
+    /// </summary>
+    public class LeaveDataHelper
+    {
+        private readonly NumberFormatInfo _decimalFormat;
+        private readonly List<LeaveTypeSummary> _leaveTypeList;
+        private readonly LeaveTypeSummary _headerLeaveType;
+        /// <summary>
+        /// Used when headerLeaveTypeId is zero or negative; a positive value replaces it.
+        /// </summary>
+        private readonly int _annualLeaveId = 1;
+
+        public LeaveDataHelper(IList<LeaveTypeSummary> newList, int headerLeaveTypeId)
+        {
+            _leaveTypeList = new List<LeaveTypeSummary>();
+            _decimalFormat = FormatHelper.GetDecimalFormat();
+            if (headerLeaveTypeId > 0)
+            {
+                _annualLeaveId = headerLeaveTypeId;
+            }
+
+            // Only the first type with the header id becomes the header; later entries with the
+            // same id are dropped from the list as well.
+            _headerLeaveType = newList.FirstOrDefault(x => (x.LeaveTypeId == _annualLeaveId));
+
+            if (_headerLeaveType != null)
+            {
+                foreach (var leaveType in newList)
+                {
+                    if (leaveType.LeaveTypeId != _annualLeaveId)
+                    {
+                        _leaveTypeList.Add(leaveType);
+                    }
+                }
+            }
+            else
+            {
+                // With no header type found, every type stays in the list and GetGroupName falls
+                // back to a fixed title.
+                _leaveTypeList = new List<LeaveTypeSummary>(newList);
+            }
+        }
+
+        /// <summary>
+        /// Always one group; the groupPosition arguments below are ignored.
+        /// </summary>
+        public int GetGroupCount()
+        {
+            return 1;
+        }
+
+        public string GetChildName(int groupPosition, int childPosition)
+        {
+            if (_leaveTypeList.Count > childPosition)
+            {
+              return _leaveTypeList[childPosition].Name;
+            }
+
+            return string.Empty;
+        }
+
+        public int GetChildrenCount(int groupPosition)
+        {
+            return _leaveTypeList.Count;
+        }
+
+        public string GetChildBalanceText(int groupPosition, int childPosition)
+        {
+            if (_leaveTypeList.Count > childPosition)
+            {
+                var data = _leaveTypeList[childPosition];
+                return ToBalanceText(data);
+            }
+
+            return string.Empty;
+        }
+
+        public string GetGroupBalanceText(int position)
+        {
+            if (_headerLeaveType != null)
+            {
+                return ToBalanceText(_headerLeaveType);
+            }
+
+            return string.Empty;
+        }
+
+        public string GetGroupName(int position)
+        {
+            if (_headerLeaveType != null)
+            {
+                return _headerLeaveType.Name;
+            }
+
+            return "LEAVE BALANCES";
+        }
+
+        private string ToBalanceText(LeaveTypeSummary data)
+        {
+            return data.GetBalanceDisplayText(false);
+        }
+
+        public bool HasHeaderLeaveType()
+        {
+            return _headerLeaveType != null;
+        }
+    }
+}

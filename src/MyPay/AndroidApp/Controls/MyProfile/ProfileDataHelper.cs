@@ -1,0 +1,93 @@
+using MyPay.Common.Model.PersonalDetails;
+using System.Collections.Generic;
+
+namespace MyPay.AndroidApp.Controls.MyProfile
+{
+    /// <summary>
+    /// Flattens a list of form controls into indexed groups and their children; only Group controls
+    /// that have a child list are used.
+    /// </summary>
+    public class ProfileDataHelper
+    {
+        private readonly IDictionary<string, List<FormControlViewModel>> _dictionary;
+        private readonly IDictionary<int, FormControlViewModel> _groupDictionary;
+
+        public ProfileDataHelper(IList<FormControlViewModel> newList)
+        {
+            _dictionary = new Dictionary<string, List<FormControlViewModel>>();
+            _groupDictionary = new Dictionary<int, FormControlViewModel>();
+
+            // Positions count only groups that were kept, so skipped controls leave no gaps.
+            int groupCount = 0;
+            foreach (FormControlViewModel model in newList)
+            {
+                // do not bind if model is a panel. all should be groups
+                if (!model.Type.Equals(FormControlViewModel.ControlType.Group) || model.Controls == null)
+                {
+                    continue;
+                }
+
+                // Groups with the same Name share one child list; the children of each are
+                // appended in order.
+                if (!_dictionary.ContainsKey(model.Name))
+                {
+                    _dictionary[model.Name] = new List<FormControlViewModel>();
+                }
+
+                foreach (FormControlViewModel child in model.Controls)
+                {
+                    _dictionary[model.Name].Add(child);
+                }
+
+                // A repeated name still takes a new position, but GetGroupCount counts names, so
+                // the two counts differ when names repeat.
+                _groupDictionary[groupCount] = model;
+                groupCount++;
+            }
+        }
+
+        public int GetGroupCount()
+        {
+            return _dictionary.Keys.Count;
+        }
+
+        /// <summary>
+        /// Returns null for an unknown group or a child index past the end.
+        /// </summary>
+        public FormControlViewModel GetChild(int groupPosition, int childPosition)
+        {
+            if (_groupDictionary.ContainsKey(groupPosition))
+            {
+                FormControlViewModel groupModel = _groupDictionary[groupPosition];
+                List<FormControlViewModel> childModelList = _dictionary[groupModel.Name];
+
+                if (childModelList.Count > childPosition)
+                {
+                    //returns children from the position
+                    return childModelList[childPosition];
+                }
+            }
+            return null;
+        }
+
+        public int GetChildrenCount(int groupPosition)
+        {
+            if (_groupDictionary.ContainsKey(groupPosition))
+            {
+                FormControlViewModel groupModel = _groupDictionary[groupPosition];
+                return _dictionary[groupModel.Name].Count;
+            }
+            return 0;
+        }
+
+        public string GetGroupText(int position)
+        {
+            if (_groupDictionary.ContainsKey(position))
+            {
+                return _groupDictionary[position].Name;
+            }
+
+            return string.Empty;
+        }
+    }
+}

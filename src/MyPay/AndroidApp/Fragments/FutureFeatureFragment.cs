@@ -1,0 +1,26 @@
+using Android.OS;
+using Android.Views;
+
+namespace MyPay.AndroidApp.Fragments
+{
+    /// <summary>
+    /// Placeholder screen for features not yet available; it only sets a title and inflates a
+    /// static layout.
+    /// </summary>
+    public class FutureFeatureFragment : BaseFragment
+    {
+        public FutureFeatureFragment()
+        {
+            Title = "Future Feature";
+        }
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            base.OnCreateView(inflater, container, savedInstanceState);
+
+            var view = inflater.Inflate(Resource.Layout.fragment_future_feature, null);
+
+            return view;
+        }
+    }
+}

@@ -1,0 +1,73 @@
+namespace MyPay.AndroidApp.Receivers
+{
+    using Android.App;
+    using Android.Content;
+    using Android.OS;
+    using MyPay.AndroidApp.Helper;
+    using MyPay.AndroidApp.Services;
+    using MyPay.Common.Model.MFA;
+    using MyPay.Core.API;
+    using MyPay.Core.ServiceAccessLayer.API;
+    using System;
+
+    [BroadcastReceiver(Exported = false)]
+    public class LoginRequestBroadcastReceiver : BroadcastReceiver
+    {
+        public override void OnReceive(Context context, Intent intent)
+        {
+            var notificationManager = context.GetSystemService(Context.NotificationService) as NotificationManager;
+            if (notificationManager != null)
+            {
+                // Cancels the request notification as soon as APPROVE is tapped, whatever happens
+                // with the approval afterwards.
+                notificationManager.Cancel(FcmService.GetNotificationId(Common.Model.PushNotification.PushNotificationType.TwoFactorAuthenticationRequest));
+            }
+
+            var otp = intent.GetStringExtra("OTP");
+
+            var application = context.ApplicationContext as MyPayApplication;
+            if (application != null)
+            {
+                var mfaRequest = new MfaRequest
+                {
+                    UserCode = application.Username,
+                    DeviceId = application.UniqueID,
+                    DeviceCode = Auth.GetDeviceCode(application.UniqueID, application.SsaToken),
+                    DeviceModel = MfaHelper.GetDeviceModel(),
+                    OperatingSystem = MfaHelper.GetOperatingSystem(),
+                    OTP = otp
+                };
+
+                // Sets ApiRequest.BaseUrl through a callback. ApproveAuth is called right after
+                // without waiting for this callback, so the order of the two depends on when
+                // GetEnvironment finishes.
+                Authorize.GetEnvironment(application.Username, url => ApiRequest.BaseUrl = url, null);
+
+                var retryCounter = 0;
+                Action<MfaResponse> onApproveAuth = null;
+                // A failed result that comes with a token means the device code was stale. The
+                // code is rebuilt from the new token and retried, at most 3 times, making up to 4
+                // attempts in total.
+                onApproveAuth = response =>
+                {
+                    if (!response.Result && !string.IsNullOrEmpty(response.Token))
+                    {
+                        if (retryCounter < 3)
+                        {
+                            retryCounter++;
+                            mfaRequest.DeviceCode = Auth.GetDeviceCode(mfaRequest.DeviceId, response.Token);
+                            MFA.ApproveAuth(mfaRequest, onApproveAuth, null);
+                        }
+                    }
+                    else
+                    {
+                        // Any other response stores its token, even when the result is false and
+                        // the token is empty.
+                        application.SsaToken = response.Token;
+                    }
+                };
+                MFA.ApproveAuth(mfaRequest, onApproveAuth, null);
+            }
+        }
+    }
+}
