@@ -1,9 +1,4 @@
-using Microsoft.AppCenter.Analytics;
 using MyPay.Common.Model.PushNotification;
-using MyPay.ViewModel.Authorisation;
-using Java.Lang;
-using MyPay.Core.BusinessLayer.Constants;
-using MyPayAndroid;
 
 namespace MyPay.Common.Model
 {

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Xml.Linq;
+using MyPay.Common.Model.LeaveBalance;
+using MyPay.Common.Model.LeaveRequest;
+using MyPay.Common.Model.MFA;
+using MyPay.Common.Model.Payslip;
+using MyPay.Common.Model.Summary;
+using MyPay.Core;
+using MyPay.Core.API;
+using Newtonsoft.Json;
+using Xunit;
+
+namespace MyPay.Tests
+{
+    public class CoreRulesTests
+    {
+        [Fact]
+        public void ApiPathsCarryTheirDateFormats()
+        {
+            using (var server = new RecordingServer("null"))
+            {
+                var date = new DateTime(2024, 3, 5);
+                Func<Exception, string, bool> fail = (e, m) => throw new Xunit.Sdk.XunitException(m);
+
+                Leave.GetMyLeaveRequests(_ => { }, fail, date, date.AddDays(30));
+                Assert.Equal("/app/v/1/leaverequest?target=1&startdate=5/3/2024&enddate=4/4/2024", server.NextRequest());
+
+                PayrollSummary.GetPayrollSummary(date, date.AddMonths(1), _ => { }, fail);
+                Assert.Equal("/app/v/2/payrollsummary?fromdate=2024-03-05&todate=2024-04-05", server.NextRequest());
+
+                Leave.GetProjectedLeaveBalance(date, 1, _ => { }, fail);
+                Assert.Equal("/app/v/2/getprojectedleavebalance?effectivedate=05-3-2024&leavetypeid=1&leaverequestid=0&personId=0&employeeId=0", server.NextRequest());
+            }
+        }
+
+        [Fact]
+        public void RepliesAreReadIntoTheModels()
+        {
+            var reply = "[{\"LeaveTypeId\":1,\"Name\":\"Annual Leave\",\"Balance\":12.5,\"Unit\":\"Days\"}]";
+            using (var server = new RecordingServer(reply))
+            {
+                IList<LeaveTypeSummary> summaries = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    Leave.GetLeaveSummary(true, result => { summaries = result; done.Set(); }, (e, m) => { done.Set(); return true; });
+                    Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
+                }
+
+                Assert.Equal("/app/v/1/showAllLeaveTypes/1/leavebalance.json", server.NextRequest());
+                Assert.True(summaries.HasAnnualLeave());
+                Assert.Equal("12.5 Days", summaries[0].GetBalanceDisplayText(false));
+            }
+        }
+
+        [Theory]
+        [InlineData(".png", "image/png")]
+        [InlineData(".jpg", "image/jpeg")]
+        [InlineData(".PNG", "application/octet-stream")]
+        [InlineData(".pdf", "application/octet-stream")]
+        [InlineData("", "application/octet-stream")]
+        public void MimeTypeComesFromTheExtension(string extension, string mimeType)
+        {
+            Assert.Equal(mimeType, ApiRequest.GetMIMEType(extension));
+        }
+
+        [Fact]
+        public void PayrollSummaryStrings()
+        {
+            Assert.Equal("$1,234.5", new PayrollSummaryInfo { TotalEarnings = 1234.5f }.DisplayTotalEarningsString());
+            var deduction = new DeductionInfo { Amount = 12.6f, Percentage = 0.25f };
+            Assert.Equal("$13", deduction.DisplayAmountString());
+            Assert.Equal("25%", deduction.ToPercentageString());
+        }
+
+        [Fact]
+        public void LeaveBalanceFigures()
+        {
+            var annual = new LeaveTypeSummary { LeaveTypeId = 1, Balance = 10m, PendingAmount = 2.5m, Unit = "Days" };
+            Assert.Equal("10 Days", annual.GetBalanceDisplayText(false));
+            Assert.Equal("7.5 Days", annual.GetBalanceDisplayText(true));
+
+            var inDays = new LeaveRequestInfo { Unit = "Days", LeaveDays = 3m, AmountTaken = 22.5m, ProjectedBalance = 2m };
+            Assert.Equal(-1m, inDays.GetProjectedBalanceReducedByLeaveTaken());
+            Assert.Equal("2 Days", inDays.GetProjectedBalanceDisplayText());
+            var inHours = new LeaveRequestInfo { Unit = "Hours", LeaveDays = 3m, AmountTaken = 22.5m, ProjectedBalance = 40m };
+            Assert.Equal(17.5m, inHours.GetProjectedBalanceReducedByLeaveTaken());
+        }
+
+        [Fact]
+        public void LeaveRequestsAreBuiltFromARowOrALeaveType()
+        {
+            var row = new LeaveRequestInfo
+            {
+                Id = 7,
+                Status = "Pending",
+                LeaveTypeSummary = new LeaveTypeSummary { LeaveTypeId = 2, Name = "Sick Leave" },
+                StartDate = new DateTime(2024, 3, 5),
+                EndDate = new DateTime(2024, 3, 6),
+                Unit = "Days",
+                LeaveDays = 2m
+            };
+            var group = new LeaveRequestData { EmployeeId = 11, EmployeeName = "Ana Tui", LeaveRequests = new List<LeaveRequestInfo> { row } };
+
+            var request = MyPayLeaveRequest.Create(row, group);
+            Assert.Equal(new object[] { 7, 11, "Ana Tui", 2, "Pending", 2m }, new object[] { request.Id, request.EmployeeId, request.EmployeeName, request.LeaveTypeId, request.Status, request.LeaveDays });
+            Assert.False(request.IsNewLeaveRequest());
+
+            var blank = MyPayLeaveRequest.NewLeaveRequest(null);
+            Assert.True(blank.IsNewLeaveRequest());
+            Assert.Equal(0, blank.LeaveTypeId);
+            Assert.Equal(LeaveStatus.Pending.ToString(), blank.Status);
+            blank.AttachmentFileInfo = new System.IO.FileInfo("leave.png");
+            Assert.DoesNotContain("Attachment", JsonConvert.SerializeObject(blank));
+        }
+
+        [Fact]
+        public void PayslipCategoriesFromJsonMatchByName()
+        {
+            var line = JsonConvert.DeserializeObject<PayslipLine>("{\"Category\":{\"Name\":\"Net Pay\"},\"ComponentAmount\":1200}");
+            Assert.Equal(ComponentCategoryGroup.NetPay, line.Category);
+            var byCategory = new Dictionary<ComponentCategoryGroup, int> { [line.Category] = 1 };
+            Assert.True(byCategory.ContainsKey(new ComponentCategoryGroup { Name = "Net Pay" }));
+            Assert.NotEqual(ComponentCategoryGroup.NetPay, new ComponentCategoryGroup { Name = "Earnings" });
+        }
+
+        [Fact]
+        public void DeviceCodeHashesTokenThenDeviceId()
+        {
+            Assert.Equal("4JhJHMdopWiGvr0Qrz57j7k0sH0=", new Auth("Pixel", "Android", "ana", "device-1", "token-1").DeviceCode);
+            Assert.Equal(Auth.GetDeviceCode("device-1", string.Empty), new Auth("Pixel", "Android", "ana", "device-1", null).DeviceCode);
+        }
+
+        [Fact]
+        public void BaseUrlFallsBackToTheAppSettingThenTheFixedAddress()
+        {
+            try
+            {
+                ConfigurationManager.ReadSettingsFromXml(XDocument.Parse(
+                    "<configuration><appSettings><add key=\"BaseUrl\" value=\"http://first\"/><add key=\"BaseUrl\" value=\"http://127.0.0.1:5000/Api\"/></appSettings></configuration>"));
+                ApiRequest.BaseUrl = null;
+                Assert.Equal("http://127.0.0.1:5000/Api", ApiRequest.BaseUrl);
+
+                ApiRequest.BaseUrl = "http://other";
+                Assert.Equal("http://other", ApiRequest.BaseUrl);
+
+                ConfigurationManager.ReadSettingsFromXml(XDocument.Parse("<configuration><appSettings/></configuration>"));
+                ApiRequest.BaseUrl = null;
+                Assert.Equal("https://payroll.example/Api", ApiRequest.BaseUrl);
+            }
+            finally
+            {
+                ApiRequest.BaseUrl = null;
+            }
+        }
+    }
+}
