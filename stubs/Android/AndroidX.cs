@@ -1,0 +1,972 @@
+// Stand-in for the Android platform (AndroidX bindings): AppCompat activity, action bar, dialogs,
+// toolbar and popup menu; Core compat helpers, notifications and fingerprint; fragments; view
+// pager; local broadcasts.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+using Java.Lang;
+
+namespace AndroidX.Activity
+{
+    public class ComponentActivity : Android.App.Activity
+    {
+        public ComponentActivity()
+        {
+        }
+    }
+}
+
+namespace AndroidX.Fragment.App
+{
+    public class FragmentActivity : AndroidX.Activity.ComponentActivity
+    {
+        FragmentManager _supportFragmentManager;
+
+        public FragmentActivity()
+        {
+        }
+
+        public virtual FragmentManager SupportFragmentManager => _supportFragmentManager ??= new FragmentManagerImpl(this, null);
+
+        protected virtual void OnResumeFragments()
+        {
+        }
+    }
+
+    /// <summary>
+    /// A fragment with its host activity, arguments and managers. Its lifecycle methods are
+    /// called by the device when its manager attaches it.
+    /// </summary>
+    public class Fragment : Java.Lang.Object
+    {
+        FragmentManager _childFragmentManager;
+
+        public Fragment()
+        {
+        }
+
+        public FragmentActivity Activity { get; internal set; }
+
+        public virtual Bundle Arguments { get; set; }
+
+        public FragmentManager ChildFragmentManager => _childFragmentManager ??= new FragmentManagerImpl(Activity, this);
+
+        public virtual Context Context => Activity;
+
+        public FragmentManager FragmentManager { get; internal set; }
+
+        public virtual bool HasOptionsMenu { get; set; }
+
+        public bool IsAdded => FragmentManager != null;
+
+        public Fragment ParentFragment { get; internal set; }
+
+        public virtual Resources Resources => Context.Resources;
+
+        public string Tag { get; internal set; }
+
+        public virtual View View { get; internal set; }
+
+        internal int ContainerId { get; set; }
+
+        public string GetString(int resId) => Resources.GetString(resId);
+
+        public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Android.App.Result resultCode, Intent data)
+        {
+        }
+
+        public virtual void OnAttach(Context context)
+        {
+        }
+
+        public virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater)
+        {
+        }
+
+        public virtual View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
+
+        public virtual void OnDestroy()
+        {
+        }
+
+        public virtual void OnDestroyView()
+        {
+        }
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+        public virtual void OnPause()
+        {
+        }
+
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
+        {
+        }
+
+        public virtual void OnResume()
+        {
+        }
+
+        public virtual void OnSaveInstanceState(Bundle outState)
+        {
+        }
+
+        public virtual void OnStart()
+        {
+        }
+
+        public virtual void OnStop()
+        {
+        }
+
+        public virtual void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+        }
+
+        /// <summary>
+        /// Answers at once with what is granted now; asking the user is the device's part.
+        /// </summary>
+        public void RequestPermissions(string[] permissions, int requestCode)
+        {
+            OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => Context.CheckSelfPermission(p)).ToArray());
+        }
+
+        public virtual void StartActivity(Intent intent) => Activity.StartActivity(intent);
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityForResult(intent, requestCode);
+    }
+
+    public class DialogFragment : Fragment
+    {
+        public const int StyleNormal = 0;
+        public const int StyleNoTitle = 1;
+
+        bool _dismissed;
+
+        public DialogFragment()
+        {
+        }
+
+        public virtual bool Cancelable { get; set; } = true;
+
+        public virtual Android.App.Dialog Dialog { get; internal set; }
+
+        public virtual bool ShowsDialog { get; set; } = true;
+
+        public virtual int Style { get; private set; }
+
+        public virtual int Theme { get; private set; }
+
+        public virtual void Dismiss()
+        {
+            if (_dismissed)
+            {
+                return;
+            }
+            _dismissed = true;
+            Dialog?.Dismiss();
+            FragmentManager?.BeginTransaction().Remove(this).Commit();
+        }
+
+        public virtual Android.App.Dialog OnCreateDialog(Bundle savedInstanceState) => new Android.App.Dialog(Activity, Theme);
+
+        /// <summary>The dialog was dismissed: the fragment goes too.</summary>
+        public virtual void OnDismiss(IDialogInterface dialog) => Dismiss();
+
+        public virtual void SetStyle(int style, int theme)
+        {
+            Style = style;
+            Theme = theme;
+        }
+
+        public virtual void Show(FragmentManager manager, string tag)
+        {
+            _dismissed = false;
+            manager.BeginTransaction().Add(this, tag).Commit();
+        }
+
+        public virtual int Show(FragmentTransaction transaction, string tag)
+        {
+            _dismissed = false;
+            return transaction.Add(this, tag).Commit();
+        }
+    }
+
+    public abstract class FragmentManager : Java.Lang.Object
+    {
+        public abstract int BackStackEntryCount { get; }
+
+        public abstract IList<Fragment> Fragments { get; }
+
+        public abstract FragmentTransaction BeginTransaction();
+
+        public abstract Fragment FindFragmentById(int id);
+
+        public abstract Fragment FindFragmentByTag(string tag);
+
+        public abstract bool PopBackStackImmediate();
+
+        public abstract void PopBackStack();
+    }
+
+    public abstract class FragmentTransaction : Java.Lang.Object
+    {
+        public abstract FragmentTransaction Add(Fragment fragment, string tag);
+
+        public abstract FragmentTransaction Add(int containerViewId, Fragment fragment);
+
+        public abstract FragmentTransaction Add(int containerViewId, Fragment fragment, string tag);
+
+        public abstract FragmentTransaction AddToBackStack(string name);
+
+        public abstract FragmentTransaction Remove(Fragment fragment);
+
+        public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment);
+
+        public abstract FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag);
+
+        public abstract int Commit();
+
+        public abstract int CommitAllowingStateLoss();
+    }
+
+    /// <summary>
+    /// The fragments added to an activity or to a parent fragment. A commit runs its steps in
+    /// order; one put on the back stack is undone, last first, by popping it.
+    /// </summary>
+    internal sealed class FragmentManagerImpl : FragmentManager
+    {
+        readonly FragmentActivity _activity;
+        readonly Fragment _parent;
+        readonly List<Fragment> _added = new List<Fragment>();
+        readonly List<List<(Action Do, Action Undo)>> _backStack = new List<List<(Action, Action)>>();
+        int _lastCommit;
+
+        public FragmentManagerImpl(FragmentActivity activity, Fragment parent)
+        {
+            _activity = activity;
+            _parent = parent;
+        }
+
+        public override int BackStackEntryCount => _backStack.Count;
+
+        public override IList<Fragment> Fragments => _added.ToList();
+
+        public override FragmentTransaction BeginTransaction() => new Transaction(this);
+
+        public override Fragment FindFragmentById(int id) => _added.LastOrDefault(f => f.ContainerId == id && id != 0);
+
+        public override Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
+
+        public override void PopBackStack() => PopBackStackImmediate();
+
+        public override bool PopBackStackImmediate()
+        {
+            if (_backStack.Count == 0)
+            {
+                return false;
+            }
+            var steps = _backStack[_backStack.Count - 1];
+            _backStack.RemoveAt(_backStack.Count - 1);
+            for (var i = steps.Count - 1; i >= 0; i--)
+            {
+                steps[i].Undo();
+            }
+            return true;
+        }
+
+        void Attach(Fragment fragment, int containerId, string tag)
+        {
+            fragment.Activity = _activity ?? _parent?.Activity;
+            fragment.ParentFragment = _parent;
+            fragment.FragmentManager = this;
+            fragment.ContainerId = containerId;
+            fragment.Tag = tag;
+            _added.Add(fragment);
+        }
+
+        void Detach(Fragment fragment)
+        {
+            if (_added.Remove(fragment))
+            {
+                fragment.FragmentManager = null;
+            }
+        }
+
+        sealed class Transaction : FragmentTransaction
+        {
+            readonly FragmentManagerImpl _manager;
+            readonly List<(Action Do, Action Undo)> _steps = new List<(Action, Action)>();
+            bool _addToBackStack;
+
+            public Transaction(FragmentManagerImpl manager)
+            {
+                _manager = manager;
+            }
+
+            public override FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
+
+            public override FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
+
+            public override FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
+            {
+                _steps.Add((() => _manager.Attach(fragment, containerViewId, tag), () => _manager.Detach(fragment)));
+                return this;
+            }
+
+            public override FragmentTransaction AddToBackStack(string name)
+            {
+                _addToBackStack = true;
+                return this;
+            }
+
+            public override FragmentTransaction Remove(Fragment fragment)
+            {
+                var containerId = fragment.ContainerId;
+                var tag = fragment.Tag;
+                _steps.Add((() => _manager.Detach(fragment), () => _manager.Attach(fragment, containerId, tag)));
+                return this;
+            }
+
+            public override FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
+
+            public override FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+            {
+                var replaced = new List<Fragment>();
+                _steps.Add((() =>
+                {
+                    replaced.AddRange(_manager._added.Where(f => f.ContainerId == containerViewId));
+                    replaced.ForEach(f => _manager.Detach(f));
+                    _manager.Attach(fragment, containerViewId, tag);
+                }, () =>
+                {
+                    _manager.Detach(fragment);
+                    replaced.ForEach(f => _manager.Attach(f, containerViewId, f.Tag));
+                    replaced.Clear();
+                }));
+                return this;
+            }
+
+            public override int Commit()
+            {
+                _steps.ForEach(step => step.Do());
+                if (_addToBackStack)
+                {
+                    _manager._backStack.Add(_steps);
+                }
+                return ++_manager._lastCommit;
+            }
+
+            public override int CommitAllowingStateLoss() => Commit();
+        }
+    }
+
+    /// <summary>
+    /// Pages made of fragments, which the pager adds to the manager it was given.
+    /// </summary>
+    public abstract class FragmentStatePagerAdapter : ViewPager.Widget.PagerAdapter
+    {
+        public FragmentStatePagerAdapter(FragmentManager fm)
+        {
+            FragmentManager = fm;
+        }
+
+        internal FragmentManager FragmentManager { get; }
+
+        public abstract Fragment GetItem(int position);
+    }
+}
+
+namespace AndroidX.ViewPager.Widget
+{
+    public abstract class PagerAdapter : Java.Lang.Object
+    {
+        readonly List<Android.Database.DataSetObserver> _observers = new List<Android.Database.DataSetObserver>();
+
+        public abstract int Count { get; }
+
+        public virtual ICharSequence GetPageTitleFormatted(int position) => null;
+
+        public virtual void NotifyDataSetChanged() => _observers.ToList().ForEach(o => o.OnChanged());
+
+        public virtual void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Add(observer);
+
+        public virtual void UnregisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Remove(observer);
+    }
+
+    /// <summary>
+    /// The current page of its adapter; a change of page is told to the listeners.
+    /// </summary>
+    public class ViewPager : ViewGroup
+    {
+        readonly List<IOnPageChangeListener> _listeners = new List<IOnPageChangeListener>();
+        PagerAdapter _adapter;
+        int _currentItem;
+
+        public ViewPager(Context context) : base(context)
+        {
+        }
+
+        public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+        }
+
+        public virtual PagerAdapter Adapter
+        {
+            get { return _adapter; }
+            set
+            {
+                _adapter = value;
+                _currentItem = 0;
+            }
+        }
+
+        public virtual int CurrentItem
+        {
+            get { return _currentItem; }
+            set { SetCurrentItem(value, true); }
+        }
+
+        public virtual int OffscreenPageLimit { get; set; } = 1;
+
+        public virtual void AddOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Add(listener);
+
+        public virtual void RemoveOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Remove(listener);
+
+        public virtual void SetCurrentItem(int item, bool smoothScroll)
+        {
+            if (_adapter == null || _adapter.Count <= 0)
+            {
+                return;
+            }
+            item = System.Math.Max(0, System.Math.Min(item, _adapter.Count - 1));
+            if (item == _currentItem)
+            {
+                return;
+            }
+            _currentItem = item;
+            _listeners.ToList().ForEach(l => l.OnPageSelected(item));
+        }
+
+        public interface IOnPageChangeListener : IJavaObject
+        {
+            void OnPageScrollStateChanged(int state);
+
+            void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
+
+            void OnPageSelected(int position);
+        }
+    }
+}
+
+namespace AndroidX.AppCompat.App
+{
+    using AndroidX.AppCompat.Widget;
+
+    public abstract class ActionBar : Java.Lang.Object
+    {
+        public abstract bool IsShowing { get; }
+
+        public abstract string Title { get; set; }
+
+        public abstract void Hide();
+
+        public abstract void SetDisplayHomeAsUpEnabled(bool showHomeAsUp);
+
+        public abstract void Show();
+    }
+
+    /// <summary>The action bar an activity gets from its toolbar.</summary>
+    internal sealed class ToolbarActionBar : ActionBar
+    {
+        readonly Toolbar _toolbar;
+
+        public ToolbarActionBar(Toolbar toolbar, string title)
+        {
+            _toolbar = toolbar;
+            _toolbar.Title = title;
+        }
+
+        public override bool IsShowing => _toolbar.Visibility == ViewStates.Visible;
+
+        public override string Title
+        {
+            get { return _toolbar.Title; }
+            set { _toolbar.Title = value; }
+        }
+
+        internal bool HomeAsUp { get; private set; }
+
+        public override void Hide() => _toolbar.Visibility = ViewStates.Gone;
+
+        public override void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => HomeAsUp = showHomeAsUp;
+
+        public override void Show() => _toolbar.Visibility = ViewStates.Visible;
+    }
+
+    public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
+    {
+        public AppCompatActivity()
+        {
+        }
+
+        public virtual ActionBar SupportActionBar { get; private set; }
+
+        public virtual void SetSupportActionBar(Toolbar toolbar) => SupportActionBar = toolbar == null ? null : new ToolbarActionBar(toolbar, Title);
+
+        protected override void OnTitleChanged(ICharSequence title, Color color)
+        {
+            if (SupportActionBar != null)
+            {
+                SupportActionBar.Title = title?.ToString();
+            }
+        }
+    }
+
+    public abstract class AppCompatDelegate : Java.Lang.Object
+    {
+        public static bool CompatVectorFromResourcesEnabled { get; set; }
+    }
+
+    public class AppCompatDialog : Android.App.Dialog
+    {
+        public AppCompatDialog(Context context) : base(context)
+        {
+        }
+
+        public AppCompatDialog(Context context, int theme) : base(context, theme)
+        {
+        }
+    }
+
+    public class AlertDialog : AppCompatDialog
+    {
+        internal readonly Android.App.AlertController Alert;
+
+        protected internal AlertDialog(Context context, int themeResId) : base(context, themeResId)
+        {
+            Alert = new Android.App.AlertController(this);
+        }
+
+        public ListView ListView => Alert.ListView;
+
+        public Button GetButton(int whichButton) => Alert.GetButton(whichButton);
+
+        public void SetMessage(string message) => Alert.Message = message;
+
+        public void SetView(View view) => Alert.View = view;
+
+        public class Builder : Java.Lang.Object
+        {
+            readonly Android.App.AlertController.AlertParams _p;
+            readonly int _themeResId;
+
+            public Builder(Context context) : this(context, 0)
+            {
+            }
+
+            public Builder(Context context, int themeResId)
+            {
+                _p = new Android.App.AlertController.AlertParams(context);
+                _themeResId = themeResId;
+            }
+
+            public Context Context => _p.Context;
+
+            public virtual AlertDialog Create()
+            {
+                var dialog = new AlertDialog(_p.Context, _themeResId);
+                _p.Apply(dialog, dialog.Alert);
+                return dialog;
+            }
+
+            public virtual AlertDialog Show()
+            {
+                var dialog = Create();
+                dialog.Show();
+                return dialog;
+            }
+
+            public virtual Builder SetCancelable(bool cancelable) => Set(() => _p.Cancelable = cancelable);
+
+            public virtual Builder SetTitle(string title) => Set(() => _p.Title = title);
+
+            public virtual Builder SetMessage(string message) => Set(() => _p.Message = message);
+
+            public virtual Builder SetView(View view) => Set(() => _p.View = view);
+
+            public virtual Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Positive, text, handler));
+
+            public virtual Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_p.Context.GetString(textId), handler);
+
+            public virtual Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Negative, text, handler));
+
+            public virtual Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_p.Context.GetString(textId), handler);
+
+            public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Neutral, text, handler));
+
+            Builder Set(System.Action set)
+            {
+                set();
+                return this;
+            }
+        }
+    }
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+    /// <summary>
+    /// A toolbar with its title, navigation icon and menu; the device clicks the navigation
+    /// button and the menu items.
+    /// </summary>
+    public class Toolbar : ViewGroup
+    {
+        IMenu _menu;
+
+        public Toolbar(Context context) : base(context)
+        {
+        }
+
+        public Toolbar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public virtual IMenu Menu => _menu ??= new MenuBuilder();
+
+        public virtual Drawable NavigationIcon { get; set; }
+
+        public virtual string Title { get; set; }
+
+        internal Color TitleTextColor { get; private set; }
+
+        internal IOnMenuItemClickListener MenuItemClickListener { get; private set; }
+
+        public event EventHandler<NavigationClickEventArgs> NavigationClick;
+
+        internal void OnNavigationClick() => NavigationClick?.Invoke(this, new NavigationClickEventArgs());
+
+        public virtual void SetNavigationIcon(int resId) => NavigationIcon = Resources.GetDrawable(resId, null);
+
+        public virtual void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => MenuItemClickListener = listener;
+
+        public virtual void SetTitleTextColor(Color color) => TitleTextColor = color;
+
+        public interface IOnMenuItemClickListener : IJavaObject
+        {
+            bool OnMenuItemClick(IMenuItem item);
+        }
+
+        public class NavigationClickEventArgs : EventArgs
+        {
+        }
+    }
+
+    public class PopupMenu : Java.Lang.Object
+    {
+        readonly Context _context;
+
+        public PopupMenu(Context context, View anchor)
+        {
+            _context = context;
+            Anchor = anchor;
+        }
+
+        internal View Anchor { get; }
+
+        internal bool IsShowing { get; private set; }
+
+        internal IOnMenuItemClickListener MenuItemClickListener { get; private set; }
+
+        public virtual IMenu Menu { get; } = new MenuBuilder();
+
+        public virtual MenuInflater MenuInflater => new MenuInflater(_context);
+
+        public virtual void Dismiss() => IsShowing = false;
+
+        public virtual void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => MenuItemClickListener = listener;
+
+        public virtual void Show() => IsShowing = true;
+
+        public interface IOnMenuItemClickListener : IJavaObject
+        {
+            bool OnMenuItemClick(IMenuItem item);
+        }
+    }
+}
+
+namespace AndroidX.Core.App
+{
+    using Android.App;
+
+    public class NotificationCompat : Java.Lang.Object
+    {
+        public abstract class Style : Java.Lang.Object
+        {
+            internal abstract void Apply(Notification notification);
+        }
+
+        public class BigTextStyle : Style
+        {
+            string _bigText;
+
+            public BigTextStyle()
+            {
+            }
+
+            public virtual BigTextStyle BigText(string cs)
+            {
+                _bigText = cs;
+                return this;
+            }
+
+            internal override void Apply(Notification notification) => notification.Extras.PutString(Notification.ExtraBigText, _bigText);
+        }
+
+        /// <summary>Collects a notification's parts and builds it.</summary>
+        public class Builder : Java.Lang.Object
+        {
+            readonly Notification _notification = new Notification();
+            readonly List<Notification.Action> _actions = new List<Notification.Action>();
+            Style _style;
+
+            public Builder(Context context)
+            {
+            }
+
+            public Builder(Context context, string channelId)
+            {
+                _notification.ChannelId = channelId;
+            }
+
+            public virtual Builder AddAction(int icon, string title, PendingIntent intent) => Set(() => _actions.Add(new Notification.Action(icon, title, intent)));
+
+            public virtual Notification Build()
+            {
+                _notification.Actions = _actions.ToArray();
+                _style?.Apply(_notification);
+                return _notification;
+            }
+
+            public virtual Builder SetAutoCancel(bool autoCancel) => Set(() => _notification.Flags = autoCancel ? _notification.Flags | NotificationFlags.AutoCancel : _notification.Flags & ~NotificationFlags.AutoCancel);
+
+            public virtual Builder SetChannelId(string channelId) => Set(() => _notification.ChannelId = channelId);
+
+            public virtual Builder SetColor(int argb) => Set(() => _notification.Color = argb);
+
+            public virtual Builder SetContentIntent(PendingIntent intent) => Set(() => _notification.ContentIntent = intent);
+
+            public virtual Builder SetContentText(string text) => Set(() => _notification.Extras.PutString(Notification.ExtraText, text));
+
+            public virtual Builder SetContentTitle(string title) => Set(() => _notification.Extras.PutString(Notification.ExtraTitle, title));
+
+            public virtual Builder SetSmallIcon(int icon) => Set(() => _notification.Icon = icon);
+
+            public virtual Builder SetSound(Android.Net.Uri sound) => Set(() => _notification.Sound = sound);
+
+            public virtual Builder SetStyle(Style style) => Set(() => _style = style);
+
+            Builder Set(System.Action set)
+            {
+                set();
+                return this;
+            }
+        }
+    }
+
+    public class ActivityCompat : Content.ContextCompat
+    {
+        /// <summary>
+        /// Answers at once with what is granted now; asking the user is the device's part.
+        /// </summary>
+        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
+        {
+            activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(p => activity.CheckSelfPermission(p)).ToArray());
+        }
+    }
+}
+
+namespace AndroidX.Core.Content
+{
+    public class ContextCompat : Java.Lang.Object
+    {
+        public static Permission CheckSelfPermission(Context context, string permission) => context.CheckSelfPermission(permission);
+
+        public static int GetColor(Context context, int id) => context.Resources.GetColor(id);
+
+        public static Drawable GetDrawable(Context context, int id) => context.Resources.GetDrawable(id, null);
+    }
+
+    public sealed class PermissionChecker : Java.Lang.Object
+    {
+        public const int PermissionDenied = -1;
+        public const int PermissionGranted = 0;
+
+        public static int CheckSelfPermission(Context context, string permission) => (int)context.CheckSelfPermission(permission);
+    }
+}
+
+namespace AndroidX.Core.Content.Resources
+{
+    public sealed class ResourcesCompat : Java.Lang.Object
+    {
+        public static Drawable GetDrawable(Android.Content.Res.Resources res, int id, Android.Content.Res.Resources.Theme theme) => res.GetDrawable(id, theme);
+    }
+}
+
+namespace AndroidX.Core.View
+{
+    public class ViewCompat : Java.Lang.Object
+    {
+        public static void SetElevation(Android.Views.View view, float elevation) => view.Elevation = elevation;
+    }
+}
+
+namespace AndroidX.Core.Hardware.Fingerprint
+{
+    /// <summary>
+    /// The fingerprint reader of the device: one authentication at a time, answered when the
+    /// device reports a touch.
+    /// </summary>
+    public sealed class FingerprintManagerCompat : Java.Lang.Object
+    {
+        static readonly FingerprintManagerCompat _instance = new FingerprintManagerCompat();
+        (CryptoObject Crypto, AuthenticationCallback Callback, CancellationSignal Cancel)? _pending;
+
+        FingerprintManagerCompat()
+        {
+        }
+
+        public bool HasEnrolledFingerprints { get; internal set; } = true;
+
+        public bool IsHardwareDetected { get; internal set; } = true;
+
+        public static FingerprintManagerCompat From(Context context) => _instance;
+
+        public void Authenticate(CryptoObject crypto, int flags, CancellationSignal cancel, AuthenticationCallback callback, Handler handler)
+        {
+            _pending = (crypto, callback, cancel);
+        }
+
+        /// <summary>A finger on the reader: recognised or not.</summary>
+        internal void Touch(bool recognised)
+        {
+            if (_pending is not { } pending || pending.Cancel?.IsCanceled == true)
+            {
+                return;
+            }
+            if (recognised)
+            {
+                _pending = null;
+                pending.Callback.OnAuthenticationSucceeded(new AuthenticationResult(pending.Crypto));
+            }
+            else
+            {
+                pending.Callback.OnAuthenticationFailed();
+            }
+        }
+
+        public abstract class AuthenticationCallback : Java.Lang.Object
+        {
+            public virtual void OnAuthenticationError(int errMsgId, ICharSequence errString)
+            {
+            }
+
+            public virtual void OnAuthenticationFailed()
+            {
+            }
+
+            public virtual void OnAuthenticationHelp(int helpMsgId, ICharSequence helpString)
+            {
+            }
+
+            public virtual void OnAuthenticationSucceeded(AuthenticationResult result)
+            {
+            }
+        }
+
+        public sealed class AuthenticationResult : Java.Lang.Object
+        {
+            internal AuthenticationResult(CryptoObject crypto)
+            {
+                CryptoObject = crypto;
+            }
+
+            public CryptoObject CryptoObject { get; }
+        }
+
+        public class CryptoObject : Java.Lang.Object
+        {
+            public CryptoObject(Javax.Crypto.Cipher cipher)
+            {
+                Cipher = cipher;
+            }
+
+            public Javax.Crypto.Cipher Cipher { get; }
+        }
+    }
+}
+
+namespace AndroidX.LocalBroadcastManager.Content
+{
+    /// <summary>
+    /// Broadcasts within the app: each receiver whose filter has the intent's action gets it.
+    /// </summary>
+    public sealed class LocalBroadcastManager : Java.Lang.Object
+    {
+        static LocalBroadcastManager _instance;
+        readonly Context _appContext;
+        readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> _receivers = new List<(BroadcastReceiver, IntentFilter)>();
+
+        LocalBroadcastManager(Context appContext)
+        {
+            _appContext = appContext;
+        }
+
+        public static LocalBroadcastManager GetInstance(Context context) => _instance ??= new LocalBroadcastManager(context.ApplicationContext ?? context);
+
+        public void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => _receivers.Add((receiver, filter));
+
+        public void UnregisterReceiver(BroadcastReceiver receiver) => _receivers.RemoveAll(r => r.Receiver == receiver);
+
+        public bool SendBroadcast(Intent intent)
+        {
+            var matching = _receivers.Where(r => r.Filter.HasAction(intent.Action)).ToList();
+            matching.ForEach(r => r.Receiver.OnReceive(_appContext, intent));
+            return matching.Count > 0;
+        }
+    }
+}
+
+namespace Javax.Crypto
+{
+    public class Cipher : Java.Lang.Object
+    {
+        Cipher(string transformation)
+        {
+            Algorithm = transformation;
+        }
+
+        public string Algorithm { get; }
+
+        public static Cipher GetInstance(string transformation) => new Cipher(transformation);
+    }
+}
