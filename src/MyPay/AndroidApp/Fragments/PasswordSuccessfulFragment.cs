@@ -12,7 +12,7 @@ namespace MyPay.AndroidApp.Fragments
         {
             // This calls base.OnCreate from inside OnCreateView, not base.OnCreateView.
             base.OnCreate(savedInstanceState);
-            var view = inflater.Inflate(Resource.Layout.change_password_error, container, false);
+            var view = inflater.Inflate(Resource.Layout.change_password_successfully, container, false);
             // The title feature has to be requested before the dialog content is shown, which is
             // why it is set here while the view is still being built.
             Dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);

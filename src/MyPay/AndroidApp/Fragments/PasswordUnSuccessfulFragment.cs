@@ -11,9 +11,7 @@ namespace MyPay.AndroidApp.Fragments
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
-            // The layout and button id used here are the ones named for the error case; the layout
-            // name and the button id do not point to the same case.
-            var view = inflater.Inflate(Resource.Layout.change_password_successfully, container, false);
+            var view = inflater.Inflate(Resource.Layout.change_password_error, container, false);
             // The title feature has to be requested before the dialog content is shown.
             Dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
 
