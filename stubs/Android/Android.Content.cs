@@ -167,12 +167,14 @@ namespace Android.Content
     {
         SingleTop = 536870912,
         NewTask = 268435456,
-        ClearTop = 67108864
+        ClearTop = 67108864,
+        ClearTask = 32768
     }
 
     public class Intent : Java.Lang.Object, IParcelable
     {
         public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ActionGetContent = "android.intent.action.GET_CONTENT";
         public const string ActionMediaScannerScanFile = "android.intent.action.MEDIA_SCANNER_SCAN_FILE";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ExtraIntent = "android.intent.extra.INTENT";
@@ -739,6 +741,8 @@ namespace Android.Provider
 
     public sealed class MediaStore : Java.Lang.Object
     {
+        public const string ActionImageCapture = "android.media.action.IMAGE_CAPTURE";
+
         public static class MediaColumns
         {
             public const string Data = "_data";

@@ -57,7 +57,7 @@ namespace Android.Graphics
     /// An image of a size; decoded ones keep their encoded bytes, which Compress writes back
     /// whatever the format asked.
     /// </summary>
-    public sealed class Bitmap : Java.Lang.Object
+    public sealed class Bitmap : Java.Lang.Object, Android.OS.IParcelable
     {
         readonly Config _config;
 

@@ -257,6 +257,8 @@ namespace Android.Views
 
         public virtual bool Clickable { get; set; }
 
+        public virtual string ContentDescription { get; set; }
+
         public virtual float Elevation { get; set; }
 
         public virtual bool Enabled { get; set; } = true;

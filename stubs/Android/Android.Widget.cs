@@ -1382,7 +1382,7 @@ namespace Android.Webkit
     }
 
     /// <summary>
-    /// Keeps the page it is given; loading finishes at once.
+    /// Keeps the page it is given; loading finishes on the next turn of the UI loop.
     /// </summary>
     public class WebView : AbsoluteLayout
     {
@@ -1408,7 +1408,7 @@ namespace Android.Webkit
         {
             Data = data;
             Url = historyUrl ?? baseUrl ?? "about:blank";
-            _client?.OnPageFinished(this, Url);
+            Post(() => _client?.OnPageFinished(this, Url));
         }
 
         public virtual void SetWebViewClient(WebViewClient client) => _client = client;

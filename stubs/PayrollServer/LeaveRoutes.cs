@@ -410,6 +410,7 @@ namespace PayrollServer
                 LeaveDays = request.LeaveDays,
                 AmountTaken = request.AmountTaken,
                 Comment = request.Comment,
+                Reason = request.Reason,
                 HasProjectedLeaveBalance = balance != null,
                 ProjectedBalance = balance != null ? Projected(employee, balance, request.StartDate, request.Id) : 0,
                 HasLeaveDocument = request.DocumentId != 0,
@@ -433,14 +434,16 @@ namespace PayrollServer
                 LeaveDays = request.LeaveDays,
                 AmountTaken = request.AmountTaken,
                 Comment = request.Comment,
+                Reason = request.Reason,
                 HasLeaveDocument = request.DocumentId != 0,
                 DocumentId = request.DocumentId
             };
         }
 
         /// <summary>
-        /// Takes the posted type, dates and comment. Where no amount is given it is worked out
-        /// from the work pattern: the working days in the range and their hours.
+        /// Takes the posted type, dates, comment and reason (one of the type's reasons). Where no
+        /// amount is given it is worked out from the work pattern: the working days in the range
+        /// and their hours.
         /// </summary>
         private static void Fill(LeaveRequest request, MyPayLeaveRequest posted, Employee employee)
         {
@@ -448,6 +451,10 @@ namespace PayrollServer
             if (type == null || employee.LeaveBalances.All(b => b.LeaveTypeId != type.Id))
             {
                 throw Api.Error(400, "This leave type is not available to " + employee.Name + ".");
+            }
+            if (!string.IsNullOrEmpty(posted.Reason) && (type.Reasons == null || !type.Reasons.Contains(posted.Reason)))
+            {
+                throw Api.Error(400, "This reason cannot be given for " + type.Name + ".");
             }
             var start = posted.StartDate.Date;
             var end = posted.EndDate.Date;
@@ -477,6 +484,7 @@ namespace PayrollServer
             request.LeaveDays = posted.LeaveDays > 0 ? posted.LeaveDays : days;
             request.AmountTaken = posted.AmountTaken > 0 ? posted.AmountTaken : hours;
             request.Comment = posted.Comment;
+            request.Reason = string.IsNullOrEmpty(posted.Reason) ? null : posted.Reason;
             if (request.Amount <= 0)
             {
                 throw Api.Error(400, "The leave request does not cover any working days.");

@@ -453,6 +453,7 @@ namespace PayrollServer
         public decimal LeaveDays { get; set; }
         public decimal AmountTaken { get; set; }
         public string Comment { get; set; }
+        public string Reason { get; set; }
         public int DocumentId { get; set; }
 
         /// <summary>

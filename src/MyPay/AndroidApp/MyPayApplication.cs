@@ -8,7 +8,6 @@ using MyPay.Common.Model;
 using MyPay.Common.Model.HR;
 using MyPay.Common.Model.Navigation;
 using MyPay.Core.API;
-using MyPay.Core.BusinessLayer.BusinessObject;
 using MyPay.Core.BusinessLayer.Constants;
 using Net = Android.Net;
 using MyPay.AndroidApp.Helper;

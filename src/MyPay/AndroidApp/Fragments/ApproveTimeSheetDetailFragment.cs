@@ -12,23 +12,16 @@ using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using AndroidX.AppCompat.Widget;
-using Com.Google.Android.Material.TextField;
 using MyPay.AndroidApp.Controls;
-using MyPay.AndroidApp.Controls.Activity;
-using MyPay.AndroidApp.Controls.ListViewAdapter;
 using MyPay.AndroidApp.Controls.TimeSheet;
 using MyPay.AndroidApp.Helper;
 using MyPay.AndroidApp.Helper.Fingerprint.UI;
-using MyPay.AndroidApp.Helper.MaskedEditText;
+using MyPay.Core;
 using MyPay.Core.BusinessLayer.Constants;
 using MyPay.Core.BusinessLayer.GoogleAnalytics;
 using MyPay.Core.BusinessLayer.Helper;
-using MyPay.Core.BusinessLayer.Model.BankValidation;
-using MyPay.Core.BusinessLayer.Model.DTO;
-using MyPay.Core.BusinessLayer.Model.Payrun;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
 using MyPay.Core.ServiceAccessLayer.API;
-using MyPay.Core.ServiceAccessLayer.API.TimeSheet;
 using Newtonsoft.Json.Linq;
 
 namespace MyPay.AndroidApp.Fragments

@@ -11,6 +11,7 @@ using Android.Text;
 using MyPay.AndroidApp.Controls.TimeSheet;
 using MyPay.Core;
 using MyPay.Core.ServiceAccessLayer;
+using API = MyPay.Core.ServiceAccessLayer.API;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
 using MyPay.Core.BusinessLayer.Helper;
 using MyPay.Common.Model.LeaveRequest;
@@ -540,7 +541,7 @@ namespace MyPay.AndroidApp.Fragments
             string leafName;
             // A row counts only if it is flagged inactive, has a costing string, and that string
             // yields a leaf name split on ">>".
-            if (row.InactiveCostBox && !string.IsNullOrEmpty(mCostBox) && mCostBox.GetCostingLeafName(">>", out leafName))
+            if (row.InactiveCostBox && !string.IsNullOrEmpty(mCostBox) && MessageHelper.GetCostingLeafName(mCostBox, ">>", out leafName))
             {
                 AddInvalidToDictionary(ref _inactiveCostBoxes, leafName, row.Name);
             }

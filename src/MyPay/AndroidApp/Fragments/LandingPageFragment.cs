@@ -14,7 +14,6 @@ using MyPay.Core;
 using MyPay.Core.API;
 using MyPay.Core.BusinessLayer.Constants;
 using MyPay.Core.BusinessLayer.Shared;
-using MyPay.Core.Helpers;
 using AndroidX.ViewPager.Widget;
 using Newtonsoft.Json;
 

@@ -9,7 +9,6 @@ using MyPay.Core;
 using MyPay.Core.API;
 using MyPay.Core.BusinessLayer.Constants;
 using MyPay.Core.BusinessLayer.GoogleAnalytics;
-using MyPay.Core.Helpers;
 using MyPay.Common.Model.LeaveBalance;
 using MyPay.Common.Model.LeaveRequest;
 using MyPay.Common.Model.Summary;

@@ -5,6 +5,7 @@ using Android.Widget;
 using MyPay.Common.Model;
 using MyPay.Common.Model.MFA;
 using MyPay.Core.ServiceAccessLayer;
+using API = MyPay.Core.ServiceAccessLayer.API;
 using MyPay.AndroidApp.Helper;
 
 namespace MyPay.AndroidApp.Fragments

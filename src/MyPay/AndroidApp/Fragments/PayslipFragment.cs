@@ -14,7 +14,6 @@ using MyPay.Common.Model.Payslip;
 using MyPay.Core;
 using MyPay.Core.API;
 using MyPay.Core.BusinessLayer.Helper;
-using MyPay.Core.ServiceAccessLayer.Exceptions;
 
 namespace MyPay.AndroidApp.Fragments
 {

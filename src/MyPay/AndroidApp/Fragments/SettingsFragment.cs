@@ -1,14 +1,12 @@
 using System;
 using MyPay.AndroidApp.Helper.Fingerprint;
 using MyPay.Core.API;
-using MyPay.Core.BusinessLayer.General;
 using System.Threading.Tasks;
 using Android.Widget;
 using Android.OS;
 using Android.Views;
 using Android.App;
 using Android.Content;
-using MyPay.Common.Exceptions;
 using MyPay.AndroidApp.Helper;
 using MyPay.Common.Model;
 using MyPay.Core.BusinessLayer.GoogleAnalytics;

@@ -1,7 +1,6 @@
 using System;
 using MyPay.AndroidApp.CustomControls;
 using MyPay.Common.Model.Summary;
-using MyPay.Core.BusinessLayer.General.Extensions;
 using Android.Widget;
 using Android.OS;
 using Android.Views;

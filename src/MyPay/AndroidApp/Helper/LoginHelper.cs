@@ -6,11 +6,8 @@ using Android.OS;
 using MyPay.Common.Model;
 using MyPay.Common.Model.MFA;
 using MyPay.Common.Model.Navigation;
-using MyPay.Common.Model.UserInformation;
-using MyPay.Common.Utils;
 using MyPay.Core.API;
 using MyPay.Core.BusinessLayer.Constants;
-using MyPay.Core.Interface;
 using MyPay.Core.ServiceAccessLayer.API;
 
 namespace MyPay.AndroidApp.Helper

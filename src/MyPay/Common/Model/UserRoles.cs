@@ -7,6 +7,7 @@ namespace MyPay.Common.Model
     {
         None = 0,
         Main = 1,
-        Guest = 2
+        Guest = 2,
+        RegisteredMainUserWithLoginRequired = 3
     }
 }

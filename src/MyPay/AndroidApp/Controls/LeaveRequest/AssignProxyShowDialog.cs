@@ -10,15 +10,9 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using MyPay.AndroidApp.Fragments;
 using MyPay.AndroidApp.Helper;
-using MyPay.Common.Model.AssignProxy;
 using MyPay.Core;
-using MyPay.Core.Analytics;
-using MyPay.Core.AppStatus;
 using MyPay.Core.BusinessLayer.Helper;
 using MyPay.Core.BusinessLayer.Model.AssignProxy;
-using MyPay.Core.Exceptions;
-using MyPay.Utils;
-using MyPay.Utils.Helper;
 
 namespace MyPay.AndroidApp.Controls.LeaveRequest
 {

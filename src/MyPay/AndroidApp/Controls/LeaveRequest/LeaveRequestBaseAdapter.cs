@@ -10,13 +10,9 @@ using MyPay.Common.Model;
 using MyPay.Common.Model.LeaveRequest;
 using MyPay.Common.Model.Summary;
 using MyPay.Core;
-using MyPay.Core.Analytics;
-using MyPay.Utils;
-using MyPay.Utils.Helper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using MyPay.Core.AppStatus;
 using Object = Java.Lang.Object;
 
 namespace MyPay.AndroidApp.Controls.LeaveRequest

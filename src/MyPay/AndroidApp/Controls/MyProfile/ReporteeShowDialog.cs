@@ -6,11 +6,8 @@ using Android.Widget;
 using System;
 using System.Collections.Generic;
 using Android.OS;
-using MyPay.Common.Model.MyProfile;
 using MyPay.Core.BusinessLayer.Model.ReporteeProfile;
 using MyPay.Core;
-using MyPay.Core.AppStatus;
-using MyPay.Utils.Helper;
 
 namespace MyPay.AndroidApp.Controls.MyProfile
 {

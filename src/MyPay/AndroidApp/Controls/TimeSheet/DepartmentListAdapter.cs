@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Android.Content;
 using Android.Views;
+using MyPay.Core;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
 using System.Linq;
 using Android.Widget;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Android.Content;
 using Android.Widget;
+using MyPay.Core;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
 using Android.Views;
 using Android.Graphics;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Android.Content;
 using Android.Widget;
 using Android.Views;
+using MyPay.Core;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
 using MyPay.AndroidApp.Fragments;
 

@@ -20,6 +20,7 @@ namespace MyPay.Common.Model.LeaveRequest
         public decimal LeaveDays { get; set; }
         public decimal AmountTaken { get; set; }
         public string Comment { get; set; }
+        public string Reason { get; set; }
         public bool HasProjectedLeaveBalance { get; set; }
         public decimal ProjectedBalance { get; set; }
         public bool HasLeaveDocument { get; set; }

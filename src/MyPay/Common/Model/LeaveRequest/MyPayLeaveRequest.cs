@@ -25,6 +25,7 @@ namespace MyPay.Common.Model.LeaveRequest
         public decimal LeaveDays { get; set; }
         public decimal AmountTaken { get; set; }
         public string Comment { get; set; }
+        public string Reason { get; set; }
         public bool HasLeaveDocument { get; set; }
         public int DocumentId { get; set; }
 
@@ -68,6 +69,7 @@ namespace MyPay.Common.Model.LeaveRequest
                 LeaveDays = leaveRequest.LeaveDays,
                 AmountTaken = leaveRequest.AmountTaken,
                 Comment = leaveRequest.Comment,
+                Reason = leaveRequest.Reason,
                 HasLeaveDocument = leaveRequest.HasLeaveDocument,
                 DocumentId = leaveRequest.DocumentId
             };

@@ -14,18 +14,11 @@ using MyPay.AndroidApp.Fragments;
 using AndroidX.ViewPager.Widget;
 using Firebase.Messaging;
 using MyPay.AndroidApp.Helper;
-using MyPay.AndroidApp.Helper.Fingerprint.Crypto;
-using MyPay.Core.BusinessLayer.ApplicationLogManager;
 using MyPay.Core.BusinessLayer.Constants;
 using MyPay.Core.BusinessLayer.GoogleAnalytics;
 using MyPay.Core.BusinessLayer.Helper;
-using MyPay.Core.BusinessLayer.Model.BankValidation;
-using MyPay.Core.BusinessLayer.Model.NotificationHub;
-using MyPay.Core.BusinessLayer.Model.Payslips;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
-using MyPay.Core.SecureModule;
 using MyPay.Core.ServiceAccessLayer.API;
-using MyPay.Core.ServiceAccessLayer.API.TimeSheet;
 using Object = Java.Lang.Object;
 
 namespace MyPay.AndroidApp.Helper.Fingerprint.UI
