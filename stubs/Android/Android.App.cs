@@ -175,7 +175,16 @@ namespace Android.App
 
         public virtual void SetContentView(View view) => Window.SetContentView(view);
 
-        public virtual void Finish() => IsFinishing = true;
+        /// <summary>
+        /// The state its fragments are moved to: 1 created, 2 view made, 3 started, 4 resumed.
+        /// </summary>
+        internal int FragmentState { get; private set; }
+
+        public virtual void Finish()
+        {
+            IsFinishing = true;
+            StandIn.FinishActivity(this);
+        }
 
         public virtual void SetResult(Result resultCode) => SetResult(resultCode, null);
 
@@ -185,7 +194,7 @@ namespace Android.App
             ResultData = data;
         }
 
-        public virtual void StartActivityForResult(Intent intent, int requestCode) => StartActivity(intent);
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => StandIn.StartActivity(this, intent, requestCode, null);
 
         public void RunOnUiThread(Action action)
         {
@@ -252,6 +261,59 @@ namespace Android.App
         protected virtual void OnTitleChanged(Java.Lang.ICharSequence title, Color color)
         {
         }
+
+        internal void PerformCreate(Bundle savedInstanceState)
+        {
+            OnCreate(savedInstanceState);
+            DispatchFragmentState(1);
+        }
+
+        internal void PerformStart()
+        {
+            OnStart();
+            DispatchFragmentState(3);
+        }
+
+        internal void PerformRestart() => OnRestart();
+
+        internal void PerformResume()
+        {
+            OnResume();
+            DispatchFragmentState(4);
+            PerformPostResume();
+        }
+
+        internal void PerformPause()
+        {
+            DispatchFragmentState(3);
+            OnPause();
+        }
+
+        internal void PerformStop()
+        {
+            DispatchFragmentState(2);
+            OnStop();
+        }
+
+        internal void PerformDestroy()
+        {
+            DispatchFragmentState(0);
+            OnDestroy();
+        }
+
+        internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
+
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) => OnActivityResult(requestCode, resultCode, data);
+
+        internal virtual void DispatchFragmentState(int state)
+        {
+            FragmentState = state;
+            (_fragmentManager as FragmentManagerImpl)?.DispatchState(state);
+        }
+
+        internal virtual void PerformPostResume()
+        {
+        }
     }
 
     public class Dialog : Java.Lang.Object, IDialogInterface
@@ -312,6 +374,7 @@ namespace Android.App
             if (!IsShowing)
             {
                 IsShowing = true;
+                StandIn.Dialogs.Add(this);
                 ShowEvent?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -321,6 +384,7 @@ namespace Android.App
             if (IsShowing)
             {
                 IsShowing = false;
+                StandIn.Dialogs.Remove(this);
                 DismissEvent?.Invoke(this, EventArgs.Empty);
             }
         }
@@ -650,8 +714,8 @@ namespace Android.App
     }
 
     /// <summary>
-    /// A framework fragment. Its lifecycle methods are called by the device when its manager
-    /// attaches it.
+    /// A framework fragment. Its manager calls its lifecycle methods as it moves it with its
+    /// activity.
     /// </summary>
     public class Fragment : Java.Lang.Object
     {
@@ -670,6 +734,9 @@ namespace Android.App
         public string Tag { get; internal set; }
 
         public virtual View View { get; internal set; }
+
+        /// <summary>0 none, 1 created, 2 view made, 3 started, 4 resumed.</summary>
+        internal int State { get; set; }
 
         public virtual void OnAttach(Context context)
         {
@@ -700,10 +767,24 @@ namespace Android.App
         public virtual void OnStop()
         {
         }
+
+        internal virtual void PerformCreateView()
+        {
+            View = OnCreateView(Activity.LayoutInflater, null, null);
+        }
+
+        internal virtual void PerformStart() => OnStart();
+
+        internal virtual void PerformDestroyView() => View = null;
     }
 
+    /// <summary>
+    /// A fragment shown in the dialog it makes; closing the dialog removes the fragment.
+    /// </summary>
     public class DialogFragment : Fragment
     {
+        bool _viewDestroyed;
+
         public DialogFragment()
         {
         }
@@ -721,6 +802,39 @@ namespace Android.App
         public virtual void Show(FragmentManager manager, string tag) => manager.BeginTransaction().Add(this, tag).Commit();
 
         public virtual int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
+
+        internal override void PerformCreateView()
+        {
+            _viewDestroyed = false;
+            var dialog = OnCreateDialog(null);
+            Dialog = dialog;
+            dialog.DismissEvent += (sender, e) =>
+            {
+                if (!_viewDestroyed)
+                {
+                    FragmentManager?.BeginTransaction().Remove(this).Commit();
+                }
+            };
+            View = OnCreateView(LayoutInflater.From(dialog.Context), null, null);
+            if (View != null)
+            {
+                dialog.SetContentView(View);
+            }
+        }
+
+        internal override void PerformStart()
+        {
+            base.PerformStart();
+            Dialog?.Show();
+        }
+
+        internal override void PerformDestroyView()
+        {
+            _viewDestroyed = true;
+            Dialog?.Dismiss();
+            Dialog = null;
+            base.PerformDestroyView();
+        }
     }
 
     public abstract class FragmentManager : Java.Lang.Object
@@ -740,17 +854,21 @@ namespace Android.App
     }
 
     /// <summary>
-    /// The fragments of one activity; a commit adds and removes them in order.
+    /// The fragments of one activity, moved with it through its states. A commit runs on the UI
+    /// thread's next turn (or when the activity starts), adding and removing in order.
     /// </summary>
     internal sealed class FragmentManagerImpl : FragmentManager
     {
         readonly Activity _activity;
         readonly List<Fragment> _added = new List<Fragment>();
+        readonly List<List<Action>> _pending = new List<List<Action>>();
         int _lastCommit;
+        int _state;
 
         public FragmentManagerImpl(Activity activity)
         {
             _activity = activity;
+            _state = activity.FragmentState;
         }
 
         public IReadOnlyList<Fragment> Fragments => _added;
@@ -758,6 +876,69 @@ namespace Android.App
         public override FragmentTransaction BeginTransaction() => new Transaction(this);
 
         public override Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
+
+        internal void DispatchState(int state)
+        {
+            _state = state;
+            ExecutePending();
+            foreach (var fragment in _added.ToList())
+            {
+                MoveToState(fragment, state);
+            }
+        }
+
+        void ExecutePending()
+        {
+            while (_pending.Count > 0)
+            {
+                var ops = _pending[0];
+                _pending.RemoveAt(0);
+                ops.ForEach(op => op());
+            }
+        }
+
+        void MoveToState(Fragment fragment, int target)
+        {
+            while (fragment.State < target)
+            {
+                switch (fragment.State)
+                {
+                    case 0:
+                        fragment.OnAttach(_activity);
+                        fragment.OnCreate(null);
+                        break;
+                    case 1:
+                        fragment.PerformCreateView();
+                        break;
+                    case 2:
+                        fragment.PerformStart();
+                        break;
+                    case 3:
+                        fragment.OnResume();
+                        break;
+                }
+                fragment.State++;
+            }
+            while (fragment.State > target)
+            {
+                switch (fragment.State)
+                {
+                    case 4:
+                        fragment.OnPause();
+                        break;
+                    case 3:
+                        fragment.OnStop();
+                        break;
+                    case 2:
+                        fragment.PerformDestroyView();
+                        break;
+                    case 1:
+                        fragment.OnDestroy();
+                        break;
+                }
+                fragment.State--;
+            }
+        }
 
         sealed class Transaction : FragmentTransaction
         {
@@ -777,6 +958,7 @@ namespace Android.App
                     fragment.Activity = _manager._activity;
                     fragment.FragmentManager = _manager;
                     _manager._added.Add(fragment);
+                    _manager.MoveToState(fragment, _manager._state);
                 });
                 return this;
             }
@@ -785,15 +967,20 @@ namespace Android.App
             {
                 _ops.Add(() =>
                 {
-                    _manager._added.Remove(fragment);
-                    fragment.FragmentManager = null;
+                    if (_manager._added.Contains(fragment))
+                    {
+                        _manager.MoveToState(fragment, 0);
+                        _manager._added.Remove(fragment);
+                        fragment.FragmentManager = null;
+                    }
                 });
                 return this;
             }
 
             public override int Commit()
             {
-                _ops.ForEach(op => op());
+                _manager._pending.Add(_ops);
+                StandIn.Post(_manager.ExecutePending);
                 return ++_manager._lastCommit;
             }
         }
@@ -911,6 +1098,7 @@ namespace Android.App
             {
                 Active[id] = notification;
             }
+            StandIn.Notified(id, notification);
         }
     }
 
@@ -978,6 +1166,8 @@ namespace Android
         {
             public const int Content = 16908290;
             public const int Home = 16908332;
+            public const int Tabcontent = 16908305;
+            public const int Tabs = 16908307;
             public const int Text1 = 16908308;
         }
 

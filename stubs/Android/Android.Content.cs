@@ -2,7 +2,13 @@
 // resources, assets, packages, cursors, network state, providers and ringtones.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Android.App;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -32,6 +38,7 @@ namespace Android.Content
         public const string WindowService = "window";
 
         static readonly Dictionary<string, SharedPreferencesImpl> _preferences = new Dictionary<string, SharedPreferencesImpl>();
+        static string _preferencesFolder;
         static readonly Dictionary<string, Java.Lang.Object> _services = new Dictionary<string, Java.Lang.Object>();
         static readonly Resources _resources = new Resources(new AssetManager(), new DisplayMetrics());
         static readonly ContentResolver _contentResolver = new ContentResolver();
@@ -58,6 +65,9 @@ namespace Android.Content
 
         public virtual Resources Resources => _resources;
 
+        /// <summary>The resources and assets of the app, which every context shares.</summary>
+        internal static Resources AppResources => _resources;
+
         public string GetString(int resId) => Resources.GetString(resId);
 
         public virtual Permission CheckSelfPermission(string permission)
@@ -74,10 +84,23 @@ namespace Android.Content
             {
                 if (!_preferences.TryGetValue(name, out var preferences))
                 {
-                    preferences = new SharedPreferencesImpl();
+                    preferences = new SharedPreferencesImpl(_preferencesFolder == null ? null : System.IO.Path.Combine(_preferencesFolder, name + ".xml"));
                     _preferences[name] = preferences;
                 }
                 return preferences;
+            }
+        }
+
+        /// <summary>
+        /// Where preference files are kept from now on (in memory only when null); those already
+        /// open are dropped, as when the app's process starts again.
+        /// </summary>
+        internal static void SetPreferencesFolder(string folder)
+        {
+            lock (_preferences)
+            {
+                _preferencesFolder = folder;
+                _preferences.Clear();
             }
         }
 
@@ -106,6 +129,15 @@ namespace Android.Content
             }
         }
 
+        /// <summary>The system services of a new process are made anew.</summary>
+        internal static void ResetServices()
+        {
+            lock (_services)
+            {
+                _services.Clear();
+            }
+        }
+
         /// <summary>
         /// Delivers to the receiver class an explicit intent names; an implicit broadcast reaches
         /// no receiver here.
@@ -119,10 +151,7 @@ namespace Android.Content
             }
         }
 
-        public virtual void StartActivity(Intent intent)
-        {
-            throw new ActivityNotFoundException("No activity manager runs to start " + (intent.ComponentType?.FullName ?? intent.Action));
-        }
+        public virtual void StartActivity(Intent intent) => StandIn.StartActivity(this, intent, -1, null);
 
         public void StartActivity(Type type)
         {
@@ -376,11 +405,39 @@ namespace Android.Content
     }
 
     /// <summary>
-    /// One preferences file, held in memory; an editor's changes land on Commit or Apply.
+    /// One preferences file, held in memory; an editor's changes land on Commit or Apply. Given a
+    /// file, it is read when the preferences are first asked for and written, in Android's
+    /// format, on each Commit or Apply.
     /// </summary>
     sealed class SharedPreferencesImpl : Java.Lang.Object, ISharedPreferences
     {
         readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+        readonly string _file;
+
+        public SharedPreferencesImpl(string file)
+        {
+            _file = file;
+            if (file == null || !File.Exists(file))
+            {
+                return;
+            }
+            foreach (var element in XDocument.Load(file).Root.Elements())
+            {
+                var name = (string)element.Attribute("name");
+                switch (element.Name.LocalName)
+                {
+                    case "string":
+                        _values[name] = element.Value;
+                        break;
+                    case "boolean":
+                        _values[name] = (bool)element.Attribute("value");
+                        break;
+                    case "int":
+                        _values[name] = (int)element.Attribute("value");
+                        break;
+                }
+            }
+        }
 
         public bool Contains(string key)
         {
@@ -408,6 +465,23 @@ namespace Android.Content
                 }
                 return value is T typed ? typed : throw new InvalidCastException(key + " holds " + value.GetType().Name);
             }
+        }
+
+        /// <summary>Writes the file, when there is one; the caller holds the lock on the values.</summary>
+        void Save()
+        {
+            if (_file == null)
+            {
+                return;
+            }
+            var map = new XElement("map", _values.Select(entry => entry.Value switch
+            {
+                string text => new XElement("string", new XAttribute("name", entry.Key), text),
+                bool flag => new XElement("boolean", new XAttribute("name", entry.Key), new XAttribute("value", flag)),
+                _ => new XElement("int", new XAttribute("name", entry.Key), new XAttribute("value", entry.Value))
+            }));
+            Directory.CreateDirectory(System.IO.Path.GetDirectoryName(_file));
+            new XDocument(new XDeclaration("1.0", "utf-8", "yes"), map).Save(_file);
         }
 
         sealed class Editor : Java.Lang.Object, ISharedPreferencesEditor
@@ -448,6 +522,7 @@ namespace Android.Content
                             _owner._values[change.Key] = change.Value;
                         }
                     }
+                    _owner.Save();
                 }
                 _changes.Clear();
                 _clear = false;
@@ -604,17 +679,22 @@ namespace Android.Content.Res
     }
 
     /// <summary>
-    /// The app's resource values by id. The table stays empty until the device loads the app's
-    /// values and drawables; an id it does not hold is not found, as on Android.
+    /// The app's resources by id: values, images, and the XML of layouts and menus. The table
+    /// holds only the framework's list item layouts until the device loads the app's resources;
+    /// an id it does not hold is not found, as on Android.
     /// </summary>
     public class Resources : Java.Lang.Object
     {
         internal readonly Dictionary<int, object> Values = new Dictionary<int, object>();
+        readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
+        readonly Dictionary<int, string> _names = new Dictionary<int, string>();
+        int _lastNewId = 0x7f7f0000;
 
         internal Resources(AssetManager assets, DisplayMetrics metrics)
         {
             Assets = assets;
             DisplayMetrics = metrics;
+            AddFrameworkLayouts();
         }
 
         public AssetManager Assets { get; }
@@ -625,7 +705,18 @@ namespace Android.Content.Res
 
         public virtual Color GetColor(int id) => Get<Color>(id);
 
-        public virtual Drawable GetDrawable(int id, Theme theme) => Get<Drawable>(id);
+        /// <summary>A new drawable each time, sharing the image or colour of the resource.</summary>
+        public virtual Drawable GetDrawable(int id, Theme theme)
+        {
+            lock (Values)
+            {
+                if (Values.TryGetValue(id, out var value) && value is Color color)
+                {
+                    return new ColorDrawable(color);
+                }
+            }
+            return new BitmapDrawable(this, Get<Bitmap>(id));
+        }
 
         public virtual int GetInteger(int id) => Get<int>(id);
 
@@ -641,6 +732,227 @@ namespace Android.Content.Res
                 }
             }
             throw new NotFoundException("Resource ID #0x" + id.ToString("x") + " as " + typeof(T).Name);
+        }
+
+        /// <summary>The root element of a layout or menu resource.</summary>
+        internal XElement GetXml(int id) => Get<XElement>(id);
+
+        internal string GetEntryName(int id)
+        {
+            lock (Values)
+            {
+                return _names.TryGetValue(id, out var name) ? name : null;
+            }
+        }
+
+        /// <summary>
+        /// The id of an app resource by kind and entry name; a name the app's Resource class lacks
+        /// gets a new id, as the resource compiler gives one to every entry.
+        /// </summary>
+        internal int GetIdentifier(string type, string name)
+        {
+            lock (Values)
+            {
+                var key = type + "/" + name.Replace('.', '_');
+                if (!_ids.TryGetValue(key, out var id))
+                {
+                    id = ++_lastNewId;
+                    _ids[key] = id;
+                }
+                _names[id] = name;
+                return id;
+            }
+        }
+
+        /// <summary>
+        /// The id a reference stands for: @string/name, @+id/name, @id/name and the like, or a
+        /// framework one such as @android:id/text1.
+        /// </summary>
+        internal int GetReferenceId(string reference)
+        {
+            var match = Regex.Match(reference, @"^@\+?(?:([\w.]+):)?(\w+)/(.+)$");
+            if (!match.Success)
+            {
+                throw new NotFoundException("Not a resource reference: " + reference);
+            }
+            var type = match.Groups[2].Value;
+            var name = match.Groups[3].Value;
+            if (match.Groups[1].Value != "android")
+            {
+                return GetIdentifier(type, name);
+            }
+            var field = typeof(Android.Resource).GetNestedType(char.ToUpperInvariant(type[0]) + type.Substring(1))?.GetFields()
+                .FirstOrDefault(f => string.Equals(f.Name, name.Replace("_", string.Empty), StringComparison.OrdinalIgnoreCase));
+            return field != null ? (int)field.GetRawConstantValue() : throw new NotFoundException("Resource " + reference);
+        }
+
+        /// <summary>A text attribute: the value of a @string reference, or the literal text.</summary>
+        internal string ResolveString(string value) => value.StartsWith("@") ? GetString(GetReferenceId(value)) : DecodeString(value);
+
+        /// <summary>A drawable attribute: a #colour, @null, or a @drawable, @mipmap or @color reference.</summary>
+        internal Drawable ResolveDrawable(string value)
+        {
+            if (value == "@null")
+            {
+                return null;
+            }
+            return value.StartsWith("#") ? new ColorDrawable(ParseColor(value)) : GetDrawable(GetReferenceId(value), null);
+        }
+
+        /// <summary>
+        /// Loads the app's resources as the resource compiler packs them: each constant of the
+        /// app's Resource class is the id of an entry of its kind (Resource.Style.MyPayTheme_Splash
+        /// is the style MyPayTheme.Splash); values/*.xml give strings, colours, integers, booleans
+        /// and styles (an id only), layout/ and menu/ their XML, drawable/ and mipmap/ their
+        /// images. An unqualified folder comes before qualified ones, and the first entry wins.
+        /// </summary>
+        internal void Load(Type resourceClass, string directory)
+        {
+            lock (Values)
+            {
+                Values.Clear();
+                _ids.Clear();
+                _names.Clear();
+                AddFrameworkLayouts();
+                foreach (var kind in resourceClass.GetNestedTypes())
+                {
+                    var type = kind.Name == "Boolean" ? "bool" : kind.Name.ToLowerInvariant();
+                    foreach (var field in kind.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.IsLiteral && f.FieldType == typeof(int)))
+                    {
+                        var id = (int)field.GetRawConstantValue();
+                        _ids[type + "/" + field.Name] = id;
+                        _names[id] = field.Name;
+                    }
+                }
+                var references = new List<(int Id, string Reference)>();
+                foreach (var folder in Directory.GetDirectories(directory).OrderBy(f => System.IO.Path.GetFileName(f).Contains('-')).ThenBy(f => f, StringComparer.Ordinal))
+                {
+                    var type = System.IO.Path.GetFileName(folder).Split('-')[0];
+                    foreach (var file in Directory.GetFiles(folder).OrderBy(f => f, StringComparer.Ordinal))
+                    {
+                        var name = System.IO.Path.GetFileName(file).Split('.')[0];
+                        switch (type)
+                        {
+                            case "values":
+                                LoadValues(file, references);
+                                break;
+                            case "layout":
+                            case "menu":
+                                Values.TryAdd(GetIdentifier(type, name), XDocument.Load(file).Root);
+                                break;
+                            case "drawable":
+                            case "mipmap":
+                                var bitmap = BitmapFactory.DecodeFile(file);
+                                if (bitmap != null)
+                                {
+                                    Values.TryAdd(GetIdentifier(type, name), bitmap);
+                                }
+                                break;
+                        }
+                    }
+                }
+                foreach (var reference in references)
+                {
+                    Values.TryAdd(reference.Id, Values[GetReferenceId(reference.Reference)]);
+                }
+            }
+        }
+
+        void LoadValues(string file, List<(int Id, string Reference)> references)
+        {
+            foreach (var element in XDocument.Load(file).Root.Elements())
+            {
+                var type = element.Name.LocalName == "item" ? (string)element.Attribute("type") : element.Name.LocalName;
+                var id = GetIdentifier(type, (string)element.Attribute("name"));
+                var text = element.Value.Trim();
+                if (type != "string" && type != "color" && type != "integer" && type != "bool")
+                {
+                    continue;
+                }
+                if (text.StartsWith("@"))
+                {
+                    references.Add((id, text));
+                    continue;
+                }
+                Values.TryAdd(id, type switch
+                {
+                    "string" => DecodeString(element.Value),
+                    "color" => ParseColor(text),
+                    "integer" => int.Parse(text, CultureInfo.InvariantCulture),
+                    _ => bool.Parse(text)
+                });
+            }
+        }
+
+        /// <summary>The framework's list item layouts the app uses: each is one text view with id text1.</summary>
+        void AddFrameworkLayouts()
+        {
+            var android = XNamespace.Get(Util.XmlAttributeSet.AndroidNamespace);
+            foreach (var field in typeof(Android.Resource.Layout).GetFields())
+            {
+                Values[(int)field.GetRawConstantValue()] = new XElement("TextView",
+                    new XAttribute(android + "id", "@android:id/text1"),
+                    new XAttribute(android + "layout_width", "match_parent"),
+                    new XAttribute(android + "layout_height", "wrap_content"));
+            }
+        }
+
+        /// <summary>#RGB, #ARGB, #RRGGBB or #AARRGGBB.</summary>
+        internal static Color ParseColor(string value)
+        {
+            var hex = value.Trim().TrimStart('#');
+            if (hex.Length <= 4)
+            {
+                hex = string.Concat(hex.Select(c => new string(c, 2)));
+            }
+            var argb = uint.Parse(hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
+            return new Color(unchecked((int)(hex.Length == 6 ? argb | 0xFF000000 : argb)));
+        }
+
+        /// <summary>
+        /// Text as the resource compiler keeps it: outside double quotes, runs of white space
+        /// become one space and the ends are trimmed; the quotes go, and backslash escapes
+        /// (\n, \t, \uXXXX, \' and the like) are decoded.
+        /// </summary>
+        internal static string DecodeString(string raw)
+        {
+            var text = new StringBuilder();
+            var quoted = false;
+            var space = false;
+            for (var i = 0; i < raw.Length; i++)
+            {
+                var c = raw[i];
+                if (c == '"')
+                {
+                    quoted = !quoted;
+                    continue;
+                }
+                if (!quoted && char.IsWhiteSpace(c))
+                {
+                    space = true;
+                    continue;
+                }
+                if (space && text.Length > 0)
+                {
+                    text.Append(' ');
+                }
+                space = false;
+                if (c == '\\' && i + 1 < raw.Length)
+                {
+                    c = raw[++i];
+                    if (c == 'u' && i + 4 < raw.Length)
+                    {
+                        c = (char)Convert.ToInt32(raw.Substring(i + 1, 4), 16);
+                        i += 4;
+                    }
+                    else
+                    {
+                        c = c == 'n' ? '\n' : c == 't' ? '\t' : c;
+                    }
+                }
+                text.Append(c);
+            }
+            return text.ToString();
         }
 
         public class NotFoundException : Java.Lang.RuntimeException
@@ -727,8 +1039,8 @@ namespace Android.Net
         {
         }
 
-        public virtual NetworkInfo ActiveNetworkInfo =>
-            System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable() ? new NetworkInfo(true) : null;
+        /// <summary>The stand-in device is always on a network; the server it reaches may be on this machine.</summary>
+        public virtual NetworkInfo ActiveNetworkInfo => new NetworkInfo(true);
     }
 }
 

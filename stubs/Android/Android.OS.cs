@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Android.Runtime;
 
 namespace Android.OS
@@ -117,8 +118,9 @@ namespace Android.OS
     }
 
     /// <summary>
-    /// Runs posted actions on the synchronization context of the thread that made the handler
-    /// (the UI thread's, when made there); with none, on a pool thread.
+    /// Runs posted actions on the thread that made the handler: on the UI thread's message loop
+    /// when made there (where a removal drops the pending ones), else on that thread's
+    /// synchronization context, or with none on a pool thread.
     /// </summary>
     public class Handler : Java.Lang.Object
     {
@@ -134,6 +136,11 @@ namespace Android.OS
 
         public bool PostDelayed(Action action, long delayMillis)
         {
+            if (_context is MessageLoop loop)
+            {
+                loop.Enqueue(action, delayMillis, this);
+                return true;
+            }
             var token = _pending.Token;
             Task.Delay(TimeSpan.FromMilliseconds(System.Math.Max(0, delayMillis))).ContinueWith(_ =>
             {
@@ -161,6 +168,7 @@ namespace Android.OS
         /// </summary>
         public void RemoveCallbacksAndMessages(Java.Lang.Object token)
         {
+            (_context as MessageLoop)?.Remove(this);
             Interlocked.Exchange(ref _pending, new CancellationTokenSource()).Cancel();
         }
     }
@@ -203,6 +211,28 @@ namespace Android.Util
 {
     public interface IAttributeSet : IJavaObject
     {
+    }
+
+    /// <summary>
+    /// The attributes of one element of a layout or menu file, as the inflater hands them to a
+    /// view's constructor.
+    /// </summary>
+    internal sealed class XmlAttributeSet : Java.Lang.Object, IAttributeSet
+    {
+        internal const string AndroidNamespace = "http://schemas.android.com/apk/res/android";
+
+        readonly XElement _element;
+
+        public XmlAttributeSet(XElement element)
+        {
+            _element = element;
+        }
+
+        /// <summary>The raw value of an attribute, or null when the element has none.</summary>
+        public string GetAttributeValue(string namespaceUri, string name) => (string)_element.Attribute(XName.Get(name, namespaceUri ?? string.Empty));
+
+        /// <summary>An android: attribute's raw value, or null.</summary>
+        internal string this[string name] => GetAttributeValue(AndroidNamespace, name);
     }
 
     public class DisplayMetrics : Java.Lang.Object

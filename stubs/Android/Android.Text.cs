@@ -24,6 +24,9 @@ namespace Android.Text
     public enum InputTypes
     {
         ClassText = 1,
+        ClassNumber = 2,
+        NumberVariationPassword = 16,
+        TextVariationPassword = 128,
         TextFlagMultiLine = 131072
     }
 

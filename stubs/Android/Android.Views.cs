@@ -2,8 +2,11 @@
 // menu inflaters, touch events, animators, interpolators and the input method manager.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -760,8 +763,8 @@ namespace Android.Views
     }
 
     /// <summary>
-    /// Fills menus from the app's menu resources, which the device reads; until then no menu
-    /// resource is found.
+    /// Fills menus from the app's menu resources: each item with its id, title, order and enabled
+    /// state; the items of a group take the group's id, and a disabled group disables them.
     /// </summary>
     public class MenuInflater : Java.Lang.Object
     {
@@ -772,18 +775,53 @@ namespace Android.Views
 
         internal Context Context { get; }
 
-        public virtual void Inflate(int menuRes, IMenu menu)
+        public virtual void Inflate(int menuRes, IMenu menu) => AddItems(Context.Resources.GetXml(menuRes), menu, 0, true);
+
+        void AddItems(XElement parent, IMenu menu, int groupId, bool groupEnabled)
         {
-            throw new Resources.NotFoundException("Resource ID #0x" + menuRes.ToString("x") + " (menu)");
+            var resources = Context.Resources;
+            foreach (var element in parent.Elements())
+            {
+                var attrs = new XmlAttributeSet(element);
+                var id = attrs["id"] == null ? 0 : resources.GetReferenceId(attrs["id"]);
+                var enabled = groupEnabled && (attrs["enabled"] == null || bool.Parse(attrs["enabled"]));
+                if (element.Name.LocalName == "group")
+                {
+                    AddItems(element, menu, id, enabled);
+                }
+                else if (element.Name.LocalName == "item")
+                {
+                    var order = attrs["orderInCategory"] == null ? 0 : int.Parse(attrs["orderInCategory"], CultureInfo.InvariantCulture);
+                    var item = menu.Add(groupId, id, order, attrs["title"] == null ? null : resources.ResolveString(attrs["title"]));
+                    if (!enabled)
+                    {
+                        item.SetEnabled(false);
+                    }
+                }
+            }
+        }
+    }
+
+    public class InflateException : Java.Lang.RuntimeException
+    {
+        public InflateException(string message) : base(message)
+        {
         }
     }
 
     /// <summary>
-    /// Builds views from the app's layout resources, which the device reads; until then no
-    /// layout resource is found.
+    /// Builds views from the app's layout resources. Each element makes the view class it names:
+    /// a simple name is a class of android.widget, android.webkit or android.view; a dotted one
+    /// is found by its full name in the loaded assemblies, ignoring case (Java package names),
+    /// with or without a leading "com.". The view is made through its (Context, IAttributeSet)
+    /// constructor, else its (Context) one, then given the android: attributes the stand-in's
+    /// views hold; children are added in order with the layout params their parent makes.
     /// </summary>
     public class LayoutInflater : Java.Lang.Object
     {
+        static readonly string[] _classPrefixes = { "Android.Widget.", "Android.Webkit.", "Android.Views." };
+        static readonly Dictionary<string, Type> _viewClasses = new Dictionary<string, Type>();
+
         internal LayoutInflater(Context context)
         {
             Context = context;
@@ -797,9 +835,205 @@ namespace Android.Views
 
         public virtual View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
+        /// <summary>
+        /// With a root, the new view gets its layout params from the root; attached, it is added
+        /// to the root and the root is returned, else the new view is. A merge layout's views go
+        /// straight into the root it must be attached to.
+        /// </summary>
         public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            throw new Resources.NotFoundException("Resource ID #0x" + resource.ToString("x") + " (layout)");
+            var element = Context.Resources.GetXml(resource);
+            if (element.Name.LocalName == "merge")
+            {
+                if (root == null || !attachToRoot)
+                {
+                    throw new InflateException("<merge /> can be used only with a valid ViewGroup root and attachToRoot=true");
+                }
+                InflateChildren(element, root);
+                return root;
+            }
+            var attrs = new XmlAttributeSet(element);
+            var view = CreateView(element.Name.LocalName, attrs);
+            var layoutParams = root == null ? null : GenerateLayoutParams(root, attrs);
+            if (root != null && !attachToRoot)
+            {
+                view.LayoutParameters = layoutParams;
+            }
+            InflateChildren(element, view);
+            if (root != null && attachToRoot)
+            {
+                root.AddView(view, layoutParams);
+                return root;
+            }
+            return view;
+        }
+
+        void InflateChildren(XElement element, View parent)
+        {
+            foreach (var child in element.Elements())
+            {
+                if (!(parent is ViewGroup group))
+                {
+                    throw new InflateException(element.Name.LocalName + " cannot hold the child view " + child.Name.LocalName);
+                }
+                var attrs = new XmlAttributeSet(child);
+                var view = CreateView(child.Name.LocalName, attrs);
+                var layoutParams = GenerateLayoutParams(group, attrs);
+                InflateChildren(child, view);
+                group.AddView(view, layoutParams);
+            }
+        }
+
+        View CreateView(string name, XmlAttributeSet attrs)
+        {
+            var type = FindViewClass(name);
+            View view;
+            var withAttrs = type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) });
+            if (withAttrs != null)
+            {
+                view = (View)withAttrs.Invoke(System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { Context, attrs }, null);
+            }
+            else
+            {
+                var plain = type.GetConstructor(new[] { typeof(Context) })
+                    ?? throw new InflateException("Error inflating class " + name + ": it has no (Context, IAttributeSet) or (Context) constructor");
+                view = (View)plain.Invoke(System.Reflection.BindingFlags.DoNotWrapExceptions, null, new object[] { Context }, null);
+            }
+            ApplyAttributes(view, attrs);
+            return view;
+        }
+
+        static Type FindViewClass(string name)
+        {
+            lock (_viewClasses)
+            {
+                if (!_viewClasses.TryGetValue(name, out var type))
+                {
+                    var candidates = name.Contains('.')
+                        ? new[] { name, name.StartsWith("com.", StringComparison.OrdinalIgnoreCase) ? name.Substring(4) : name }
+                        : _classPrefixes.Select(prefix => prefix + name).ToArray();
+                    type = candidates
+                        .SelectMany(candidate => AppDomain.CurrentDomain.GetAssemblies().Select(assembly => assembly.GetType(candidate, false, true)))
+                        .FirstOrDefault(t => t != null && typeof(View).IsAssignableFrom(t))
+                        ?? throw new InflateException("Error inflating class " + name + ": no such view class");
+                    _viewClasses[name] = type;
+                }
+                return type;
+            }
+        }
+
+        void ApplyAttributes(View view, XmlAttributeSet attrs)
+        {
+            var resources = Context.Resources;
+            if (attrs["id"] is string id)
+            {
+                view.Id = resources.GetReferenceId(id);
+            }
+            if (attrs["tag"] is string tag)
+            {
+                view.Tag = resources.ResolveString(tag);
+            }
+            if (attrs["visibility"] is string visibility)
+            {
+                view.Visibility = visibility == "gone" ? ViewStates.Gone : visibility == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
+            }
+            if (attrs["enabled"] is string enabled)
+            {
+                view.Enabled = bool.Parse(enabled);
+            }
+            if (attrs["clickable"] is string clickable)
+            {
+                view.Clickable = bool.Parse(clickable);
+            }
+            if (attrs["focusable"] is string focusable)
+            {
+                view.Focusable = bool.Parse(focusable);
+            }
+            if (attrs["focusableInTouchMode"] is string focusableInTouchMode)
+            {
+                view.FocusableInTouchMode = bool.Parse(focusableInTouchMode);
+            }
+            if (attrs["background"] is string background)
+            {
+                view.Background = resources.ResolveDrawable(background);
+            }
+            if (view is Widget.TextView textView)
+            {
+                if (attrs["text"] is string text)
+                {
+                    textView.Text = resources.ResolveString(text);
+                }
+                if (attrs["hint"] is string hint)
+                {
+                    textView.Hint = resources.ResolveString(hint);
+                }
+                if (attrs["inputType"] is string inputType)
+                {
+                    textView.InputType = ParseInputType(inputType);
+                }
+                if (attrs["imeOptions"] is string imeOptions && Enum.TryParse<InputMethods.ImeAction>(imeOptions.Replace("action", string.Empty), true, out var action))
+                {
+                    textView.ImeOptions = action;
+                }
+            }
+            if (view is Widget.CompoundButton button && attrs["checked"] is string isChecked)
+            {
+                button.Checked = bool.Parse(isChecked);
+            }
+            if (view is Widget.LinearLayout linearLayout && attrs["orientation"] is string orientation)
+            {
+                linearLayout.Orientation = orientation == "vertical" ? Widget.Orientation.Vertical : Widget.Orientation.Horizontal;
+            }
+            if (view is Widget.ImageView imageView && attrs["src"] is string src)
+            {
+                imageView.SetImageDrawable(resources.ResolveDrawable(src));
+            }
+        }
+
+        static Text.InputTypes ParseInputType(string value)
+        {
+            var type = default(Text.InputTypes);
+            foreach (var flag in value.Split('|'))
+            {
+                type |= flag switch
+                {
+                    "number" => Text.InputTypes.ClassNumber,
+                    "numberPassword" => Text.InputTypes.ClassNumber | Text.InputTypes.NumberVariationPassword,
+                    "textPassword" => Text.InputTypes.ClassText | Text.InputTypes.TextVariationPassword,
+                    "textMultiLine" => Text.InputTypes.ClassText | Text.InputTypes.TextFlagMultiLine,
+                    _ => Text.InputTypes.ClassText
+                };
+            }
+            return type;
+        }
+
+        /// <summary>The layout params a parent makes from a child's layout_ attributes.</summary>
+        ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup parent, XmlAttributeSet attrs)
+        {
+            var width = ParseDimension(attrs["layout_width"]);
+            var height = ParseDimension(attrs["layout_height"]);
+            if (parent is Widget.LinearLayout)
+            {
+                return new Widget.LinearLayout.LayoutParams(width, height, float.Parse(attrs["layout_weight"] ?? "0", CultureInfo.InvariantCulture));
+            }
+            return new ViewGroup.MarginLayoutParams(width, height);
+        }
+
+        /// <summary>match_parent, wrap_content, or a size in px or in dp (and sp) scaled by the density.</summary>
+        int ParseDimension(string value)
+        {
+            switch (value)
+            {
+                case null:
+                case "wrap_content":
+                    return ViewGroup.LayoutParams.WrapContent;
+                case "match_parent":
+                case "fill_parent":
+                    return ViewGroup.LayoutParams.MatchParent;
+            }
+            var size = Regex.Match(value, @"^(-?[\d.]+)([a-z]*)$");
+            var number = float.Parse(size.Groups[1].Value, CultureInfo.InvariantCulture);
+            return (int)(size.Groups[2].Value == "px" ? number : number * Context.Resources.DisplayMetrics.Density + 0.5f);
         }
     }
 }

@@ -778,6 +778,17 @@ namespace Android.Widget
         }
     }
 
+    public class TabWidget : LinearLayout
+    {
+        public TabWidget(Context context) : base(context)
+        {
+        }
+
+        public TabWidget(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
     public interface IAdapter : IJavaObject
     {
         int Count { get; }
@@ -1010,7 +1021,8 @@ namespace Android.Widget
     }
 
     /// <summary>
-    /// Runs PerformFiltering on a pool thread and PublishResults on the thread that asked.
+    /// Runs PerformFiltering on a pool thread and PublishResults on the thread that asked, whose
+    /// synchronization context counts the filtering as an operation in flight.
     /// </summary>
     public abstract class Filter : Java.Lang.Object
     {
@@ -1022,6 +1034,7 @@ namespace Android.Widget
         {
             var context = SynchronizationContext.Current;
             var text = constraint == null ? null : new Java.Lang.String(constraint);
+            context?.OperationStarted();
             Task.Run(() =>
             {
                 var results = PerformFiltering(text);
@@ -1032,6 +1045,7 @@ namespace Android.Widget
                 else
                 {
                     context.Post(state => PublishResults(text, results), null);
+                    context.OperationCompleted();
                 }
             });
         }
@@ -1069,6 +1083,22 @@ namespace Android.Widget
         }
 
         internal abstract IAdapter RawAdapter { get; }
+
+        /// <summary>Makes its rows through its adapter, as a layout pass does.</summary>
+        internal virtual void LayoutRows()
+        {
+        }
+
+        /// <summary>Puts the rows in place of the children it had.</summary>
+        internal void SetRows(IEnumerable<View> rows)
+        {
+            RemoveAllViews();
+            foreach (var row in rows.Where(r => r != null))
+            {
+                (row.Parent as ViewGroup)?.RemoveView(row);
+                AddView(row);
+            }
+        }
 
         public virtual IOnItemSelectedListener OnItemSelectedListener { get; set; }
 
@@ -1234,6 +1264,9 @@ namespace Android.Widget
         public virtual int DividerHeight { get; set; } = 1;
 
         public virtual void SetSelection(int position) => SelectPosition(position, false);
+
+        /// <summary>A row for each item, in order.</summary>
+        internal override void LayoutRows() => SetRows(Enumerable.Range(0, _adapter?.Count ?? 0).Select(i => _adapter.GetView(i, null, this)).ToList());
     }
 
     /// <summary>
@@ -1289,6 +1322,30 @@ namespace Android.Widget
 
         public virtual void SetOnGroupExpandListener(IOnGroupExpandListener l) => _expandListener = l;
 
+        /// <summary>The (group, child) of each row; child is -1 on a group's row.</summary>
+        internal List<(int Group, int Child)> RowPositions { get; } = new List<(int, int)>();
+
+        /// <summary>A row for each group, followed by the rows of its children when expanded.</summary>
+        internal override void LayoutRows()
+        {
+            var rows = new List<View>();
+            RowPositions.Clear();
+            var adapter = ExpandableListAdapter;
+            for (var group = 0; group < (adapter?.GroupCount ?? 0); group++)
+            {
+                var expanded = IsGroupExpanded(group);
+                rows.Add(adapter.GetGroupView(group, expanded, null, this));
+                RowPositions.Add((group, -1));
+                var children = expanded ? adapter.GetChildrenCount(group) : 0;
+                for (var child = 0; child < children; child++)
+                {
+                    rows.Add(adapter.GetChildView(group, child, child == children - 1, null, this));
+                    RowPositions.Add((group, child));
+                }
+            }
+            SetRows(rows);
+        }
+
         public interface IOnGroupCollapseListener : IJavaObject
         {
             void OnGroupCollapse(int groupPosition);
@@ -1325,6 +1382,9 @@ namespace Android.Widget
         public virtual void SetSelection(int position) => SelectPosition(position, true);
 
         public virtual void SetSelection(int position, bool animate) => SelectPosition(position, true);
+
+        /// <summary>The selected item's row.</summary>
+        internal override void LayoutRows() => SetRows(SelectedItemPosition < 0 ? new View[0] : new[] { _adapter.GetView(SelectedItemPosition, null, this) });
     }
 
     public class Spinner : AbsSpinner
@@ -1365,6 +1425,7 @@ namespace Android.Widget
         {
             var windowManager = (IWindowManager)Context.GetSystemService(Context.WindowService);
             windowManager.AddView(View, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent));
+            StandIn.Note("toast: " + StandIn.TextOf(View));
             new Handler().PostDelayed(() => windowManager.RemoveView(View), Duration == ToastLength.Long ? 3500 : 2000);
         }
     }

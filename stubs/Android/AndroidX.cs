@@ -30,7 +30,7 @@ namespace AndroidX.Fragment.App
 {
     public class FragmentActivity : AndroidX.Activity.ComponentActivity
     {
-        FragmentManager _supportFragmentManager;
+        FragmentManagerImpl _supportFragmentManager;
 
         public FragmentActivity()
         {
@@ -38,18 +38,35 @@ namespace AndroidX.Fragment.App
 
         public virtual FragmentManager SupportFragmentManager => _supportFragmentManager ??= new FragmentManagerImpl(this, null);
 
+        /// <summary>Pops the fragment back stack; with nothing on it, the activity goes.</summary>
+        public override void OnBackPressed()
+        {
+            if (!SupportFragmentManager.PopBackStackImmediate())
+            {
+                base.OnBackPressed();
+            }
+        }
+
         protected virtual void OnResumeFragments()
         {
         }
+
+        internal override void DispatchFragmentState(int state)
+        {
+            base.DispatchFragmentState(state);
+            _supportFragmentManager?.DispatchState(state);
+        }
+
+        internal override void PerformPostResume() => OnResumeFragments();
     }
 
     /// <summary>
-    /// A fragment with its host activity, arguments and managers. Its lifecycle methods are
-    /// called by the device when its manager attaches it.
+    /// A fragment with its host activity, arguments and managers. Its manager calls its
+    /// lifecycle methods as it moves it with its host; its children follow it.
     /// </summary>
     public class Fragment : Java.Lang.Object
     {
-        FragmentManager _childFragmentManager;
+        FragmentManagerImpl _childFragmentManager;
 
         public Fragment()
         {
@@ -78,6 +95,14 @@ namespace AndroidX.Fragment.App
         public virtual View View { get; internal set; }
 
         internal int ContainerId { get; set; }
+
+        /// <summary>The view group its view goes in when not found by ContainerId (a pager's page).</summary>
+        internal ViewGroup ContainerView { get; set; }
+
+        /// <summary>0 none, 1 created, 2 view made, 3 started, 4 resumed.</summary>
+        internal int State { get; set; }
+
+        internal FragmentManagerImpl ChildManager => _childFragmentManager;
 
         public string GetString(int resId) => Resources.GetString(resId);
 
@@ -147,15 +172,43 @@ namespace AndroidX.Fragment.App
 
         public virtual void StartActivity(Intent intent) => Activity.StartActivity(intent);
 
-        public virtual void StartActivityForResult(Intent intent, int requestCode) => Activity.StartActivityForResult(intent, requestCode);
+        /// <summary>The result comes back to this fragment's OnActivityResult.</summary>
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => StandIn.StartActivity(Activity, intent, requestCode, this);
+
+        internal virtual void PerformCreateView(ViewGroup container)
+        {
+            View = OnCreateView(Activity.LayoutInflater, container, null);
+            if (View != null)
+            {
+                if (View.Parent == null)
+                {
+                    container?.AddView(View);
+                }
+                OnViewCreated(View, null);
+            }
+        }
+
+        internal virtual void PerformStart() => OnStart();
+
+        internal virtual void PerformDestroyView()
+        {
+            OnDestroyView();
+            (View?.Parent as ViewGroup)?.RemoveView(View);
+            View = null;
+        }
     }
 
+    /// <summary>
+    /// A fragment shown in the dialog it makes (OnCreateDialog, with OnCreateView's view as its
+    /// content); the dialog shows while the fragment is started, and closing it removes the fragment.
+    /// </summary>
     public class DialogFragment : Fragment
     {
         public const int StyleNormal = 0;
         public const int StyleNoTitle = 1;
 
         bool _dismissed;
+        bool _viewDestroyed;
 
         public DialogFragment()
         {
@@ -184,8 +237,14 @@ namespace AndroidX.Fragment.App
 
         public virtual Android.App.Dialog OnCreateDialog(Bundle savedInstanceState) => new Android.App.Dialog(Activity, Theme);
 
-        /// <summary>The dialog was dismissed: the fragment goes too.</summary>
-        public virtual void OnDismiss(IDialogInterface dialog) => Dismiss();
+        /// <summary>The dialog was dismissed: the fragment goes too, unless its view is being destroyed.</summary>
+        public virtual void OnDismiss(IDialogInterface dialog)
+        {
+            if (!_viewDestroyed)
+            {
+                Dismiss();
+            }
+        }
 
         public virtual void SetStyle(int style, int theme)
         {
@@ -203,6 +262,45 @@ namespace AndroidX.Fragment.App
         {
             _dismissed = false;
             return transaction.Add(this, tag).Commit();
+        }
+
+        internal override void PerformCreateView(ViewGroup container)
+        {
+            if (!ShowsDialog)
+            {
+                base.PerformCreateView(container);
+                return;
+            }
+            _viewDestroyed = false;
+            var dialog = OnCreateDialog(null);
+            Dialog = dialog;
+            if (Style == StyleNoTitle)
+            {
+                dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
+            }
+            dialog.SetCancelable(Cancelable);
+            dialog.DismissEvent += (sender, e) => OnDismiss(dialog);
+            View = OnCreateView(LayoutInflater.From(dialog.Context), null, null);
+            if (View != null)
+            {
+                dialog.SetContentView(View);
+                OnViewCreated(View, null);
+            }
+        }
+
+        internal override void PerformStart()
+        {
+            base.PerformStart();
+            Dialog?.Show();
+        }
+
+        internal override void PerformDestroyView()
+        {
+            _viewDestroyed = true;
+            OnDestroyView();
+            Dialog?.Dismiss();
+            Dialog = null;
+            View = null;
         }
     }
 
@@ -245,8 +343,10 @@ namespace AndroidX.Fragment.App
     }
 
     /// <summary>
-    /// The fragments added to an activity or to a parent fragment. A commit runs its steps in
-    /// order; one put on the back stack is undone, last first, by popping it.
+    /// The fragments added to an activity or to a parent fragment, moved with their host through
+    /// its states. A commit runs on the UI thread's next turn (or when the host moves); one put on
+    /// the back stack keeps the fragments it removes created, and is undone, last step first, by
+    /// popping it.
     /// </summary>
     internal sealed class FragmentManagerImpl : FragmentManager
     {
@@ -254,12 +354,15 @@ namespace AndroidX.Fragment.App
         readonly Fragment _parent;
         readonly List<Fragment> _added = new List<Fragment>();
         readonly List<List<(Action Do, Action Undo)>> _backStack = new List<List<(Action, Action)>>();
+        readonly List<Transaction> _pending = new List<Transaction>();
         int _lastCommit;
+        int _state;
 
         public FragmentManagerImpl(FragmentActivity activity, Fragment parent)
         {
             _activity = activity;
             _parent = parent;
+            _state = parent?.State ?? activity?.FragmentState ?? 0;
         }
 
         public override int BackStackEntryCount => _backStack.Count;
@@ -272,10 +375,11 @@ namespace AndroidX.Fragment.App
 
         public override Fragment FindFragmentByTag(string tag) => _added.LastOrDefault(f => f.Tag == tag);
 
-        public override void PopBackStack() => PopBackStackImmediate();
+        public override void PopBackStack() => StandIn.Post(() => PopBackStackImmediate());
 
         public override bool PopBackStackImmediate()
         {
+            ExecutePending();
             if (_backStack.Count == 0)
             {
                 return false;
@@ -289,6 +393,41 @@ namespace AndroidX.Fragment.App
             return true;
         }
 
+        internal void DispatchState(int state)
+        {
+            _state = state;
+            if (state > 0)
+            {
+                ExecutePending();
+            }
+            foreach (var fragment in _added.ToList())
+            {
+                MoveToState(fragment, state);
+            }
+        }
+
+        /// <summary>Adds a pager's page at once, its view going into the pager.</summary>
+        internal void AddPage(Fragment fragment, ViewGroup pager)
+        {
+            if (!_added.Contains(fragment))
+            {
+                fragment.ContainerView = pager;
+                Attach(fragment, pager.Id, null);
+            }
+        }
+
+        internal void RemovePage(Fragment fragment) => Detach(fragment, 0);
+
+        void ExecutePending()
+        {
+            while (_pending.Count > 0)
+            {
+                var transaction = _pending[0];
+                _pending.RemoveAt(0);
+                transaction.Run();
+            }
+        }
+
         void Attach(Fragment fragment, int containerId, string tag)
         {
             fragment.Activity = _activity ?? _parent?.Activity;
@@ -297,14 +436,73 @@ namespace AndroidX.Fragment.App
             fragment.ContainerId = containerId;
             fragment.Tag = tag;
             _added.Add(fragment);
+            MoveToState(fragment, _state);
         }
 
-        void Detach(Fragment fragment)
+        void Detach(Fragment fragment, int state)
         {
-            if (_added.Remove(fragment))
+            if (_added.Contains(fragment))
             {
+                MoveToState(fragment, state);
+                _added.Remove(fragment);
                 fragment.FragmentManager = null;
             }
+        }
+
+        void MoveToState(Fragment fragment, int target)
+        {
+            while (fragment.State < target)
+            {
+                switch (fragment.State)
+                {
+                    case 0:
+                        fragment.OnAttach(fragment.Context);
+                        fragment.OnCreate(null);
+                        break;
+                    case 1:
+                        fragment.PerformCreateView(FindContainer(fragment));
+                        break;
+                    case 2:
+                        fragment.PerformStart();
+                        break;
+                    case 3:
+                        fragment.OnResume();
+                        break;
+                }
+                fragment.State++;
+                fragment.ChildManager?.DispatchState(fragment.State);
+            }
+            while (fragment.State > target)
+            {
+                fragment.ChildManager?.DispatchState(fragment.State - 1);
+                switch (fragment.State)
+                {
+                    case 4:
+                        fragment.OnPause();
+                        break;
+                    case 3:
+                        fragment.OnStop();
+                        break;
+                    case 2:
+                        fragment.PerformDestroyView();
+                        break;
+                    case 1:
+                        fragment.OnDestroy();
+                        break;
+                }
+                fragment.State--;
+            }
+        }
+
+        ViewGroup FindContainer(Fragment fragment)
+        {
+            if (fragment.ContainerView != null || fragment.ContainerId == 0)
+            {
+                return fragment.ContainerView;
+            }
+            var host = _parent != null ? _parent.View : _activity?.Window.DecorView;
+            return host?.FindViewById(fragment.ContainerId) as ViewGroup
+                ?? throw new IllegalStateException("No view found for id 0x" + fragment.ContainerId.ToString("x") + " for fragment " + fragment.GetType().Name);
         }
 
         sealed class Transaction : FragmentTransaction
@@ -318,13 +516,16 @@ namespace AndroidX.Fragment.App
                 _manager = manager;
             }
 
+            /// <summary>What a fragment this removes is kept as: created when the step can be undone.</summary>
+            int KeptState => _addToBackStack ? 1 : 0;
+
             public override FragmentTransaction Add(Fragment fragment, string tag) => Add(0, fragment, tag);
 
             public override FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
 
             public override FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
             {
-                _steps.Add((() => _manager.Attach(fragment, containerViewId, tag), () => _manager.Detach(fragment)));
+                _steps.Add((() => _manager.Attach(fragment, containerViewId, tag), () => _manager.Detach(fragment, 0)));
                 return this;
             }
 
@@ -338,7 +539,7 @@ namespace AndroidX.Fragment.App
             {
                 var containerId = fragment.ContainerId;
                 var tag = fragment.Tag;
-                _steps.Add((() => _manager.Detach(fragment), () => _manager.Attach(fragment, containerId, tag)));
+                _steps.Add((() => _manager.Detach(fragment, KeptState), () => _manager.Attach(fragment, containerId, tag)));
                 return this;
             }
 
@@ -349,12 +550,12 @@ namespace AndroidX.Fragment.App
                 var replaced = new List<Fragment>();
                 _steps.Add((() =>
                 {
-                    replaced.AddRange(_manager._added.Where(f => f.ContainerId == containerViewId));
-                    replaced.ForEach(f => _manager.Detach(f));
+                    replaced.AddRange(_manager._added.Where(f => f.ContainerId == containerViewId && f != fragment));
+                    replaced.ForEach(f => _manager.Detach(f, KeptState));
                     _manager.Attach(fragment, containerViewId, tag);
                 }, () =>
                 {
-                    _manager.Detach(fragment);
+                    _manager.Detach(fragment, 0);
                     replaced.ForEach(f => _manager.Attach(f, containerViewId, f.Tag));
                     replaced.Clear();
                 }));
@@ -363,20 +564,27 @@ namespace AndroidX.Fragment.App
 
             public override int Commit()
             {
+                _manager._pending.Add(this);
+                StandIn.Post(_manager.ExecutePending);
+                return ++_manager._lastCommit;
+            }
+
+            public override int CommitAllowingStateLoss() => Commit();
+
+            internal void Run()
+            {
                 _steps.ForEach(step => step.Do());
                 if (_addToBackStack)
                 {
                     _manager._backStack.Add(_steps);
                 }
-                return ++_manager._lastCommit;
             }
-
-            public override int CommitAllowingStateLoss() => Commit();
         }
     }
 
     /// <summary>
-    /// Pages made of fragments, which the pager adds to the manager it was given.
+    /// Pages made of fragments, which the pager adds to the manager it was given; a page's view
+    /// goes into the pager.
     /// </summary>
     public abstract class FragmentStatePagerAdapter : ViewPager.Widget.PagerAdapter
     {
@@ -388,6 +596,17 @@ namespace AndroidX.Fragment.App
         internal FragmentManager FragmentManager { get; }
 
         public abstract Fragment GetItem(int position);
+
+        internal override object InstantiatePage(ViewGroup container, int position)
+        {
+            var fragment = GetItem(position);
+            ((FragmentManagerImpl)FragmentManager).AddPage(fragment, container);
+            return fragment;
+        }
+
+        internal override void DestroyPage(ViewGroup container, int position, object page) => ((FragmentManagerImpl)FragmentManager).RemovePage((Fragment)page);
+
+        internal override View PageView(object page) => ((Fragment)page).View;
     }
 }
 
@@ -406,16 +625,30 @@ namespace AndroidX.ViewPager.Widget
         public virtual void RegisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Add(observer);
 
         public virtual void UnregisterDataSetObserver(Android.Database.DataSetObserver observer) => _observers.Remove(observer);
+
+        /// <summary>Makes the page at position in the pager.</summary>
+        internal virtual object InstantiatePage(ViewGroup container, int position) => null;
+
+        internal virtual void DestroyPage(ViewGroup container, int position, object page)
+        {
+        }
+
+        internal virtual View PageView(object page) => page as View;
     }
 
     /// <summary>
-    /// The current page of its adapter; a change of page is told to the listeners.
+    /// The current page of its adapter. The pages within OffscreenPageLimit of it are made on the
+    /// UI thread's next turn, as a layout pass makes them, and the others destroyed; a change of
+    /// page is told to the listeners.
     /// </summary>
     public class ViewPager : ViewGroup
     {
         readonly List<IOnPageChangeListener> _listeners = new List<IOnPageChangeListener>();
+        readonly Dictionary<int, object> _pages = new Dictionary<int, object>();
         PagerAdapter _adapter;
+        PagerObserver _observer;
         int _currentItem;
+        bool _populatePending;
 
         public ViewPager(Context context) : base(context)
         {
@@ -434,8 +667,22 @@ namespace AndroidX.ViewPager.Widget
             get { return _adapter; }
             set
             {
+                if (_adapter != null)
+                {
+                    _adapter.UnregisterDataSetObserver(_observer);
+                    foreach (var page in _pages)
+                    {
+                        _adapter.DestroyPage(this, page.Key, page.Value);
+                    }
+                    _pages.Clear();
+                }
                 _adapter = value;
                 _currentItem = 0;
+                if (value != null)
+                {
+                    value.RegisterDataSetObserver(_observer ??= new PagerObserver(this));
+                    RequestPopulate();
+                }
             }
         }
 
@@ -446,6 +693,9 @@ namespace AndroidX.ViewPager.Widget
         }
 
         public virtual int OffscreenPageLimit { get; set; } = 1;
+
+        /// <summary>The view of the current page, once made.</summary>
+        internal View CurrentPageView => _adapter != null && _pages.TryGetValue(_currentItem, out var page) ? _adapter.PageView(page) : null;
 
         public virtual void AddOnPageChangeListener(IOnPageChangeListener listener) => _listeners.Add(listener);
 
@@ -463,7 +713,47 @@ namespace AndroidX.ViewPager.Widget
                 return;
             }
             _currentItem = item;
+            RequestPopulate();
             _listeners.ToList().ForEach(l => l.OnPageSelected(item));
+        }
+
+        void RequestPopulate()
+        {
+            if (_populatePending)
+            {
+                return;
+            }
+            _populatePending = true;
+            Post(() =>
+            {
+                _populatePending = false;
+                Populate();
+            });
+        }
+
+        void Populate()
+        {
+            if (_adapter == null)
+            {
+                return;
+            }
+            var count = _adapter.Count;
+            var limit = System.Math.Max(1, OffscreenPageLimit);
+            foreach (var position in _pages.Keys.ToList())
+            {
+                if (position >= count || System.Math.Abs(position - _currentItem) > limit)
+                {
+                    _adapter.DestroyPage(this, position, _pages[position]);
+                    _pages.Remove(position);
+                }
+            }
+            for (var i = System.Math.Max(0, _currentItem - limit); i <= System.Math.Min(count - 1, _currentItem + limit); i++)
+            {
+                if (!_pages.ContainsKey(i))
+                {
+                    _pages[i] = _adapter.InstantiatePage(this, i);
+                }
+            }
         }
 
         public interface IOnPageChangeListener : IJavaObject
@@ -473,6 +763,18 @@ namespace AndroidX.ViewPager.Widget
             void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
 
             void OnPageSelected(int position);
+        }
+
+        sealed class PagerObserver : Android.Database.DataSetObserver
+        {
+            readonly ViewPager _pager;
+
+            public PagerObserver(ViewPager pager)
+            {
+                _pager = pager;
+            }
+
+            public override void OnChanged() => _pager.RequestPopulate();
         }
     }
 }
@@ -702,11 +1004,22 @@ namespace AndroidX.AppCompat.Widget
 
         public virtual MenuInflater MenuInflater => new MenuInflater(_context);
 
-        public virtual void Dismiss() => IsShowing = false;
+        public virtual void Dismiss()
+        {
+            IsShowing = false;
+            StandIn.Popups.Remove(this);
+        }
 
         public virtual void SetOnMenuItemClickListener(IOnMenuItemClickListener listener) => MenuItemClickListener = listener;
 
-        public virtual void Show() => IsShowing = true;
+        public virtual void Show()
+        {
+            if (!IsShowing)
+            {
+                IsShowing = true;
+                StandIn.Popups.Add(this);
+            }
+        }
 
         public interface IOnMenuItemClickListener : IJavaObject
         {
@@ -868,12 +1181,12 @@ namespace AndroidX.Core.Hardware.Fingerprint
             _pending = (crypto, callback, cancel);
         }
 
-        /// <summary>A finger on the reader: recognised or not.</summary>
-        internal void Touch(bool recognised)
+        /// <summary>A finger on the reader: recognised or not; false when no authentication waits for one.</summary>
+        internal bool Touch(bool recognised)
         {
             if (_pending is not { } pending || pending.Cancel?.IsCanceled == true)
             {
-                return;
+                return false;
             }
             if (recognised)
             {
@@ -884,7 +1197,11 @@ namespace AndroidX.Core.Hardware.Fingerprint
             {
                 pending.Callback.OnAuthenticationFailed();
             }
+            return true;
         }
+
+        /// <summary>A new process has no authentication going.</summary>
+        internal void Reset() => _pending = null;
 
         public abstract class AuthenticationCallback : Java.Lang.Object
         {
@@ -930,7 +1247,8 @@ namespace AndroidX.Core.Hardware.Fingerprint
 namespace AndroidX.LocalBroadcastManager.Content
 {
     /// <summary>
-    /// Broadcasts within the app: each receiver whose filter has the intent's action gets it.
+    /// Broadcasts within the app: each receiver whose filter has the intent's action gets it, on
+    /// the UI thread's next turn.
     /// </summary>
     public sealed class LocalBroadcastManager : Java.Lang.Object
     {
@@ -945,16 +1263,35 @@ namespace AndroidX.LocalBroadcastManager.Content
 
         public static LocalBroadcastManager GetInstance(Context context) => _instance ??= new LocalBroadcastManager(context.ApplicationContext ?? context);
 
-        public void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => _receivers.Add((receiver, filter));
+        public void RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter)
+        {
+            lock (_receivers)
+            {
+                _receivers.Add((receiver, filter));
+            }
+        }
 
-        public void UnregisterReceiver(BroadcastReceiver receiver) => _receivers.RemoveAll(r => r.Receiver == receiver);
+        public void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (_receivers)
+            {
+                _receivers.RemoveAll(r => r.Receiver == receiver);
+            }
+        }
 
         public bool SendBroadcast(Intent intent)
         {
-            var matching = _receivers.Where(r => r.Filter.HasAction(intent.Action)).ToList();
-            matching.ForEach(r => r.Receiver.OnReceive(_appContext, intent));
+            List<(BroadcastReceiver Receiver, IntentFilter Filter)> matching;
+            lock (_receivers)
+            {
+                matching = _receivers.Where(r => r.Filter.HasAction(intent.Action)).ToList();
+            }
+            StandIn.Post(() => matching.ForEach(r => r.Receiver.OnReceive(_appContext, intent)));
             return matching.Count > 0;
         }
+
+        /// <summary>A new process has no receivers.</summary>
+        internal static void Reset() => _instance = null;
     }
 }
 

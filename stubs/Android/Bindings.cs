@@ -2,6 +2,7 @@
 // analytics, App Center analytics and Azure messaging bindings): the types the app uses.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Util;
 using Android.Widget;
@@ -112,6 +113,7 @@ namespace Android.Gms.Analytics
                 hit["&cd"] = _screenName;
             }
             Hits.Add(hit);
+            Android.Runtime.StandIn.Note("analytics: " + string.Join(" ", hit.OrderBy(p => p.Key).Select(p => p.Key.TrimStart('&') + "=" + p.Value)));
         }
 
         public void SetScreenName(string screenName) => _screenName = screenName;
@@ -220,6 +222,7 @@ namespace Microsoft.AppCenter.Analytics
             {
                 Events.Add((name, properties));
             }
+            Android.Runtime.StandIn.Note("app center: " + name);
         }
     }
 }
