@@ -263,7 +263,7 @@ namespace MyPay.AndroidApp
  
         private void ShowSetUpPinPrompt()
         {
-            ShowPrompt("Set up PIN", "Log in is faster and easier with a PIN", SetupPinHandler, delegate { },
+            ShowPrompt("Set up PIN", "Log in is faster and easier with a PIN", SetupPinHandler, delegate { ShowHomeView(false); },
                 "Set PIN now", "Cancel");
         }
  
