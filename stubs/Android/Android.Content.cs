@@ -139,8 +139,8 @@ namespace Android.Content
         }
 
         /// <summary>
-        /// Delivers to the receiver class an explicit intent names; an implicit broadcast reaches
-        /// no receiver here.
+        /// Delivers to the receiver class an explicit intent names; of the implicit broadcasts,
+        /// only the launcher's badge count is heard here, and the device shows it.
         /// </summary>
         public virtual void SendBroadcast(Intent intent)
         {
@@ -148,6 +148,10 @@ namespace Android.Content
             {
                 var receiver = (BroadcastReceiver)Activator.CreateInstance(intent.ComponentType);
                 receiver.OnReceive(this, intent);
+            }
+            else if (intent.Action == "android.intent.action.BADGE_COUNT_UPDATE")
+            {
+                StandIn.Note("badge: " + intent.GetIntExtra("badge_count", 0));
             }
         }
 
@@ -650,7 +654,7 @@ namespace Android.Content.PM
     }
 
     /// <summary>
-    /// No other app is installed here, so no activity of another package handles an intent.
+    /// The only other app installed here is the device's mail app, which takes what is sent.
     /// </summary>
     public class PackageManager : Java.Lang.Object
     {
@@ -658,7 +662,8 @@ namespace Android.Content.PM
         {
         }
 
-        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => new List<ResolveInfo>();
+        public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags) => intent.Action != Intent.ActionSend ? new List<ResolveInfo>()
+            : new List<ResolveInfo> { new ResolveInfo { ActivityInfo = new ActivityInfo { PackageName = "com.android.email", Name = "com.android.email.activity.ComposeActivity" } } };
     }
 }
 

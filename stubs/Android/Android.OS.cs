@@ -190,7 +190,8 @@ namespace Android.OS
     }
 
     /// <summary>
-    /// External storage is a folder under the temporary directory of this machine.
+    /// External storage is a folder of the device's data (under the temporary directory of this
+    /// machine when the device names none); its public folders exist, as on a phone.
     /// </summary>
     public static class Environment
     {
@@ -202,7 +203,7 @@ namespace Android.OS
 
         public static Java.IO.File GetExternalStoragePublicDirectory(string type)
         {
-            return new Java.IO.File(System.IO.Path.Combine(ExternalStorageDirectory, type));
+            return new Java.IO.File(System.IO.Directory.CreateDirectory(System.IO.Path.Combine(ExternalStorageDirectory, type)).FullName);
         }
     }
 }

@@ -759,6 +759,9 @@ namespace Android.Views
                 IsEnabled = enabled;
                 return this;
             }
+
+            /// <summary>The title, as a menu item's toString gives it.</summary>
+            public override string ToString() => TitleFormatted?.ToString();
         }
     }
 

@@ -639,7 +639,8 @@ namespace AndroidX.ViewPager.Widget
     /// <summary>
     /// The current page of its adapter. The pages within OffscreenPageLimit of it are made on the
     /// UI thread's next turn, as a layout pass makes them, and the others destroyed; a change of
-    /// page is told to the listeners.
+    /// page is told to the listeners. Once laid out (a turn after it was made), the pager makes a
+    /// new adapter's pages at once, as Android's setAdapter does after the first layout.
     /// </summary>
     public class ViewPager : ViewGroup
     {
@@ -649,13 +650,16 @@ namespace AndroidX.ViewPager.Widget
         PagerObserver _observer;
         int _currentItem;
         bool _populatePending;
+        bool _laidOut;
 
         public ViewPager(Context context) : base(context)
         {
+            Post(() => _laidOut = true);
         }
 
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
         {
+            Post(() => _laidOut = true);
         }
 
         protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -681,7 +685,14 @@ namespace AndroidX.ViewPager.Widget
                 if (value != null)
                 {
                     value.RegisterDataSetObserver(_observer ??= new PagerObserver(this));
-                    RequestPopulate();
+                    if (_laidOut)
+                    {
+                        Populate();
+                    }
+                    else
+                    {
+                        RequestPopulate();
+                    }
                 }
             }
         }
@@ -800,6 +811,8 @@ namespace AndroidX.AppCompat.App
     internal sealed class ToolbarActionBar : ActionBar
     {
         readonly Toolbar _toolbar;
+
+        internal Toolbar Toolbar => _toolbar;
 
         public ToolbarActionBar(Toolbar toolbar, string title)
         {
@@ -964,7 +977,21 @@ namespace AndroidX.AppCompat.Widget
 
         public event EventHandler<NavigationClickEventArgs> NavigationClick;
 
-        internal void OnNavigationClick() => NavigationClick?.Invoke(this, new NavigationClickEventArgs());
+        /// <summary>
+        /// Its click handler, or else, as the support action bar of its activity, the activity's
+        /// Home options item, as AppCompat wires it.
+        /// </summary>
+        internal void OnNavigationClick()
+        {
+            if (NavigationClick != null)
+            {
+                NavigationClick(this, new NavigationClickEventArgs());
+            }
+            else if (Context is AndroidX.AppCompat.App.AppCompatActivity activity && (activity.SupportActionBar as AndroidX.AppCompat.App.ToolbarActionBar)?.Toolbar == this)
+            {
+                StandIn.SelectOptionsItem(activity, new MenuBuilder().Add(0, Android.Resource.Id.Home, 0, "home"));
+            }
+        }
 
         public virtual void InflateMenu(int resId) => new MenuInflater(Context).Inflate(resId, Menu);
 

@@ -17,8 +17,8 @@ namespace Android.Runtime
         /// <summary>
         /// Installs the app: its resources from appDirectory/Resources (values, layouts, menus,
         /// drawables and mipmaps) under the ids of the app's Resource class, its assets from
-        /// appDirectory/Assets, and its preferences as one file per name under dataDirectory
-        /// (held in memory only when dataDirectory is null).
+        /// appDirectory/Assets, its preferences as one file per name under dataDirectory (held in
+        /// memory only when dataDirectory is null), and its files and the shared storage there.
         /// </summary>
         public static void LoadApp(Assembly appAssembly, string appDirectory, string dataDirectory)
         {
@@ -27,6 +27,13 @@ namespace Android.Runtime
             Context.AppResources.Load(resourceClass, Path.Combine(appDirectory, "Resources"));
             Context.AppResources.Assets.Root = Path.Combine(appDirectory, "Assets");
             Context.SetPreferencesFolder(dataDirectory == null ? null : Path.Combine(dataDirectory, "shared_prefs"));
+            if (dataDirectory != null)
+            {
+                // The personal folder is the app's files folder, as on Android (here .NET takes it
+                // for the documents folder).
+                System.Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", Directory.CreateDirectory(Path.Combine(dataDirectory, "files")).FullName);
+                Android.OS.Environment.ExternalStorageDirectory = Path.Combine(dataDirectory, "sdcard");
+            }
         }
 
         /// <summary>

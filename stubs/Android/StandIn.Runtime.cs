@@ -33,6 +33,7 @@ namespace Android.Runtime
         static readonly List<string> _log = new List<string>();
         static MessageLoop _loop;
         static Firebase.Messaging.FirebaseMessagingService _messagingService;
+        static System.Diagnostics.ActivityListener _httpListener;
 
         /// <summary>The dialogs showing, last on top.</summary>
         internal static readonly List<Dialog> Dialogs = new List<Dialog>();
@@ -68,10 +69,33 @@ namespace Android.Runtime
                 _log.Clear();
             }
             _messagingService = null;
+            _httpListener ??= ListenToHttpClient();
             Context.ResetServices();
             AndroidX.LocalBroadcastManager.Content.LocalBroadcastManager.Reset();
             AndroidX.Core.Hardware.Fingerprint.FingerprintManagerCompat.From(null).Reset();
             _loop = new MessageLoop();
+        }
+
+        /// <summary>
+        /// A request the app sends through HttpClient (its uploads and downloads) is in flight on
+        /// the UI thread it was sent under until its answer comes, as a WebClient request is.
+        /// </summary>
+        static System.Diagnostics.ActivityListener ListenToHttpClient()
+        {
+            var listener = new System.Diagnostics.ActivityListener
+            {
+                ShouldListenTo = source => source.Name == "System.Net.Http",
+                Sample = (ref System.Diagnostics.ActivityCreationOptions<System.Diagnostics.ActivityContext> options) => System.Diagnostics.ActivitySamplingResult.PropagationData,
+                ActivityStarted = activity =>
+                {
+                    var loop = _loop;
+                    activity.SetCustomProperty(nameof(MessageLoop), loop);
+                    loop?.OperationStarted();
+                },
+                ActivityStopped = activity => (activity.GetCustomProperty(nameof(MessageLoop)) as MessageLoop)?.OperationCompleted()
+            };
+            System.Diagnostics.ActivitySource.AddActivityListener(listener);
+            return listener;
         }
 
         public static void StopUiThread()
@@ -91,8 +115,9 @@ namespace Android.Runtime
         }
 
         /// <summary>
-        /// Waits until nothing is queued on the UI thread, no asynchronous operation is in flight
-        /// and no handler message is due soon; false when the timeout passed first.
+        /// Waits until nothing is queued on the UI thread or the thread pool, no asynchronous
+        /// operation is in flight and no handler message is due soon; false when the timeout
+        /// passed first.
         /// </summary>
         public static bool WaitUntilIdle(TimeSpan timeout) => Loop.WaitUntilIdle(timeout);
 
@@ -153,6 +178,36 @@ namespace Android.Runtime
                 return;
             }
             top.Activity.OnBackPressed();
+        }
+
+        /// <summary>
+        /// The Home key, then the app's icon on the launcher (on the UI thread): the activity on
+        /// top stops, then comes back to the front as Android brings back a task still running.
+        /// </summary>
+        public static void LeaveAndReturn()
+        {
+            var top = Top;
+            if (top?.Activity != null)
+            {
+                Stop(top);
+                Bring(top);
+            }
+        }
+
+        /// <summary>
+        /// The other app on top finishes with this result (on the UI thread), as when the user has
+        /// chosen something in it; the activity or fragment that started it for a result gets it.
+        /// </summary>
+        public static void FinishOutside(Result resultCode, Intent data)
+        {
+            var top = Top;
+            if (top == null || top.Activity != null)
+            {
+                throw new InvalidOperationException("No other app is shown.");
+            }
+            top.ResultCode = resultCode;
+            top.ResultData = data;
+            FinishRecord(top);
         }
 
         /// <summary>A finger on the view (on the UI thread): down, then up to the view that took the down.</summary>
@@ -480,8 +535,8 @@ namespace Android.Runtime
             {
                 return;
             }
-            var resultCode = record.Activity?.ResultCode ?? Result.Canceled;
-            var data = record.Activity?.ResultData;
+            var resultCode = record.Activity?.ResultCode ?? record.ResultCode;
+            var data = record.Activity != null ? record.Activity.ResultData : record.ResultData;
             if (record.CallerFragment != null)
             {
                 record.CallerFragment.OnActivityResult(record.RequestCode, resultCode, data);
@@ -550,18 +605,20 @@ namespace Android.Runtime
             public int RequestCode;
             public bool NoHistory;
             public int State;
+            public Result ResultCode = Result.Canceled;
+            public Intent ResultData;
         }
     }
 
     /// <summary>
     /// The UI thread: messages run in the order they fall due. Asynchronous operations started
-    /// through this context (WebClient's) are counted until they complete.
+    /// through this context (WebClient's, and HttpClient requests) are counted until they complete.
     /// </summary>
     internal sealed class MessageLoop : SynchronizationContext
     {
         /// <summary>A handler message due within this time keeps the loop busy.</summary>
         const long SoonMillis = 1500;
-        /// <summary>Idle must last this long, for work hopping through the thread pool.</summary>
+        /// <summary>Idle (nothing queued on the thread pool either) must last this long, for work hopping through it.</summary>
         const long QuietMillis = 50;
 
         readonly object _lock = new object();
@@ -661,7 +718,7 @@ namespace Android.Runtime
                 while (true)
                 {
                     var now = _clock.ElapsedMilliseconds;
-                    var busy = _running || _operations > 0 || (_messages.Count > 0 && _messages[0].Due <= now + SoonMillis);
+                    var busy = _running || _operations > 0 || ThreadPool.PendingWorkItemCount > 0 || (_messages.Count > 0 && _messages[0].Due <= now + SoonMillis);
                     if (busy)
                     {
                         idleSince = -1;

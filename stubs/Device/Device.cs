@@ -87,6 +87,14 @@ namespace Stubs.Device
             (box as EditText)?.SetSelection(text.Length);
         });
 
+        /// <summary>The keyboard's Done key, pressed while typing in the text box.</summary>
+        public string Done(string id) => Act(() =>
+        {
+            var box = ScreenText.Find(id) as TextView ?? throw new DeviceException(id + " takes no text");
+            box.RequestFocus();
+            box.OnEditorAction(Android.Views.InputMethods.ImeAction.Done);
+        });
+
         /// <summary>
         /// Picks the item at position: a list row (a group of an expandable list opens or closes),
         /// a spinner item, a pager or tab page, a radio button of a group, a suggestion.
@@ -242,6 +250,9 @@ namespace Stubs.Device
 
         public string Back() => Act(StandIn.PressBack);
 
+        /// <summary>Leaves the app with the Home key and comes back to it from the launcher.</summary>
+        public string Away() => Act(StandIn.LeaveAndReturn);
+
         /// <summary>Sets the date picker with that id, or the picker of the top date dialog.</summary>
         public string Date(string id, DateTime date) => Act(() =>
         {
@@ -262,6 +273,36 @@ namespace Stubs.Device
             }
         });
 
+        /// <summary>
+        /// The other app on the screen gives back the file, as a user choosing it there: a picker
+        /// (asked directly or through a chooser) answers with the file's address, a camera with
+        /// the photo as a bitmap in its "data" extra.
+        /// </summary>
+        public string Answer(string path) => Act(() =>
+        {
+            var outside = StandIn.OutsideIntent ?? throw new DeviceException("no other app is showing");
+            var asked = outside.Extras?.GetParcelable(Intent.ExtraIntent) as Intent ?? outside;
+            var file = new FileInfo(path);
+            if (!file.Exists)
+            {
+                throw new DeviceException("no file " + path);
+            }
+            var data = new Intent();
+            if (asked.Action == Intent.ActionGetContent)
+            {
+                data.SetData(Android.Net.Uri.FromFile(new Java.IO.File(file.FullName)));
+            }
+            else if (asked.Action == Android.Provider.MediaStore.ActionImageCapture)
+            {
+                data.PutExtra("data", Android.Graphics.BitmapFactory.DecodeFile(file.FullName));
+            }
+            else
+            {
+                throw new DeviceException("the other app takes no file");
+            }
+            StandIn.FinishOutside(Result.Ok, data);
+        });
+
         /// <summary>Runs one command line as standard input gives it.</summary>
         public string Run(string line)
         {
@@ -279,6 +320,8 @@ namespace Stubs.Device
                         return Tap(id);
                     case "type" when id != null:
                         return Type(id, rest);
+                    case "done" when id != null:
+                        return Done(id);
                     case "pick" when id != null:
                         return Pick(id, int.Parse(rest, CultureInfo.InvariantCulture));
                     case "check" when id != null && (rest == "on" || rest == "off"):
@@ -289,6 +332,8 @@ namespace Stubs.Device
                         return Menu(id);
                     case "back":
                         return Back();
+                    case "away":
+                        return Away();
                     case "date" when id != null:
                         return Date(id, DateTime.ParseExact(rest, "yyyy-MM-dd", CultureInfo.InvariantCulture));
                     case "push":
@@ -296,14 +341,16 @@ namespace Stubs.Device
                         return Push(data);
                     case "finger" when id == "ok" || id == "fail":
                         return Finger(id == "ok");
+                    case "answer" when id != null:
+                        return Answer(line.Trim().Substring(command.Length).Trim());
                 }
             }
             catch (FormatException e)
             {
                 return "device: " + e.Message;
             }
-            return "device: commands are screen, tap ID, type ID TEXT, pick ID POSITION, check ID on|off, dialog BUTTON, menu ID, back, "
-                + "date ID yyyy-MM-dd, push KEY=VALUE ..., finger ok|fail, quit";
+            return "device: commands are screen, tap ID, type ID TEXT, done ID, pick ID POSITION, check ID on|off, dialog BUTTON, menu ID, back, away, "
+                + "date ID yyyy-MM-dd, push KEY=VALUE ..., finger ok|fail, answer FILE, quit";
         }
 
         public void Dispose() => StandIn.StopUiThread();

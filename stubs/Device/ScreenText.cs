@@ -37,6 +37,11 @@ namespace Stubs.Device
                 var outside = StandIn.OutsideIntent;
                 text.AppendLine(outside == null ? "(no screen of the app: the home screen shows)"
                     : "(another app shows " + outside.Action + Quoted(outside.Extras?.GetString(Intent.ExtraTitle)) + ")");
+                var sent = outside?.Extras?.GetParcelable(Intent.ExtraIntent) as Intent ?? outside;
+                if (sent?.Extras?.GetString(Intent.ExtraText) != null)
+                {
+                    text.AppendLine("  " + sent.Action + " subject" + Quoted(sent.Extras.GetString(Intent.ExtraSubject)) + " text" + Quoted(sent.Extras.GetString(Intent.ExtraText)));
+                }
                 return text.ToString();
             }
             text.AppendLine(activity.GetType().Name + Quoted(activity.Title));
@@ -253,6 +258,9 @@ namespace Stubs.Device
                 case AdapterView list:
                     state.Add(list.ChildCount + " rows");
                     break;
+                case ImageView image when (image.Drawable as Android.Graphics.Drawables.BitmapDrawable)?.Bitmap is Android.Graphics.Bitmap picture && IsPicture(picture):
+                    state.Add("image " + picture.Width + "x" + picture.Height);
+                    break;
                 case TextView textView:
                     var text = IsPassword(textView) ? new string('*', textView.Text.Length) : textView.Text;
                     if (text.Length > 0)
@@ -270,7 +278,9 @@ namespace Stubs.Device
                     shows = text.Length > 0 || textView is EditText || textView is CompoundButton;
                     break;
                 default:
-                    shows = false;
+                    // A drawn view shows what it draws as its content description.
+                    state.Add(Quoted(view.ContentDescription).TrimStart());
+                    shows = !string.IsNullOrEmpty(view.ContentDescription);
                     break;
             }
             if (name == null && (PlainLayouts.Contains(view.GetType()) || (!shows && (view is ViewGroup || !view.Clickable))))
@@ -286,6 +296,15 @@ namespace Stubs.Device
                 state.Add("focused");
             }
             return view.GetType().Name + (name == null ? string.Empty : " " + name) + string.Concat(state.Where(s => s.Length > 0).Select(s => " " + s.TrimStart()));
+        }
+
+        /// <summary>A picture the app was given, not one of its own drawables.</summary>
+        static bool IsPicture(Android.Graphics.Bitmap bitmap)
+        {
+            lock (Context.AppResources.Values)
+            {
+                return !Context.AppResources.Values.ContainsValue(bitmap);
+            }
         }
 
         static bool IsPassword(TextView view)

@@ -133,6 +133,7 @@ namespace PayrollServer
                     }
                     var resubmit = rows.Any(r => r.Status == "2");
                     rows.Where(r => r.Status == "1").ToList().ForEach(r => r.Status = "2");
+                    rows.ForEach(r => r.SubmittedValueChanged = false);
                     if (employee.ManagerId != null)
                     {
                         Api.Store.Notify(Api.Store.Employee(employee.ManagerId.Value),
@@ -391,7 +392,6 @@ namespace PayrollServer
                     {
                         Day = day,
                         EmployeeId = employee.EmployeeId,
-                        HomeCostBoxId = employee.HomeCostBoxId.ToString(),
                         PayComponentId = ordinary.Id,
                         Status = "1",
                         Value = hours,
@@ -404,7 +404,7 @@ namespace PayrollServer
 
         private static TimesheetValue Describe(TimesheetValue value, PayRun run)
         {
-            var box = int.TryParse(value.HomeCostBoxId, out var boxId) ? Api.Store.CostBox(Api.Store.HomeCostBox, boxId) : null;
+            var box = int.TryParse(BoxId(value), out var boxId) ? Api.Store.CostBox(Api.Store.HomeCostBox, boxId) : null;
             value.PayComponentName = Component(value.PayComponentId)?.Name;
             value.CostingName = box?.DisplayName;
             value.InactiveCosting = box?.Inactive ?? true;
@@ -447,7 +447,16 @@ namespace PayrollServer
 
         private static string Key(TimesheetValue value)
         {
-            return value.PayComponentId + "|" + value.Day.ToString("yyyyMMdd") + "|" + value.HomeCostBoxId + "|" + value.EmployeeId;
+            return value.PayComponentId + "|" + value.Day.ToString("yyyyMMdd") + "|" + BoxId(value) + "|" + value.EmployeeId;
+        }
+
+        /// <summary>
+        /// The costing of a row: its own, or the employee's home costing for a row without one,
+        /// as the app sends and shows a row on the home costing.
+        /// </summary>
+        private static string BoxId(TimesheetValue value)
+        {
+            return value.HomeCostBoxId ?? Api.Store.Employee(value.EmployeeId).HomeCostBoxId.ToString();
         }
 
         /// <summary>
@@ -475,7 +484,6 @@ namespace PayrollServer
                     throw Api.Error(403, "Access denied. You cannot change the timesheet of " + employee.Name + ".");
                 }
                 value.EmployeeId = employee.EmployeeId;
-                value.HomeCostBoxId = value.HomeCostBoxId ?? employee.HomeCostBoxId.ToString();
                 var stored = value.Id == null ? null : Stored(run, employee).FirstOrDefault(v => v.Id == value.Id)
                     ?? throw Api.Error(404, "The timesheet entry was not found.");
                 if (stored != null && Same(stored, value))
@@ -503,7 +511,7 @@ namespace PayrollServer
                 {
                     throw Api.Error(400, "The pay type is not available.");
                 }
-                var box = int.TryParse(value.HomeCostBoxId, out var boxId) ? Api.Store.CostBox(Api.Store.HomeCostBox, boxId) : null;
+                var box = int.TryParse(BoxId(value), out var boxId) ? Api.Store.CostBox(Api.Store.HomeCostBox, boxId) : null;
                 if (box == null || !box.IsLeafCostBox || (box.Inactive && stored?.HomeCostBoxId != value.HomeCostBoxId))
                 {
                     throw Api.Error(400, "The costing is not available.");

@@ -39,23 +39,30 @@ namespace MyPay.Tests
 
         public Device Device { get; private set; }
 
+        /// <summary>The device's data folder (its preferences are under shared_prefs).</summary>
+        public string DataFolder => _data;
+
         /// <summary>What the server answers on one of its routes, e.g. a stand-in route.</summary>
         public static string Get(string path) => Http.GetStringAsync(ServerUrl + path).Result;
 
+        /// <summary>What the server answers when posted to on one of its routes, e.g. /standin/weblogin.</summary>
+        public static string Post(string path) => Http.PostAsync(ServerUrl + path, null).Result.Content.ReadAsStringAsync().Result;
+
         /// <summary>
         /// Starts the app, accepts the terms and logs in with the seeded user's password, through
-        /// the two-factor step the user has, declining the PIN prompt; returns the home screen.
+        /// the two-factor step the user has, declining the PIN prompt, or with a pin given setting
+        /// up that PIN; returns the home screen.
         /// </summary>
-        public string SignIn(string username, string password)
+        public string SignIn(string username, string password, string pin = null)
         {
             Device.Start();
             Device.Tap("tv_accept");
             Device.Tap("btnAccept");
-            return LogIn(username, password);
+            return LogIn(username, password, pin);
         }
 
         /// <summary>Logs in from the login screen as SignIn does.</summary>
-        public string LogIn(string username, string password)
+        public string LogIn(string username, string password, string pin = null)
         {
             Device.Type("username", username);
             Device.Type("password", password);
@@ -69,10 +76,21 @@ namespace MyPay.Tests
             }
             else if (screen.StartsWith("MfaDeclarationActivity"))
             {
-                screen = Device.Tap("tv_accept");
+                Device.Tap("tv_accept");
+                screen = Device.Dialog("positive");
             }
 
-            if (screen.Contains("dialog \"Set up PIN\"") || screen.Contains("dialog \"Reset PIN\""))
+            var pinPrompt = screen.Contains("dialog \"Set up PIN\"") || screen.Contains("dialog \"Reset PIN\"");
+            if (pinPrompt && pin != null)
+            {
+                Device.Dialog("positive");
+                Device.Type("pinEditText", pin);
+                Device.Tap("pinContinueButton");
+                Device.Type("pinEditText", pin);
+                Assert.Contains("PIN setup is successful", Device.Tap("pinContinueButton"));
+                screen = Device.Dialog("positive");
+            }
+            else if (pinPrompt)
             {
                 screen = Device.Dialog("negative");
             }

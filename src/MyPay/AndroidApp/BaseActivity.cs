@@ -51,6 +51,7 @@ namespace MyPay.AndroidApp
 
         public void ShowAlertDialogWithTitle(string title, string message, EventHandler<DialogClickEventArgs> onOk)
         {
+            HideProgressDialog();
             new AlertDialog.Builder(this)
                 .SetTitle(title)
                 .SetMessage(message)

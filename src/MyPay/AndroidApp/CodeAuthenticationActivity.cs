@@ -234,6 +234,7 @@ namespace MyPay.AndroidApp
             else
             {
                 var intent = new Intent(this, typeof(HomeActivity));
+                intent.PutExtra("pushBundle", Intent.GetBundleExtra("pushBundle"));
                 StartActivity(intent);
             }
         }

@@ -70,6 +70,8 @@ namespace MyPay.AndroidApp
 
         public static bool BackFromShare { get; set; }
 
+        public static bool BackFromPhoto { get; set; }
+
         public Toolbar MyPaySupportActionBar { get; private set; }
 
         public TextView TextViewNotificationCounter { get; private set; }
@@ -107,9 +109,8 @@ namespace MyPay.AndroidApp
             MyPaySupportActionBar.NavigationClick += (sender, e) => ToggleDrawer();
             SetupDrawer();
 
-            // The push service shows messages only to the user logged in here.
+            // The push service shows messages only while a user is logged in.
             SharedPreferencesHelper.SaveBooleanValue(this, GetString(Resource.String.isLoggedIn), true);
-            SharedPreferencesHelper.SaveStringValue(this, GetString(Resource.String.username), ApiRequest.Username);
 
             _notificationReceiver = new NotificationReceiver(this);
             LocalBroadcastManager.GetInstance(this).RegisterReceiver(_notificationReceiver, new IntentFilter(IncomingNotificationAction));
@@ -152,10 +153,11 @@ namespace MyPay.AndroidApp
         {
             base.OnRestart();
 
-            var sentOutByApp = BackFromReportee || BackFromChangeRequest || BackFromShare;
+            var sentOutByApp = BackFromReportee || BackFromChangeRequest || BackFromShare || BackFromPhoto;
             BackFromReportee = false;
             BackFromChangeRequest = false;
             BackFromShare = false;
+            BackFromPhoto = false;
 
             if (!sentOutByApp)
             {

@@ -106,6 +106,7 @@ namespace MyPay.AndroidApp
         {
             if (e.ActionId.Equals(ImeAction.Done))
             {
+                _password = _passwordTextbox.Text;
                 ExecuteLogin();
             }
         }
@@ -143,8 +144,7 @@ namespace MyPay.AndroidApp
             // The base URL must be set before LoginWithPassword, because that call goes to the
             // environment just resolved.
             ApiRequest.BaseUrl = url;
-            // The password captured on button click is sent here; the Done key path does not
-            // capture it.
+            // The password captured by the button or the Done key is sent here.
             _loginHelper.LoginWithPassword(_usernameTextbox.Text, _password);
         }
  
@@ -212,8 +212,8 @@ namespace MyPay.AndroidApp
             HideProgressDialog();
             System.GC.Collect();
             System.GC.WaitForPendingFinalizers();
-            // The role decides what comes next: None offers PIN setup, Main offers a PIN reset,
-            // Guest goes straight home, and any other role does nothing here.
+            // The role decides what comes next: None, or a changed login, offers PIN setup, Main
+            // offers a PIN reset, Guest goes straight home, and any other role does nothing here.
             switch (MyPayApplication.UserRole)
             {
                 default:
@@ -222,6 +222,7 @@ namespace MyPay.AndroidApp
                 }
 
                 case UserRoles.None:
+                case UserRoles.RegisteredMainUserWithLoginRequired:
                 {
                     ShowSetUpPinPrompt();
                     break;

@@ -47,7 +47,7 @@ namespace MyPay.AndroidApp.Fragments
         /// every instance. PositionPayRunSelect indexes _onlinePayRunsOrderedByStatus, header rows
         /// included.
         /// </summary>
-        public static int PositionPayRunSelect { get; set; }
+        public static int PositionPayRunSelect { get; set; } = 1;
         public static int PositionPayGroupSelect { get; set; }
         private string _payrunId;
         private string _payrunStatus;

@@ -71,7 +71,7 @@ namespace MyPay.AndroidApp.Fragments
 
         protected virtual void RemoveMenuOnStop()
         {
-            SetupMenuForToolbar(null);
+            MyPaySupportActionBar?.Menu.Clear();
         }
 
         protected void ShowFragmentView(BaseFragment fragment, string menuTitle)

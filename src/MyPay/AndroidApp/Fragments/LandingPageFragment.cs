@@ -136,21 +136,22 @@ namespace MyPay.AndroidApp.Fragments
             _pageControllerContainer.Visibility = ViewStates.Visible;
             _pagerAdapter.SetupViewPager();
 
-            // The saved page index must be below the dot count; with 3 pages a stored index of 3
-            // would go past the end of the list.
-            _pagerAdapter.SetCurrentItem(MyPayApplication.PreferredLandingPage);
-            _pageControllerCircles[MyPayApplication.PreferredLandingPage].Background = ContextCompat.GetDrawable(Activity, Resource.Drawable.landing_page_fragment_pos_selected);
+            // A page index saved with the leave page shown may be past the last of 3 pages.
+            var landingPage = Math.Min(MyPayApplication.PreferredLandingPage, _pageControllerCircles.Count - 1);
+            _pagerAdapter.SetCurrentItem(landingPage);
+            _pageControllerCircles[landingPage].Background = ContextCompat.GetDrawable(Activity, Resource.Drawable.landing_page_fragment_pos_selected);
             HideProgressDialog();
         }
 
         public void UpdateOnPageSelected(int previousPos, int currentPos)
         {
             // Only the payroll summary page shows its date. The leave page keeps its toolbar menu,
-            // and every other page clears it.
-            if (currentPos != (int)LandingPage.PayrollSummary)
+            // and every other page clears it. Without the leave page the later pages move up one.
+            var page = !_isAnnualLeaveAvailable && currentPos > 0 ? currentPos + 1 : currentPos;
+            if (page != (int)LandingPage.PayrollSummary)
             {
                 Activity.FindViewById<TextView>(Resource.Id.payroll_summary_date).Visibility = ViewStates.Gone;
-                if(currentPos != (int)LandingPage.Leave)
+                if(page != (int)LandingPage.Leave)
                 {
                     (Activity as HomeActivity)?.MyPaySupportActionBar.Menu?.Clear();
                 }

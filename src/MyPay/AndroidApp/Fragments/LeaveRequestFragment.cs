@@ -612,11 +612,13 @@ namespace MyPay.AndroidApp.Fragments
 
             var intent = new Intent(Intent.ActionGetContent);
             intent.SetType("image/*");
+            HomeActivity.BackFromPhoto = true;
             StartActivityForResult(Intent.CreateChooser(intent, UIConstants.AttachPhoto), ImageHelper.PickImage);
         }
 
         private void TakePhoto()
         {
+            HomeActivity.BackFromPhoto = true;
             StartActivityForResult(new Intent(MediaStore.ActionImageCapture), ImageHelper.TakeImage);
         }
 

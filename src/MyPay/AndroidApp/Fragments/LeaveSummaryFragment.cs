@@ -125,18 +125,17 @@ namespace MyPay.AndroidApp.Fragments
         public override void OnSaveInstanceState(Bundle outState)
         {
             base.OnSaveInstanceState(outState);
-            // Only the annual leave info and the summary are saved; the available leave types are
-            // not, so a restore without Arguments leaves _availableLeaveTypes null.
+            if (_availableLeaveTypes != null)
+            {
+                outState.PutString("AvailableLeaveTypes", JsonConvert.SerializeObject(_availableLeaveTypes));
+            }
             if (_annualLeaveInfo != null)
             {
                 outState.PutString(nameof(AnnualLeaveInfo), JsonConvert.SerializeObject(_annualLeaveInfo));
             }
             if (_summaryInfo != null)
             {
-                // The summary is already a JSON string and gets serialised again here, so on
-                // restore _summaryInfo holds the quoted, escaped form rather than the string
-                // passed in Arguments.
-                outState.PutString(nameof(SummaryInfo), JsonConvert.SerializeObject(_summaryInfo));
+                outState.PutString(nameof(SummaryInfo), _summaryInfo);
             }
         }
 

@@ -86,11 +86,13 @@ namespace MyPay.AndroidApp.Fragments
         }
 
         /// <summary>
-        /// Click is added with +=, so each call stacks another handler on the same button.
+        /// The handler an earlier call set is taken off first, so the button runs only this one.
         /// </summary>
         private void SetUpManageDeviceButton(EventHandler onClickHandler, string text, int backgroundResourceId, ViewStates viewState)
         {
             var registerButton = _view.FindViewById<Button>(Resource.Id.managedevice_manageDeviceButton);
+            registerButton.Click -= OnRegisterClick;
+            registerButton.Click -= OnDeregisterClick;
             registerButton.Click += onClickHandler;
             registerButton.Text = text;
             registerButton.SetBackgroundResource(backgroundResourceId);

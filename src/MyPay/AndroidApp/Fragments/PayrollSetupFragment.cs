@@ -58,6 +58,7 @@ namespace MyPay.AndroidApp.Fragments
             _view = inflater.Inflate(Resource.Layout.payroll_setup, null);
             _rootView = _view.FindViewById<LinearLayout>(Resource.Id.layoutContainer);
             _btnRequestChange = _view.FindViewById<Button>(Resource.Id.buttonRequestChange);
+            _btnRequestChange.Click += ShowSendMail;
 
             ShowProgressDialog("Loading data...");
             Core.API.PublicHolidays.GetCountries(GetCountryDataSuccess, LoadPayrollSetupFailure);
@@ -143,9 +144,6 @@ namespace MyPay.AndroidApp.Fragments
                 _currentCountry, _listAccountBankDetails, _listGivingDetails, _kiwiSaverDetails, _superannuationDetails);
             }
             _btnRequestChange.Visibility = ViewStates.Visible;
-            // This adds a handler each time the view is built, so each extra build means one more
-            // ShowSendMail call per tap.
-            _btnRequestChange.Click += ShowSendMail;
             HideProgressDialog();
         }
 

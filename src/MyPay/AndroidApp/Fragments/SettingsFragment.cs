@@ -80,11 +80,14 @@ namespace MyPay.AndroidApp.Fragments
 					Activity.RunOnUiThread(() => 
 					{
                         // The saved preference is applied only when the device supports
-                        // fingerprint, so an unsupported device never shows the switch as on.
+                        // fingerprint, so an unsupported device never shows the switch as on. The
+                        // handler is on by now, so it is taken off to send no request.
                         _touchIdSwitch.Enabled = FingerprintHelper.GetInstance().CurrentInstance.IsSupportedTouchId();
                         if (_touchIdSwitch.Enabled)
 						{
+							_touchIdSwitch.CheckedChange -= TouchIdSwitchCheckChange;
 							_touchIdSwitch.Checked = MyPayApplication.UseFingerprint;
+							_touchIdSwitch.CheckedChange += TouchIdSwitchCheckChange;
                     	}
                     });
                 });
@@ -172,9 +175,10 @@ namespace MyPay.AndroidApp.Fragments
 						Intent t = new Intent(Android.Provider.Settings.ActionSecuritySettings);
 						Activity.StartActivityForResult(t,0);
 					});
-					// Setting Checked back raises this handler again with IsChecked false, which
-					// clears the token and submits the disable request.
+					// Set back with this handler off, so no disable request goes out.
+					_touchIdSwitch.CheckedChange -= TouchIdSwitchCheckChange;
 					_touchIdSwitch.Checked = !e.IsChecked;
+					_touchIdSwitch.CheckedChange += TouchIdSwitchCheckChange;
 					return;
 				}
 			}
@@ -192,8 +196,8 @@ namespace MyPay.AndroidApp.Fragments
 					HideProgressDialog ();
 					MyPayApplication.TouchIdToken = token;
 			},SubmitFailed);
-			// The preference is written at once, before the server replies; SubmitFailed flips the
-			// switch back, which runs this handler again with the opposite value.
+			// The preference is written at once, before the server replies; SubmitFailed sets the
+			// switch and the preference back.
 			MyPayApplication.UseFingerprint = e.IsChecked;
 		}            
 
@@ -212,8 +216,10 @@ namespace MyPay.AndroidApp.Fragments
         private bool SubmitFailed(Exception ex, string message)
         {
             var value = _touchIdSwitch.Checked;
-            // Flipping the switch re-enters TouchIdSwitchCheckChange with the reversed value.
+            _touchIdSwitch.CheckedChange -= TouchIdSwitchCheckChange;
             _touchIdSwitch.Checked = !value;
+            _touchIdSwitch.CheckedChange += TouchIdSwitchCheckChange;
+            MyPayApplication.UseFingerprint = !value;
 			HideProgressDialog ();
 			return base.HandleException (ex, "Error. Please try again later!");
 		}
@@ -228,7 +234,9 @@ namespace MyPay.AndroidApp.Fragments
 		/// </summary>
 		protected override bool HandleException(Exception ex, string message)
 		{
+			_notificationSwitch.CheckedChange -= NotificationSwitchCheckChange;
 			_notificationSwitch.Checked = false;
+			_notificationSwitch.CheckedChange += NotificationSwitchCheckChange;
 			_notificationSwitch.Enabled = true;
 			MyPayApplication.NotificationsEnabled = false;
 			return base.HandleException(ex, message);

@@ -74,8 +74,7 @@ namespace MyPay.AndroidApp.Fragments
 		{
 			base.OnSaveInstanceState (outState);
 
-			// Only the summary is saved; the leave balances flag is not written to outState, so
-			// after a restore from saved state alone the menu is not shown.
+			outState.PutBoolean ("ShowLeaveBalancesOnPayDayScreen", _showLeaveBalancesButton);
 			if (_summaryInfo != null)
 			{
 				outState.PutString ("SummaryInfo", JsonConvert.SerializeObject (_summaryInfo));
@@ -158,6 +157,16 @@ namespace MyPay.AndroidApp.Fragments
 
 				this.MyPaySupportActionBar.SetOnMenuItemClickListener (this);
 			}
+		}
+
+		/// <summary>
+		/// Runs when the page becomes current: the pager has cleared the toolbar menu, so the
+		/// balances menu is set up again.
+		/// </summary>
+		public override bool Update()
+		{
+			SetupMenuForToolbar (Resource.Menu.balances_only);
+			return _showLeaveBalancesButton;
 		}
 
 		#endregion Android Override Methods

@@ -203,6 +203,7 @@ namespace MyPay.AndroidApp.Helper
 			{
 				intent.PutExtra("PasswordLogin", true);
 			}
+			intent.PutExtra("pushBundle", _activity.Intent.GetBundleExtra("pushBundle"));
 
 			_activity.StartActivityForResult(intent, 101);
 		}

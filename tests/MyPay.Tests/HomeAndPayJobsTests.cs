@@ -1,0 +1,321 @@
+using Xunit;
+
+namespace MyPay.Tests
+{
+    /// <summary>
+    /// Step 8: the home pager, pay summary, leave balances, public holidays, payroll summary,
+    /// payslips and payroll setup, each on the device against the payroll server.
+    /// </summary>
+    public class HomeAndPayJobsTests
+    {
+        /// <summary>J14: the page last shown comes back when HOME is shown again.</summary>
+        [Fact]
+        public void TheHomePagerComesBackOnThePageLastShown()
+        {
+            using (var s = new AppSession())
+            {
+                s.Device.Start();
+                s.Device.Tap("tv_accept");
+                s.Device.Tap("btnAccept");
+                var home = LogInSettingUpPin(s, "dan", "Rimu2026!");
+                Assert.Contains("landing_fragment_viewpager page 0 of 4", home);
+                Assert.StartsWith("HomeActivity \"LEAVE\"", s.Device.Pick("landing_fragment_viewpager", 1));
+                Assert.StartsWith("HomeActivity \"Public Holiday\"", s.Device.Pick("landing_fragment_viewpager", 2));
+                Assert.StartsWith("HomeActivity \"Payroll Summary\"", s.Device.Pick("landing_fragment_viewpager", 3));
+
+                s.Device.Menu("home");
+                Assert.StartsWith("HomeActivity \"PAYSLIP\"", s.Device.Pick("drawer_list", 1));
+                s.Device.Menu("home");
+                home = s.Device.Pick("drawer_list", 0);
+                Assert.StartsWith("HomeActivity \"Payroll Summary\"", home);
+                Assert.Contains("landing_fragment_viewpager page 3 of 4", home);
+            }
+        }
+
+        /// <summary>J15: the days to pay day, then the last payslip and payroll setup links.</summary>
+        [Fact]
+        public void ThePayPageCountsTheDaysToPayDayAndLinksOn()
+        {
+            using (var s = new AppSession())
+            {
+                var home = s.SignIn("ben", "Tui2026!");
+                Assert.StartsWith("HomeActivity \"PAY\"", home);
+                Assert.Matches("WheelView wheelView \"\\d+ of 14 days left \\(Fortnightly\\)\"", home);
+                Assert.Matches("NextPayDateTextView \"\\d\\d \\w+ \\d{4}\"", home);
+                Assert.DoesNotContain("menu_balances", home);
+
+                var payslip = s.Device.Tap("viewLastPayslipButton");
+                Assert.StartsWith("HomeActivity \"PAYSLIP\"", payslip);
+                Assert.Contains("textViewDayValue \"PAY DAY 9TH DEC 2026\"", payslip);
+                Assert.Contains("ec=Payslip el=View Last Payslip", payslip);
+
+                Assert.StartsWith("HomeActivity \"PAY\"", s.Device.Back());
+                Assert.StartsWith("HomeActivity \"PAYROLL SETUP\"", s.Device.Tap("changePayrollSetupButton"));
+            }
+        }
+
+        /// <summary>J16: the leave balances dialog from the leave page's toolbar menu.</summary>
+        [Fact]
+        public void LeaveBalancesShowFromTheLeavePage()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                Assert.Contains("menu: leave_balances \"Leave Balances\"", s.Device.Pick("landing_fragment_viewpager", 1));
+                var balances = s.Device.Menu("leave_balances");
+                Assert.Contains("dialog \"Leave Balances\"", balances);
+                Assert.Contains("leaveBalancesListView 1 rows", balances);
+                Assert.Contains("LeaveAggregatedBalance_LeaveText \"Annual Leave\"", balances);
+                Assert.Contains("LeaveAggregatedBalance_LeaveBalanceHeaderText \"2 Days\"", balances);
+                Assert.DoesNotContain("dialog \"Leave Balances\"", s.Device.Back());
+            }
+        }
+
+        /// <summary>
+        /// J17: the annual leave page: its balance, a new annual leave request, sick leave the
+        /// user does not have, and the approved leave.
+        /// </summary>
+        [Fact]
+        public void TheLeavePageStartsRequestsAndShowsDetails()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                var leave = s.Device.Pick("landing_fragment_viewpager", 1);
+                Assert.Contains("leave_balance_value \"2\"", leave);
+                Assert.Contains("leave_balance_unit \"DAYS\"", leave);
+                Assert.Contains("GaugeView gauge_view \"2 of ", leave);
+
+                var request = s.Device.Tap("needABreak");
+                Assert.StartsWith("HomeActivity \"NEW LEAVE\"", request);
+                Assert.Contains("leaveRequestLeaveType \"Annual Leave\"", request);
+
+                s.Device.Back();
+                s.Device.Pick("landing_fragment_viewpager", 1);
+                Assert.Contains("This leave type is unavailable. Please contact your payroll administrator for assistance.", s.Device.Tap("sickToday"));
+                s.Device.Dialog("positive");
+
+                var details = s.Device.Tap("viewDetails");
+                Assert.StartsWith("HomeActivity \"MY LEAVE\"", details);
+                Assert.Contains("ec=MyLeave el=View details", details);
+            }
+        }
+
+        /// <summary>J18: the holidays of the user's country, then of another from the chip.</summary>
+        [Fact]
+        public void PublicHolidaysOfAnotherCountry()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                var holidays = s.Device.Pick("landing_fragment_viewpager", 2);
+                Assert.Contains("toolbar_country \"NZ\"", holidays);
+                Assert.Contains("holiday_title \"Waitangi Day\"", holidays);
+
+                Assert.Contains("popup menu: action_country \"Select Country\", item \"New Zealand\", item \"Australia\"", s.Device.Tap("toolbar_country"));
+                holidays = s.Device.Menu("Australia");
+                Assert.Contains("toolbar_country \"AU\"", holidays);
+                Assert.Contains("holiday_title \"Australia Day\"", holidays);
+                Assert.DoesNotContain("Waitangi Day", holidays);
+                Assert.DoesNotContain("dialog progress", holidays);
+            }
+        }
+
+        /// <summary>J19: earnings and deductions with their shares over a chosen range.</summary>
+        [Fact]
+        public void PayrollSummaryOverAChosenRange()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                var summary = s.Device.Pick("landing_fragment_viewpager", 3);
+                Assert.Contains("tv_from_to \"From ", summary);
+
+                s.Device.Tap("tv_from_to");
+                s.Device.Date("startDatePicker", new System.DateTime(2026, 11, 1));
+                s.Device.Pick("tabHost", 1);
+                s.Device.Date("endDatePicker", new System.DateTime(2026, 11, 30));
+                summary = s.Device.Tap("btnSetDateRange");
+                Assert.Contains("tv_from_to \"From 1 Nov 2026 to 30 Nov 2026\"", summary);
+                Assert.Contains("tv_total_earnings \"$5,351.56\"", summary);
+                Assert.Contains("SimplePieChart pie_chart \"24%\"", summary);
+                Assert.Contains("tv_tax_name \"PAYE\"", summary);
+                Assert.Contains("tv_tax_amount \"$1,284\"", summary);
+                Assert.DoesNotContain("ln_warning", summary);
+            }
+        }
+
+        /// <summary>J20: the latest payslip, an earlier one and back to the later one.</summary>
+        [Fact]
+        public void PayslipsLatestThenEarlierAndLater()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                s.Device.Menu("home");
+                var payslip = s.Device.Pick("drawer_list", 1);
+                Assert.Contains("textViewDayValue \"PAY DAY 9TH DEC 2026\"", payslip);
+                Assert.Contains("imageViewDayForward disabled", payslip);
+                Assert.Contains("textViewNetValue \"$1,876.33\"", payslip);
+                Assert.Contains("Payslip_ExpandableChildComponentText \"Overtime x1.5\"", s.Device.Pick("listViewPayslipData", 0));
+
+                payslip = s.Device.Tap("imageViewDayBackward");
+                Assert.Contains("textViewDayValue \"PAY DAY 25TH NOV 2026\"", payslip);
+                Assert.Contains("textViewNetValue \"$1,893.44\"", payslip);
+                Assert.DoesNotContain("imageViewDayForward disabled", payslip);
+
+                Assert.Contains("textViewDayValue \"PAY DAY 9TH DEC 2026\"", s.Device.Tap("imageViewDayForward"));
+            }
+        }
+
+        /// <summary>J21: the payslip is emailed with the password given.</summary>
+        [Fact]
+        public void EmailAPayslipWithAPassword()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                s.Device.Tap("viewLastPayslipButton");
+                Assert.Contains("dialog \"Your payslip will be password protected.\"", s.Device.Tap("textViewEmailPayslip"));
+                s.Device.Dialog("Enter Password");
+                s.Device.Type("editTextPassword", "Secret99");
+                Assert.Contains("message \"Payslip has been sent\"", s.Device.Dialog("positive"));
+
+                var outbox = AppSession.Get("/standin/outbox");
+                Assert.Contains("\"Attachment\":\"Payslip_E1002_20261206.pdf\",\"Password\":\"Secret99\"", outbox);
+            }
+        }
+
+        /// <summary>
+        /// J22: an Australian employee's payroll setup: payroll details, bank account, no
+        /// workplace giving, superannuation; the change request opens the mail app once.
+        /// </summary>
+        [Fact]
+        public void PayrollSetupAndAChangeRequest()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("mia", "Banksia2026!");
+                s.Device.Tap("changePayrollSetupButton");
+                s.Device.Tap("headertextview");
+                s.Device.Tap("headertextview#1");
+                s.Device.Tap("headertextview#2");
+                var setup = s.Device.Tap("headertextview#3");
+                Assert.Contains("txt_MyProfileItemContent \"E1005\"", setup);
+                Assert.Contains("txt_MyProfileItemContent \"$31.80\"", setup);
+                Assert.Contains("txt_PayrollSetupBankAccountNumber \"032-001 87654321\"", setup);
+                Assert.Contains("You have no workplace giving setup.", setup);
+                Assert.Contains("txt_PayrollSetupValueDetailItem \"Harbour Super\"", setup);
+                Assert.Contains("\"Superannuation Guarantee 12%\"", setup);
+
+                Assert.StartsWith("(another app shows android.intent.action.CHOOSER \"Send mail...\")", s.Device.Tap("buttonRequestChange"));
+                Assert.StartsWith("HomeActivity \"PAYROLL SETUP\"", s.Device.Back());
+            }
+        }
+
+        /// <summary>
+        /// Without annual leave the pager has three pages: a page index stored while the leave page
+        /// was there comes back as the last page, the payroll summary shows its date, and the pay
+        /// page's balances menu shows again after the public holiday page cleared it.
+        /// </summary>
+        [Fact]
+        public void WithoutAnnualLeaveThePagerHasThreePages()
+        {
+            using (var s = new AppSession())
+            {
+                s.Device.Start();
+                s.Device.Tap("tv_accept");
+                s.Device.Tap("btnAccept");
+                Android.App.Application.Context.GetSharedPreferences("MyPayPreferences", Android.Content.FileCreationMode.Private)
+                    .Edit().PutInt("landingpage", 3).Commit();
+                var home = LogInSettingUpPin(s, "mia", "Banksia2026!");
+                Assert.StartsWith("HomeActivity \"Payroll Summary\"", home);
+                Assert.Contains("landing_fragment_viewpager page 2 of 3", home);
+                Assert.Contains("TextView payroll_summary_date", home);
+
+                Assert.Contains("menu: menu_balances \"Balances\"", s.Device.Pick("landing_fragment_viewpager", 0));
+                var holidays = s.Device.Pick("landing_fragment_viewpager", 1);
+                Assert.StartsWith("HomeActivity \"Public Holiday\"", holidays);
+                Assert.DoesNotContain("menu:", holidays);
+                Assert.DoesNotContain("payroll_summary_date", holidays);
+                Assert.Contains("menu: menu_balances \"Balances\"", s.Device.Pick("landing_fragment_viewpager", 0));
+                var balances = s.Device.Menu("menu_balances");
+                Assert.Contains("LeaveAggregatedBalance_LeaveText \"Personal/Carer's Leave\"", balances);
+                Assert.Contains("LeaveAggregatedBalance_LeaveBalanceHeaderText \"22.8 Hours\"", balances);
+            }
+        }
+
+        /// <summary>
+        /// The payslip password: a blank one gets the app's message and a short one the server's,
+        /// each asking again and sending nothing; a payroll summary starting after its end gets
+        /// the server's message.
+        /// </summary>
+        [Fact]
+        public void BadPasswordsAndRangesAreRefused()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                s.Device.Tap("viewLastPayslipButton");
+                s.Device.Tap("textViewEmailPayslip");
+                s.Device.Dialog("Enter Password");
+                Assert.Contains("message \"Password field can not be blank!\"", s.Device.Dialog("positive"));
+                Assert.Contains("EditText editTextPassword hint \"Password\"", s.Device.Dialog("positive"));
+                s.Device.Type("editTextPassword", "abc");
+                Assert.Contains("message \"The payslip password must be at least 6 characters long.\"", s.Device.Dialog("positive"));
+                Assert.Contains("EditText editTextPassword hint \"Password\"", s.Device.Dialog("positive"));
+                s.Device.Dialog("negative");
+                Assert.Equal("[]", AppSession.Get("/standin/outbox"));
+
+                s.Device.Menu("home");
+                s.Device.Pick("drawer_list", 0);
+                s.Device.Pick("landing_fragment_viewpager", 3);
+                s.Device.Tap("tv_from_to");
+                s.Device.Date("startDatePicker", new System.DateTime(2026, 12, 1));
+                s.Device.Pick("tabHost", 1);
+                s.Device.Date("endDatePicker", new System.DateTime(2026, 11, 1));
+                Assert.Contains("message \"The start date must not be after the end date.\"", s.Device.Tap("btnSetDateRange"));
+            }
+        }
+
+        /// <summary>
+        /// A new starter with no payslips, no right to the payroll details form, no bank account
+        /// and no KiwiSaver: each part says so and the rest still loads.
+        /// </summary>
+        [Fact]
+        public void ANewStarterHasNoPayslipsAndLittleSetup()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                Assert.Contains("toast: No payslip available", s.Device.Tap("viewLastPayslipButton"));
+
+                s.Device.Menu("home");
+                s.Device.Pick("drawer_list", 7);
+                s.Device.Tap("headertextview");
+                s.Device.Tap("headertextview#1");
+                s.Device.Tap("headertextview#2");
+                var setup = s.Device.Tap("headertextview#3");
+                Assert.Contains("You do not have access to view your payroll details.", setup);
+                Assert.Contains("You have no bank account setup.", setup);
+                Assert.Contains("You have no payroll giving setup.", setup);
+                Assert.Contains("You are currently not a KiwiSaver member.", setup);
+                Assert.Contains("Button buttonRequestChange \"Request Change\"", setup);
+            }
+        }
+
+        /// <summary>Logs in from the login screen and sets up the PIN 4321 when asked; returns home.</summary>
+        static string LogInSettingUpPin(AppSession s, string username, string password)
+        {
+            s.Device.Type("username", username);
+            s.Device.Type("password", password);
+            Assert.Contains("dialog \"Set up PIN\"", s.Device.Tap("login_button"));
+            s.Device.Dialog("positive");
+            s.Device.Type("pinEditText", "4321");
+            s.Device.Tap("pinContinueButton");
+            s.Device.Type("pinEditText", "4321");
+            Assert.Contains("PIN setup is successful.", s.Device.Tap("pinContinueButton"));
+            return s.Device.Dialog("positive");
+        }
+    }
+}

@@ -1,0 +1,430 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace MyPay.Tests
+{
+    /// <summary>
+    /// Step 9: my leave, sharing it, the leave-request screen with its attachment, and a
+    /// manager's approvals and proxy, each on the device against the payroll server.
+    /// </summary>
+    public class LeaveJobsTests
+    {
+        const int MyLeave = 2;
+        const int ApproveLeave = 3;
+
+        /// <summary>J23: ben's pending, approved and withdrawn tabs, then another date range.</summary>
+        [Fact]
+        public void J23_MyLeaveShowsEachStatusOverAnotherRange()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                Open(s, MyLeave);
+                var leave = Tab(s, 0);
+                Assert.Contains("tabs: Pending*, Approved, Withdrawn", leave);
+                Assert.Contains("var_leaverequest_item_date \"Mon, 11 Jan 27 - Mon, 18 Jan 27\"", leave);
+                Assert.Contains("var_leaverequest_item_leave_amount \"6 Days\"", leave);
+                Assert.DoesNotContain("\"Share\" disabled", leave);
+
+                var approved = Tab(s, 1);
+                Assert.Contains("leaveRequestListView 4 rows", approved);
+                Assert.Contains("\"Tue, 17 Nov 26\"", approved);
+                Assert.Contains("var_leaverequest_item_leave_amount \"1 Day\"", approved);
+                var withdrawn = Tab(s, 2);
+                Assert.Contains("leaveRequestListView 1 rows", withdrawn);
+                Assert.Contains("\"Share\" disabled", withdrawn);
+
+                var range = SetRange(s, new DateTime(2026, 10, 1), new DateTime(2026, 11, 30));
+                Assert.Contains("textview_from_to_date \"From 1 Oct 2026 to 30 Nov 2026\"", range);
+                Assert.Contains("tabs: Pending, Approved, Withdrawn*", range);
+                approved = Tab(s, 1);
+                Assert.Contains("\"Mon, 5 Oct 26 - Fri, 9 Oct 26\"", approved);
+                Assert.DoesNotContain("10 Dec 26", approved);
+                Assert.DoesNotContain("11 Jan 27", Tab(s, 0));
+            }
+        }
+
+        /// <summary>
+        /// J24: dan's new leave shared from the pending tab goes to the share chooser as text;
+        /// coming back from it needs no login.
+        /// </summary>
+        [Fact]
+        public void J24_SharingUpcomingLeaveSendsItsDates()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                Open(s, MyLeave);
+                s.Device.Dialog("positive");
+                s.Device.Menu("action_add_leave");
+                NewLeave(s, new DateTime(2026, 12, 15), new DateTime(2026, 12, 16));
+                s.Device.Menu("action_save");
+                Tab(s, 0);
+
+                var shared = s.Device.Menu("action_share");
+                Assert.StartsWith("(another app shows android.intent.action.CHOOSER \"Sharing Options\")", shared);
+                Assert.Contains("subject \"Upcoming Leave\" text \"Please note my upcoming leave on the following date(s):"
+                    + "\\n - Tuesday, 15 Dec 26 to Wednesday, 16 Dec 26\\n\"", shared);
+                Assert.Contains("ec=ShareLeaveRequest el=Share Leave Request", shared);
+                Assert.StartsWith("HomeActivity \"MY LEAVE\"", s.Device.Back());
+            }
+        }
+
+        /// <summary>
+        /// J25: dan asks for annual leave (type, dates, amount through the keypad, reason,
+        /// comment), then changes its dates and comment, then withdraws it.
+        /// </summary>
+        [Fact]
+        public void J25_ANewLeaveRequestIsSavedChangedAndWithdrawn()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                Open(s, MyLeave);
+                s.Device.Dialog("positive");
+                Assert.Contains("leaveRequestLeaveType \"Select Leave\"", s.Device.Menu("action_add_leave"));
+                var request = NewLeave(s, new DateTime(2026, 12, 15), new DateTime(2026, 12, 17));
+                Assert.Contains("leaveRequestAmount \"3 Days\"", request);
+                Assert.Contains("leaveRequestBalance \"2 Days\"", request);
+                Assert.Contains("leaveRequestReason \"Holiday\"", Choose(s, "leaveRequestReason", "Holiday"));
+                Assert.Contains("leaveRequestAmount \"2 Days\"", EnterAmount(s, "2"));
+                s.Device.Type("leaveRequestComment", "Summer trip");
+                var saved = s.Device.Menu("action_save");
+                Assert.StartsWith("HomeActivity \"MY LEAVE\"", saved);
+                Assert.Contains("toast: Saved successfully", saved);
+                saved = Tab(s, 0);
+                Assert.Contains("\"Tue, 15 Dec 26 - Thu, 17 Dec 26\"", saved);
+                Assert.Contains("var_leaverequest_item_leave_amount \"2 Days\"", saved);
+
+                request = s.Device.Tap("leaverequest_line");
+                Assert.StartsWith("HomeActivity \"LEAVE REQUEST\"", request);
+                Assert.Contains("leaveRequestStatus \"Pending\"", request);
+                Assert.Contains("leaveRequestComment \"Summer trip\"", request);
+                Assert.Contains("leaveRequestBalance \"2 Days\"", request);
+                Assert.Contains("leaveRequestAmount \"2 Days\"", SetDate(s, "leaveRequestEndDate", new DateTime(2026, 12, 16)));
+                s.Device.Type("leaveRequestComment", "Short trip");
+                Assert.Contains("toast: Saved successfully", s.Device.Menu("action_save"));
+                Assert.Contains("\"Tue, 15 Dec 26 - Wed, 16 Dec 26\"", Tab(s, 0));
+
+                s.Device.Tap("leaverequest_line");
+                Assert.Contains("leaveRequestStatus \"Withdrawn\"", Choose(s, "leaveRequestStatus", "Withdrawn"));
+                s.Device.Menu("action_save");
+                Assert.Contains("leaveRequestListView 1 rows", Tab(s, 0));
+                Assert.Contains("\"Tue, 15 Dec 26 - Wed, 16 Dec 26\"", Tab(s, 2));
+                var withdrawn = s.Device.Tap("leaverequest_line");
+                Assert.Contains("leaveRequestComment \"Short trip\" hint \"Add a comment\" disabled", withdrawn);
+                Assert.DoesNotContain("action_save", withdrawn);
+            }
+        }
+
+        /// <summary>
+        /// J26: a photo chosen in the picker is shown, saved with the request and uploaded; the
+        /// saved request fetches it from the server, and the viewer saves it to the pictures.
+        /// </summary>
+        [Fact]
+        public void J26_AnAttachmentIsUploadedViewedAndSavedToThePictures()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                var photo = Photo(s);
+                Open(s, MyLeave);
+                s.Device.Dialog("positive");
+                s.Device.Menu("action_add_leave");
+                NewLeave(s, new DateTime(2026, 12, 15), new DateTime(2026, 12, 16));
+                Assert.StartsWith("(another app shows android.intent.action.CHOOSER \"Attach Photo\")", s.Device.Tap("leaveRequestChoosePhoto"));
+                var request = s.Device.Answer(photo);
+                Assert.Contains("leaveRequestAttachment \"SelvavanLeaveRequestAttachment.jpg (33 B)\"", request);
+                var viewer = s.Device.Tap("leaveRequestAttachment");
+                Assert.Contains("ImageView view_document image 40x30", viewer);
+                Assert.DoesNotContain("Toolbar home_toolbar", viewer);
+                Assert.Contains("Toolbar home_toolbar \"NEW LEAVE\"", s.Device.Tap("butback"));
+
+                Assert.Contains("toast: Saved successfully", s.Device.Menu("action_save"));
+                Assert.Contains("ImageView var_leaverequest_item_attached", Tab(s, 0));
+                Assert.Contains("leaveRequestAttachment \"View attachment\"", s.Device.Tap("leaverequest_line"));
+                Assert.Contains("ImageView view_document image 40x30", s.Device.Tap("leaveRequestAttachment"));
+                var kept = s.Device.Tap("save_image_button");
+                Assert.Contains("toast: Image saved.", kept);
+                Assert.Contains("Toolbar home_toolbar \"LEAVE REQUEST\"", kept);
+                var picture = Directory.GetFiles(Path.Combine(s.DataFolder, "sdcard", "Pictures"), "DocumentFile_*.jpg").Single();
+                Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(picture));
+            }
+        }
+
+        /// <summary>
+        /// J27: aroha approves and withdraws her reportees' pending leave: one with the negative
+        /// balance warning, the selected, and all; the approved tab shares each employee once.
+        /// </summary>
+        [Fact]
+        public void J27_AManagerApprovesAndWithdrawsReporteesLeave()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("aroha", "Kowhai2026!");
+                Open(s, ApproveLeave);
+                var pending = Tab(s, 0);
+                Assert.Contains("leaveRequestListView 4 rows", pending);
+                Assert.Contains("\"15.2 Hours\"", pending);
+                Assert.Single(pending.Split("imv_negative_warning").Skip(1));
+                Assert.Contains("Button leaveRequestApproveAllButton \"APPROVE ALL\"", pending);
+
+                Assert.Contains("Button requestApproveButton \"APPROVE\"", s.Device.Tap("view_select_leaveapprove#0"));
+                var warning = s.Device.Tap("requestApproveButton");
+                Assert.Contains("dialog \"Warning\"", warning);
+                Assert.Contains("message \"The leave request would exceed this employee's Annual Leave balance of 5 Days.\"", warning);
+                s.Device.Dialog("CANCEL");
+                Assert.Contains("leaveRequestApproveAllButton", s.Device.Tap("view_select_leaveapprove#0"));
+
+                s.Device.Tap("view_select_leaveapprove#1");
+                Assert.Contains("dialog \"Withdraw Leave\"", s.Device.Tap("requestWithdrawButton"));
+                pending = s.Device.Dialog("Yes");
+                Assert.Contains("toast: Leave request(s) have been withdrawn", pending);
+                Assert.DoesNotContain("Chloe Martin", pending);
+
+                s.Device.Tap("leaveRequestApproveAllButton");
+                pending = s.Device.Dialog("APPROVE");
+                Assert.Contains("toast: Leave request(s) have been approved", pending);
+                Assert.DoesNotContain("leaverequest_line", pending);
+                Assert.DoesNotContain("leaveRequestApproveAllButton", pending);
+
+                Assert.Contains("\"Mon, 11 Jan 27 - Mon, 18 Jan 27\"", Tab(s, 1));
+                SetRange(s, new DateTime(2026, 11, 1), new DateTime(2027, 1, 31));
+                var shared = s.Device.Menu("action_share");
+                Assert.Contains("text \"Please note upcoming leave on the following date(s):\\nBen Walker\\n - Tuesday, 17 Nov 26\\n", shared);
+                Assert.Contains("\\nChloe Martin\\n - Monday, 30 Nov 26\\n\"", shared);
+                Assert.Single(shared.Split("Ben Walker").Skip(1));
+            }
+        }
+
+        /// <summary>
+        /// J28: aroha's own leave needs an approver; an unknown name gives its error and the
+        /// entry again, a known one is made her proxy for the leave's dates once it is saved.
+        /// </summary>
+        [Fact]
+        public void J28_AManagersLeaveAssignsAProxyForItsDates()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("aroha", "Kowhai2026!");
+                Open(s, MyLeave);
+                s.Device.Menu("action_add_leave");
+                var request = NewLeave(s, new DateTime(2027, 1, 4), new DateTime(2027, 1, 6));
+                Assert.Contains("leaveRequestAmount \"2 Days\"", request);
+                Assert.Contains("leaveRequestBalance \"10.5 Days\"", request);
+                Assert.Contains("message \"Please select an approver\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+
+                var proxy = s.Device.Tap("leaveRequestApprover");
+                Assert.Contains("AutoCompleteTextView autocomplete_tableproxy hint \"Type a name\"", proxy);
+                s.Device.Type("autocomplete_tableproxy", "Nobody Here");
+                Assert.Contains("\"The name you entered does not match anyone in the list. Please try again.\"", s.Device.Dialog("positive"));
+                Assert.Contains("autocomplete_tableproxy hint \"Type a name\"", s.Device.Dialog("positive"));
+                s.Device.Type("autocomplete_tableproxy", "ben walker");
+                Assert.Contains("leaveRequestApprover \"Ben Walker\"", s.Device.Dialog("positive"));
+
+                var saved = s.Device.Menu("action_save");
+                Assert.StartsWith("HomeActivity \"MY LEAVE\"", saved);
+                Assert.Contains("toast: Assigning proxy successful.", saved);
+                Assert.Contains("has assigned you to approve leave from 4 Jan 2027 to 6 Jan 2027.", AppSession.Get("/standin/pushes?username=ben"));
+            }
+        }
+
+        /// <summary>
+        /// The request's checks stop a save with their texts: no leave type, the start after the
+        /// end, a comment of 256 characters, no days, more than the balance; the keypad takes four
+        /// decimals only.
+        /// </summary>
+        [Fact]
+        public void TheLeaveRequestChecksStopASave()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                Open(s, MyLeave);
+                s.Device.Dialog("positive");
+                s.Device.Menu("action_add_leave");
+                Assert.Contains("message \"Please select a leave type\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+                Assert.Contains("message \"Please select a leave type\"", s.Device.Tap("leaveRequestAmount"));
+                s.Device.Dialog("positive");
+
+                NewLeave(s, new DateTime(2026, 12, 18), new DateTime(2026, 12, 15));
+                Assert.Contains("message \"The start date seems to be after the end date\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+                SetDate(s, "leaveRequestEndDate", new DateTime(2026, 12, 25));
+                s.Device.Type("leaveRequestComment", new string('x', 256));
+                Assert.Contains("message \"Please enter a comment with less than 255 characters.\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+                s.Device.Type("leaveRequestComment", new string('x', 255));
+
+                s.Device.Tap("leaveRequestAmount");
+                foreach (var key in "2.1234")
+                {
+                    s.Device.Tap(Key(key));
+                }
+                Assert.Contains("toast: Only 4 decimal places allowed.", s.Device.Tap(Key('5')));
+                s.Device.Tap("btn_clear");
+                s.Device.Dialog("positive");
+                Assert.Contains("message \"Please enter the leave days\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+
+                EnterAmount(s, "3");
+                var balance = s.Device.Menu("action_save");
+                Assert.Contains("message \"The leave request would exceed your leave balance of 2 Days.\"", balance);
+                Assert.Contains("buttons: positive \"Ok\", negative \"Cancel\"", balance);
+                Assert.StartsWith("HomeActivity \"NEW LEAVE\"", s.Device.Dialog("Cancel"));
+            }
+        }
+
+        /// <summary>
+        /// The balance a request is checked against is what the type holds when the leave starts:
+        /// approved and pending leave starting earlier is taken off, the request itself is not.
+        /// </summary>
+        [Fact]
+        public void ProjectedBalancesCountTheLeaveBefore()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                Open(s, MyLeave);
+                s.Device.Dialog("positive");
+                s.Device.Menu("action_add_leave");
+                NewLeave(s, new DateTime(2026, 12, 15), new DateTime(2026, 12, 16));
+                s.Device.Menu("action_save");
+                Tab(s, 0);
+                Assert.Contains("leaveRequestBalance \"2 Days\"", s.Device.Tap("leaverequest_line"));
+
+                Open(s, MyLeave);
+                s.Device.Menu("action_add_leave");
+                Assert.Contains("leaveRequestBalance \"2 Days\"", NewLeave(s, new DateTime(2026, 12, 8), new DateTime(2026, 12, 9)));
+                Assert.Contains("leaveRequestBalance \"0 Days\"", SetDate(s, "leaveRequestStartDate", new DateTime(2026, 12, 22)));
+                SetDate(s, "leaveRequestEndDate", new DateTime(2026, 12, 23));
+                Assert.Contains("message \"The leave request would exceed your leave balance of 0 Days.\"", s.Device.Menu("action_save"));
+            }
+        }
+
+        /// <summary>
+        /// A manager's changes to a reportee's request are checked against the employee's
+        /// balance; approve all asks first when no balance goes below zero.
+        /// </summary>
+        [Fact]
+        public void AManagersChangesWarnOfTheBalanceAndApproveAllAsksFirst()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("aroha", "Kowhai2026!");
+                Open(s, ApproveLeave);
+                Tab(s, 0);
+                var request = s.Device.Tap("leaverequest_line");
+                Assert.Contains("leaveRequestEmployeeName \"Ben Walker\"", request);
+                Assert.Contains("leaveRequestBalance \"5 Days\"", request);
+                Choose(s, "leaveRequestStatus", "Approved");
+                Assert.Contains("message \"The leave request would exceed this employee's leave balance of 5 Days.\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("Cancel");
+                Choose(s, "leaveRequestStatus", "Withdrawn");
+                Assert.Contains("toast: Saved successfully", s.Device.Menu("action_save"));
+
+                var ask = s.Device.Tap("leaveRequestApproveAllButton");
+                Assert.Contains("message \"Approve all leave requests?\"", ask);
+                Assert.Contains("buttons: positive \"Approve\", negative \"Cancel\"", ask);
+                var approved = s.Device.Dialog("Approve");
+                Assert.Contains("toast: Leave request(s) have been approved", approved);
+                Assert.DoesNotContain("leaverequest_line", approved);
+            }
+        }
+
+        /// <summary>
+        /// Back from the picker without a photo keeps the request as it was, with no new login;
+        /// a photo taken with the camera comes back as a bitmap and is attached.
+        /// </summary>
+        [Fact]
+        public void ThePhotoAppComesBackToTheRequest()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("dan", "Rimu2026!");
+                Open(s, MyLeave);
+                s.Device.Dialog("positive");
+                s.Device.Menu("action_add_leave");
+                s.Device.Tap("leaveRequestChoosePhoto");
+                var back = s.Device.Back();
+                Assert.StartsWith("HomeActivity \"NEW LEAVE\"", back);
+                Assert.DoesNotContain("leaveRequestAttachment", back);
+
+                Assert.StartsWith("(another app shows android.media.action.IMAGE_CAPTURE)", s.Device.Tap("leaveRequestTakePhoto"));
+                Assert.Contains("leaveRequestAttachment \"SelvavanLeaveRequestAttachment.jpg (33 B)\"", s.Device.Answer(Photo(s)));
+                Assert.True(File.Exists(Path.Combine(s.DataFolder, "files", "SelvavanLeaveRequestAttachment.jpg")));
+            }
+        }
+
+        /// <summary>
+        /// A leave list's tab: the list opens on the tab last shown, which the app keeps while its
+        /// process runs, as the tests' sessions do.
+        /// </summary>
+        static string Tab(AppSession s, int position) => s.Device.Pick("tablayout_approveleaveviewpager", position);
+
+        static string Open(AppSession s, int drawerPosition)
+        {
+            s.Device.Menu("home");
+            return s.Device.Pick("drawer_list", drawerPosition);
+        }
+
+        /// <summary>On the new leave screen: annual leave over the dates.</summary>
+        static string NewLeave(AppSession s, DateTime start, DateTime end)
+        {
+            Choose(s, "leaveRequestLeaveType", "Annual Leave");
+            SetDate(s, "leaveRequestStartDate", start);
+            return SetDate(s, "leaveRequestEndDate", end);
+        }
+
+        static string Choose(AppSession s, string id, string item)
+        {
+            s.Device.Tap(id);
+            s.Device.Dialog(item);
+            return s.Device.Dialog("positive");
+        }
+
+        static string SetDate(AppSession s, string id, DateTime date)
+        {
+            s.Device.Tap(id);
+            s.Device.Date("picker", date);
+            return s.Device.Dialog("positive");
+        }
+
+        static string SetRange(AppSession s, DateTime start, DateTime end)
+        {
+            s.Device.Tap("textview_from_to_date");
+            s.Device.Date("startDatePicker", start);
+            s.Device.Pick("tabHost", 1);
+            s.Device.Date("endDatePicker", end);
+            return s.Device.Tap("btnSetDateRange");
+        }
+
+        static string EnterAmount(AppSession s, string amount)
+        {
+            s.Device.Tap("leaveRequestAmount");
+            foreach (var key in amount)
+            {
+                s.Device.Tap(Key(key));
+            }
+            return s.Device.Dialog("positive");
+        }
+
+        static string Key(char key)
+        {
+            return key == '.' ? "btn_doublezerovalue"
+                : "btn_" + new[] { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" }[key - '0'] + "value";
+        }
+
+        /// <summary>A picture of 40 by 30 (the PNG signature and header) in the device's data folder.</summary>
+        static string Photo(AppSession s)
+        {
+            var path = Path.Combine(s.DataFolder, "photo.png");
+            File.WriteAllBytes(path, new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0, 0, 0, 13, 0x49, 0x48, 0x44, 0x52, 0, 0, 0, 40, 0, 0, 0, 30, 8, 2, 0, 0, 0, 0, 0, 0, 0 });
+            return path;
+        }
+    }
+}

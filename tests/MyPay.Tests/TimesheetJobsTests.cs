@@ -1,0 +1,436 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using MyPay.Common.Model;
+using MyPay.Common.Model.SmartTimesheet;
+using MyPay.Core.API.SmartTimesheet;
+using MyPay.Core.BusinessLayer.Model.TimeSheet;
+using Xunit;
+using TimeSheetApi = MyPay.Core.ServiceAccessLayer.API.TimeSheet;
+using static MyPay.Common.Model.SmartTimesheet.TimesheetSummaryInfo;
+
+namespace MyPay.Tests
+{
+    public class TimesheetJobsTests
+    {
+        /// <summary>
+        /// J29: aroha's own timesheet opens on the newest run, the picker shows another run and
+        /// back; with an overtime entry she submits the period, then withdraws the entry.
+        /// </summary>
+        [Fact]
+        public void J29_MyTimesheetPicksARunSubmitsThePeriodAndWithdraws()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("aroha", "Kowhai2026!");
+                var sheet = Open(s, "MY TIMESHEET");
+                Assert.Contains("txt_select_payrun \"PE 20 Dec 2026, Pay Run 303\"", sheet);
+                Assert.Contains("list_my_timesheet 10 rows", sheet);
+                Assert.Contains("\"Submit for Period\" disabled", sheet);
+
+                var closed = PickRun(s, 1);
+                Assert.Contains("txt_select_payrun \"PE 6 Dec 2026, Pay Run 302\"", closed);
+                Assert.Contains("This pay run is closed. No timesheet was entered for this period.", closed);
+                Assert.Contains("menu_new \"New\" disabled", closed);
+                PickRun(s, 0);
+
+                s.Device.Menu("menu_new");
+                s.Device.Pick("spin_PayType", 2);
+                EnterAmount(s, "2");
+                sheet = s.Device.Menu("action_save");
+                Assert.Contains("toast: Timesheet has been saved.", sheet);
+                Assert.DoesNotContain("\"Submit for Period\" disabled", sheet);
+
+                Assert.Contains("dialog \"Submit for Period\"", s.Device.Tap("btn_submit_all_timesheet"));
+                sheet = s.Device.Dialog("Yes");
+                Assert.Contains("txt_message_submit \"Your timesheet for this period has been submitted.\"", sheet);
+
+                s.Device.Check("cbDetailApproveTimesheet#" + RowOf(sheet, "Overtime x1.5"), true);
+                Assert.Contains("dialog \"Withdraw Timesheet\"", s.Device.Tap("btn_withdraw_timesheet"));
+                sheet = s.Device.Dialog("Yes");
+                Assert.Contains("toast: Timesheet withdrawn successfully.", sheet);
+                Assert.Contains("list_my_timesheet 10 rows", sheet);
+                Assert.DoesNotContain("Overtime", sheet);
+            }
+        }
+
+        /// <summary>
+        /// J30: ben edits a submitted entry on his home costing, adds one with the date picker, a
+        /// costing from the dialog and a note, then deletes it.
+        /// </summary>
+        [Fact]
+        public void J30_AnEntryIsEditedAddedAndDeleted()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                var sheet = Open(s, "MY TIMESHEET");
+                var entry = s.Device.Pick("list_my_timesheet", RowOf(sheet, "Overtime x1.5"));
+                Assert.StartsWith("HomeActivity \"My Timesheet Details\"", entry);
+                Assert.Contains("items: Kauri Bay Foods->Auckland->Operations (Home Costing)", entry);
+                Assert.Contains("txt_Comment \"Stocktake\"", entry);
+                Assert.DoesNotContain("notificationMessage", entry);
+                EnterAmount(s, "2");
+                sheet = s.Device.Menu("action_save");
+                Assert.Contains("toast: Timesheet has been updated.", sheet);
+                Assert.Contains("Your timesheet for this period has been submitted.", sheet);
+                Assert.Contains("tvDetailApprovedTimesheetShowValue \"2\"", sheet);
+
+                Assert.StartsWith("HomeActivity \"New Timesheet\"", s.Device.Menu("menu_new"));
+                s.Device.Pick("spin_PayType", 3);
+                s.Device.Tap("txt_Date");
+                s.Device.Date("txt_Date", new DateTime(2026, 12, 10));
+                Assert.Contains("txt_Date \"Thu, 10 Dec 2026\"", s.Device.Dialog("positive"));
+                EnterAmount(s, "1.5");
+                var costing = s.Device.Tap("spin_Costing");
+                Assert.Contains("lbl_HomeDepartment \"Kauri Bay Foods->Auckland->Operations\"", costing);
+                s.Device.Tap("rbSelectDepartment#" + RowOf(costing, "Payroll"));
+                Assert.Contains("items: Kauri Bay Foods->Auckland->Payroll", s.Device.Tap("btn_Ok"));
+                s.Device.Type("txt_Comment", "Stock count");
+                sheet = s.Device.Menu("action_save");
+                Assert.Contains("toast: Timesheet has been saved.", sheet);
+                Assert.Contains("txtTimesheetHomeCostBoxId \"Kauri Bay Foods->Auckland->Payroll\"", sheet);
+
+                entry = s.Device.Pick("list_my_timesheet", RowOf(sheet, "Payroll"));
+                Assert.Contains("txt_Amount \"1.5\"", entry);
+                Assert.Contains("dialog \"Withdraw Timesheet\"", s.Device.Tap("btn_WithdrawTimesheetEdit"));
+                sheet = s.Device.Dialog("Yes");
+                Assert.Contains("toast: Timesheet withdrawn.", sheet);
+                Assert.DoesNotContain("Payroll", sheet);
+            }
+        }
+
+        /// <summary>
+        /// J31: aroha approves chloe's draft timesheet alone, then all of ben's pay group; each
+        /// employee hears of it.
+        /// </summary>
+        [Fact]
+        public void J31_ReporteesTimesheetsAreApprovedSelectedAndAll()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("aroha", "Kowhai2026!");
+                OpenApproval(s);
+                var list = PickPayGroup(s, 1);
+                Assert.Contains("edittextSelectPayrunApprove \"PE 20 Dec 2026, Pay Run 402\"", list);
+                Assert.Contains("tvApproveTimesheetName \"Chloe Martin\"", list);
+                Assert.Contains("btnApproveTimesheet \"Approve Selected\"", s.Device.Check("cbApproveTimesheet", true));
+                Assert.Contains("Are you sure you want to approve this timesheet?", s.Device.Tap("btnApproveTimesheet"));
+                list = s.Device.Dialog("Approve");
+                Assert.Contains("toast: Timesheet has been approved.", list);
+                Assert.Contains("btnApproveTimesheet \"Approve All\" disabled", list);
+                Assert.Contains("has approved your timesheet", AppSession.Get("/standin/pushes?username=chloe"));
+
+                list = PickPayGroup(s, 0);
+                Assert.Contains("tvApproveTimesheetName \"Ben Walker\"", list);
+                Assert.Contains("Are you sure you want to approve all timesheet(s)?", s.Device.Tap("btnApproveTimesheet"));
+                Assert.Contains("btnApproveTimesheet \"Approve All\" disabled", s.Device.Dialog("Approve All"));
+                Assert.Contains("has approved your timesheet", AppSession.Get("/standin/pushes?username=ben"));
+            }
+        }
+
+        /// <summary>
+        /// J32: aroha reminds the pay group whose run still has a draft; chloe gets the push and
+        /// the mail.
+        /// </summary>
+        [Fact]
+        public void J32_EmployeesAreNotifiedToEnterTimesheets()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("aroha", "Kowhai2026!");
+                OpenApproval(s);
+                PickPayGroup(s, 1);
+                Assert.Contains("notify employees to enter their timesheets?", s.Device.Menu("action_notifyTimesheet"));
+                Assert.Contains("toast: Employees have been notified.", s.Device.Dialog("Yes"));
+                Assert.Contains("\"To\":\"chloe.martin@kauribay.example\",\"Subject\":\"Timesheet reminder\"", AppSession.Get("/standin/outbox"));
+                Assert.Contains("EmployeeEnterTimesheetReminder", AppSession.Get("/standin/pushes?username=chloe"));
+            }
+        }
+
+        /// <summary>
+        /// J33: aroha opens ben's timesheet, reads the comment of a row and approves it there.
+        /// </summary>
+        [Fact]
+        public void J33_OneEmployeesTimesheetIsApprovedFromItsDetail()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("aroha", "Kowhai2026!");
+                OpenApproval(s);
+                PickPayGroup(s, 0);
+                var detail = s.Device.Pick("lvTimesheet", 0);
+                Assert.StartsWith("HomeActivity \"Approve Timesheet\"", detail);
+                Assert.Contains("lvDetailTimesheetApprove 6 rows", detail);
+                var comment = s.Device.Pick("lvDetailTimesheetApprove", RowOf(detail, "Overtime x1.5"));
+                Assert.Contains("dialog \"Comment\"", comment);
+                Assert.Contains("message \"Stocktake\"", comment);
+                s.Device.Dialog("positive");
+                Assert.Contains("approve this timesheet?", s.Device.Tap("btnDetailTimesheetApprove"));
+                var list = s.Device.Dialog("Approve");
+                Assert.StartsWith("HomeActivity \"APPROVE TIMESHEET\"", list);
+                Assert.Contains("toast: Timesheet has been approved.", list);
+                Assert.Contains("btnApproveTimesheet \"Approve All\" disabled", list);
+                Assert.DoesNotContain("dialog progress", list);
+            }
+        }
+
+        /// <summary>
+        /// The entry form's checks: a pay type, an amount, a date the picker keeps within the run,
+        /// a note cut at 255 characters; what the server refuses comes back as its message or as
+        /// the form's own.
+        /// </summary>
+        [Fact]
+        public void TheEntryFormChecksWhatItSends()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                Open(s, "MY TIMESHEET");
+                s.Device.Menu("menu_new");
+                var note = s.Device.Type("txt_Comment", new string('n', 260));
+                Assert.Contains("message \"Please enter a comment with less than 255 characters.\"", note);
+                Assert.Contains("txt_Comment \"" + new string('n', 255) + "\"", s.Device.Dialog("positive"));
+
+                Assert.Contains("message \"Please select a pay type.\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+                s.Device.Pick("spin_PayType", 2);
+                Assert.Contains("message \"Please enter a valid timesheet amount.\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+
+                s.Device.Tap("txt_Date");
+                Assert.Contains("dialog \"From: 20 Dec 2026\"", s.Device.Date("txt_Date", new DateTime(2026, 12, 21)));
+                Assert.Contains("txt_Date \"Sun, 20 Dec 2026\"", s.Device.Dialog("positive"));
+
+                EnterAmount(s, "25");
+                Assert.Contains("message \"Timesheet could not be saved.\"", s.Device.Menu("action_save"));
+                s.Device.Dialog("positive");
+
+                s.Device.Tap("txt_Date");
+                s.Device.Date("txt_Date", new DateTime(2026, 12, 8));
+                s.Device.Dialog("positive");
+                EnterAmount(s, "1");
+                var duplicate = s.Device.Menu("action_save");
+                Assert.Contains("message \"A timesheet entry already exists for the same PGCP/day/costing/employee.\"", duplicate);
+                Assert.DoesNotContain("dialog progress", duplicate);
+            }
+        }
+
+        /// <summary>
+        /// The smart timesheet calls no screen makes, through Core against the server: job cost
+        /// boxes, weekly and daily summaries, an entry read, changed, made and deleted, the week
+        /// submitted.
+        /// </summary>
+        [Fact]
+        public void SmartTimesheetCallsWorkAgainstTheServer()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                var monday = new DateTime(2026, 12, 14);
+
+                var levels = Call<IList<JobCostBoxLevel>>(MyPay.Core.API.SmartTimesheet.JobCostBox.GetJobCostBoxes);
+                Assert.Equal(new[] { "All jobs", "Client", "Task" }, levels.Select(l => l.Name));
+                Assert.Equal(new[] { "Packing", "Delivery", "Documentation" }, levels[2].JobCostBoxes.Select(b => b.Name));
+                Assert.Null(levels[0].JobCostBoxes.Single().ParentId);
+
+                var week = Call<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(monday, DisplayFrequencyType.Weekly, c, e));
+                Assert.Equal(new DateTime(2026, 12, 20), week.EndDate);
+                Assert.Equal(new[] { 8m, 0, 0, 0, 0, 0, 0 }, week.DailyHours);
+
+                var day = Call<DailyTimesheetSummaryInfo>((c, e) => Summary.GetDailyTimesheetSummary(monday, c, e));
+                Assert.Equal(8m, day.TotalHours);
+                Assert.Equal(new[] { "Jobs", "Fresh Produce", "Delivery" }, day.DailyTimeSheetInfos[1].JobCostBoxDisplayName);
+
+                var entry = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(day.DailyTimeSheetInfos[0].Id, c, e));
+                Assert.Equal(511, entry.JobCostBoxId);
+                entry.EndTime = new TimeSpan(11, 30, 0);
+                entry.Hours = 0;
+                Assert.Equal("Time entry updated", Call<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(entry, c, e)));
+
+                var id = Call<string>((c, e) => Timesheet.CreateSmartTimesheetEntry(new SmartTimesheetEntryModel
+                {
+                    Date = monday.AddDays(1), StartTime = new TimeSpan(9, 0, 0), EndTime = new TimeSpan(12, 0, 0), JobCostBoxId = 521, Note = "Customs forms"
+                }, c, e));
+                var made = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(int.Parse(id), c, e));
+                Assert.Equal(3m, made.Hours);
+                Assert.Equal(BaseSmartTimesheetEntry.EntryStatus.Open, made.Status);
+
+                var delivery = day.DailyTimeSheetInfos[1];
+                Assert.Equal("Time entry deleted", Call<string>((c, e) => Timesheet.DeleteSmartTimesheetEntry(new DeleteModel { Id = delivery.Id, Version = delivery.Version }, c, e)));
+
+                week = Call<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(monday, DisplayFrequencyType.WeeklyUnApproved, c, e));
+                Assert.Equal(new[] { 3m, 3, 0, 0, 0, 0, 0 }, week.DailyHours);
+                Assert.Equal("2 time entries submitted", Call<string>((c, e) => Summary.SubmitSmartTimesheets(monday, DisplayFrequencyType.Weekly, c, e)));
+                made = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(int.Parse(id), c, e));
+                Assert.Equal(BaseSmartTimesheetEntry.EntryStatus.Submitted, made.Status);
+            }
+        }
+
+        /// <summary>
+        /// What the smart timesheet calls are refused: a weekly summary of a daily frequency (not
+        /// sent), a stale version, a closed job, an approved entry.
+        /// </summary>
+        [Fact]
+        public void SmartTimesheetRefusalsComeBackAsMessages()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                var monday = new DateTime(2026, 12, 14);
+
+                Assert.Equal("Incorrect DisplayFrequencyType for getting Weekly Timesheet Summary",
+                    Refusal<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(monday, DisplayFrequencyType.Daily, c, e)));
+
+                var entry = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(2, c, e));
+                var stale = entry.Version;
+                entry.Note = "Line 3";
+                Call<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(entry, c, e));
+                Assert.Equal("The time entry was changed elsewhere. Please reload it.",
+                    Refusal<string>((c, e) => Timesheet.DeleteSmartTimesheetEntry(new DeleteModel { Id = 2, Version = stale }, c, e)));
+
+                entry = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(2, c, e));
+                entry.JobCostBoxId = 522;
+                Assert.Equal("The job is not available.", Refusal<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(entry, c, e)));
+
+                var approved = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(1, c, e));
+                Assert.Equal(BaseSmartTimesheetEntry.EntryStatus.Approved, approved.Status);
+                Assert.Equal("Only open time entries can be changed.", Refusal<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(approved, c, e)));
+            }
+        }
+
+        /// <summary>
+        /// The daily timesheet rules the screens rest on: a row on the home costing has no costing
+        /// of its own; a day outside the run, a delete of approved rows ("400") and an approval by
+        /// someone who is not the manager are refused.
+        /// </summary>
+        [Fact]
+        public void DailyTimesheetRulesHoldOnTheServer()
+        {
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+
+                var sheet = Call<DailyTimesheet>((c, e) => TimeSheetApi.GetDailyEmployeeTimesheet(303, "E1002", c, e));
+                Assert.All(sheet.EmployeeDailyTimesheetValues, v => Assert.Null(v.HomeCostBoxId));
+                Assert.All(sheet.EmployeeDailyTimesheetValues, v => Assert.Equal("Kauri Bay Foods->Auckland->Operations", v.CostingName));
+                Assert.True(sheet.EmployeeDailyTimesheetValues.Single(v => v.Day == new DateTime(2026, 12, 9)).HasTimeEntry);
+
+                var outside = new DailyTimesheet { EmployeeDailyTimesheetValues = new List<DailyTimesheetInfo>
+                {
+                    new DailyTimesheetInfo { Day = new DateTime(2026, 12, 21), PayComponentId = "102", Value = 1, Status = "0", EmployeeId = 1002 }
+                } };
+                Assert.Equal("The day 21 Dec 2026 is outside the pay run.", Refusal<string>((c, e) => TimeSheetApi.SaveTimeSheet(303, outside, c, e)));
+
+                var approvedRows = new EmployeeTimesheetDeleteModel();
+                approvedRows.EmployeeTimesheetValueIdsToDelete.Add(1);
+                Assert.Equal("400", Call<string>((c, e) => TimeSheetApi.DeleteTimeSheet(302, approvedRows, c, e)));
+
+                var approval = new ApproveTimesheetModel();
+                approval.EmployeeCodes.Add("E1003");
+                Assert.StartsWith("Access denied.", Refusal<string>((c, e) => TimeSheetApi.ApproveTimesheet(402, approval, c, e)));
+                Assert.Equal("Not Found", Refusal<ReporteeTimesheet>((c, e) => TimeSheetApi.GetReporteeTimesheetSummary(303, "KBF", c, e)));
+            }
+        }
+
+        static string Open(AppSession s, string menuTitle)
+        {
+            var drawer = s.Device.Menu("home");
+            var row = Regex.Match(drawer, "\\[(\\d+)\\] TextView \"" + menuTitle + "\"");
+            Assert.True(row.Success, menuTitle + " is not in the drawer");
+            return s.Device.Pick("drawer_list", int.Parse(row.Groups[1].Value));
+        }
+
+        /// <summary>
+        /// The approval opens on a run of a pay group (the one chosen before, else the newest of the
+        /// first) and loads it.
+        /// </summary>
+        static void OpenApproval(AppSession s)
+        {
+            var list = Open(s, "APPROVE TIMESHEET");
+            Assert.Matches("edittextSelectPayrunApprove \"PE [^\"]+, Pay Run \\d+\"", list);
+            Assert.DoesNotContain("dialog progress", list);
+        }
+
+        /// <summary>The pay run at that place among the runs of the picker (its status headers not counted).</summary>
+        static string PickRun(AppSession s, int run)
+        {
+            s.Device.Tap("txt_select_payrun");
+            s.Device.Tap("rb_SelectPayRun#" + run);
+            return s.Device.Tap("btn_confirm_select");
+        }
+
+        /// <summary>The pay group at that place in the approval's group picker.</summary>
+        static string PickPayGroup(AppSession s, int group)
+        {
+            s.Device.Tap("edittextSelectPayGroupApprove");
+            s.Device.Tap("rbSelectPayGroup#" + group);
+            return s.Device.Tap("buttonOkDialog");
+        }
+
+        /// <summary>Types the amount on the amount dialog's keys and confirms it.</summary>
+        static void EnterAmount(AppSession s, string amount)
+        {
+            var keys = new[] { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
+            s.Device.Tap("txt_Amount");
+            s.Device.Tap("btn_clear");
+            foreach (var key in amount)
+            {
+                s.Device.Tap(key == '.' ? "btn_doublezerovalue" : "btn_" + keys[key - '0'] + "value");
+            }
+            s.Device.Dialog("positive");
+        }
+
+        /// <summary>The number of the first list row on the screen showing the text.</summary>
+        static int RowOf(string screen, string text)
+        {
+            var row = -1;
+            foreach (var line in screen.Split('\n'))
+            {
+                var number = Regex.Match(line, "^\\s*\\[(\\d+)\\]");
+                if (number.Success)
+                {
+                    row = int.Parse(number.Groups[1].Value);
+                }
+                if (row >= 0 && line.Contains(text))
+                {
+                    return row;
+                }
+            }
+            throw new Xunit.Sdk.XunitException("no row shows " + text);
+        }
+
+        /// <summary>Makes the call from this thread and waits for its answer; a failure fails the test.</summary>
+        static T Call<T>(Action<Action<T>, Func<Exception, string, bool>> call)
+        {
+            var (result, failure) = Answer(call);
+            Assert.Null(failure);
+            return result;
+        }
+
+        /// <summary>Makes the call and gives the message it fails with.</summary>
+        static string Refusal<T>(Action<Action<T>, Func<Exception, string, bool>> call)
+        {
+            var (_, failure) = Answer(call);
+            Assert.NotNull(failure);
+            return failure;
+        }
+
+        static (T, string) Answer<T>(Action<Action<T>, Func<Exception, string, bool>> call)
+        {
+            var result = default(T);
+            string failure = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                call(r => { result = r; done.Set(); }, (e, m) => { failure = m; done.Set(); return true; });
+                Assert.True(done.Wait(TimeSpan.FromSeconds(10)), "no answer came");
+            }
+            return (result, failure);
+        }
+    }
+}
