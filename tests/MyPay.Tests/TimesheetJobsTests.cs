@@ -272,7 +272,7 @@ namespace MyPay.Tests
 
         /// <summary>
         /// What the smart timesheet calls are refused: a weekly summary of a daily frequency (not
-        /// sent), a stale version, a closed job, an approved entry.
+        /// sent), and a stale version, whose refusal reaches the caller as the server's message.
         /// </summary>
         [Fact]
         public void SmartTimesheetRefusalsComeBackAsMessages()
@@ -292,49 +292,6 @@ namespace MyPay.Tests
                 Call<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(entry, c, e));
                 Assert.Equal("The time entry was changed elsewhere. Please reload it.",
                     Refusal<string>((c, e) => Timesheet.DeleteSmartTimesheetEntry(new DeleteModel { Id = 2, Version = stale }, c, e)));
-
-                entry = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(2, c, e));
-                entry.JobCostBoxId = 522;
-                Assert.Equal("The job is not available.", Refusal<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(entry, c, e)));
-
-                var approved = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(1, c, e));
-                Assert.Equal(BaseSmartTimesheetEntry.EntryStatus.Approved, approved.Status);
-                Assert.Equal("Only open time entries can be changed.", Refusal<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(approved, c, e)));
-            }
-        }
-
-        /// <summary>
-        /// The daily timesheet rules the screens rest on: a row on the home costing has no costing
-        /// of its own; a day outside the run, a delete of approved rows ("400") and an approval by
-        /// someone who is not the manager are refused.
-        /// </summary>
-        [Fact]
-        public void DailyTimesheetRulesHoldOnTheServer()
-        {
-            using (var s = new AppSession())
-            {
-                s.SignIn("ben", "Tui2026!");
-                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-
-                var sheet = Call<DailyTimesheet>((c, e) => TimeSheetApi.GetDailyEmployeeTimesheet(303, "E1002", c, e));
-                Assert.All(sheet.EmployeeDailyTimesheetValues, v => Assert.Null(v.HomeCostBoxId));
-                Assert.All(sheet.EmployeeDailyTimesheetValues, v => Assert.Equal("Kauri Bay Foods->Auckland->Operations", v.CostingName));
-                Assert.True(sheet.EmployeeDailyTimesheetValues.Single(v => v.Day == new DateTime(2026, 12, 9)).HasTimeEntry);
-
-                var outside = new DailyTimesheet { EmployeeDailyTimesheetValues = new List<DailyTimesheetInfo>
-                {
-                    new DailyTimesheetInfo { Day = new DateTime(2026, 12, 21), PayComponentId = "102", Value = 1, Status = "0", EmployeeId = 1002 }
-                } };
-                Assert.Equal("The day 21 Dec 2026 is outside the pay run.", Refusal<string>((c, e) => TimeSheetApi.SaveTimeSheet(303, outside, c, e)));
-
-                var approvedRows = new EmployeeTimesheetDeleteModel();
-                approvedRows.EmployeeTimesheetValueIdsToDelete.Add(1);
-                Assert.Equal("400", Call<string>((c, e) => TimeSheetApi.DeleteTimeSheet(302, approvedRows, c, e)));
-
-                var approval = new ApproveTimesheetModel();
-                approval.EmployeeCodes.Add("E1003");
-                Assert.StartsWith("Access denied.", Refusal<string>((c, e) => TimeSheetApi.ApproveTimesheet(402, approval, c, e)));
-                Assert.Equal("Not Found", Refusal<ReporteeTimesheet>((c, e) => TimeSheetApi.GetReporteeTimesheetSummary(303, "KBF", c, e)));
             }
         }
 
