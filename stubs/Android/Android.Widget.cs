@@ -388,6 +388,7 @@ namespace Android.Widget
     public abstract class CompoundButton : Button
     {
         bool _checked;
+        bool _broadcasting;
         IOnCheckedChangeListener _listener;
 
         protected CompoundButton(Context context) : base(context)
@@ -408,8 +409,15 @@ namespace Android.Widget
                     return;
                 }
                 _checked = value;
+                // As on Android, a change made from a listener raises no listener again.
+                if (_broadcasting)
+                {
+                    return;
+                }
+                _broadcasting = true;
                 _listener?.OnCheckedChanged(this, value);
                 CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+                _broadcasting = false;
                 if (value && this is RadioButton && Parent is RadioGroup group)
                 {
                     group.OnChildChecked(this);

@@ -129,8 +129,8 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J37: the switch registers the device for the server's pushes and removes it; a failed
-        /// registration turns the switch off without sending a removal.
+        /// J37: the switch asks for a PIN first; with one it registers the device for the server's
+        /// pushes and removes it; a failed registration turns the switch off without sending a removal.
         /// </summary>
         [Fact]
         public void ThePushSwitchRegistersAndRemovesTheDevice()
@@ -138,6 +138,17 @@ namespace MyPay.Tests
             using (var s = new AppSession())
             {
                 s.SignIn("dan", "Rimu2026!");
+                Open(s, "SETTINGS");
+                var refused = s.Device.Check("notificationSwitch", true);
+                Assert.Single(Regex.Matches(refused, "^dialog", RegexOptions.Multiline));
+                Assert.Contains("In order to receive push notifications, a PIN must first be set up.", refused);
+                var closed = s.Device.Dialog("positive");
+                Assert.Contains("notificationSwitch \"Notifications\" unchecked", closed);
+                Assert.DoesNotContain("dialog", closed);
+                Assert.Empty(HandlesOfAPushTo("dan"));
+
+                Open(s, "LOGOUT");
+                s.LogIn("dan", "Rimu2026!", "2580");
                 Assert.Contains("notificationSwitch \"Notifications\" unchecked", Open(s, "SETTINGS"));
                 Assert.Contains("notificationSwitch \"Notifications\" checked", s.Device.Check("notificationSwitch", true));
                 Assert.NotEmpty(HandlesOfAPushTo("dan"));

@@ -171,12 +171,24 @@ namespace MyPay.Tests
             }
         }
 
+        /// <summary>
+        /// Approved from the notifications list by a user with no PIN, then, with a PIN, from the
+        /// push itself.
+        /// </summary>
         [Fact]
         public void J11_ThePushsApproveLetsTheWaitingWebLoginIn()
         {
             using (var s = new AppSession())
             {
-                s.SignIn("chloe", "Wattle2026!", "9753");
+                s.SignIn("chloe", "Wattle2026!");
+                var listed = (string)JObject.Parse(AppSession.Post("/standin/weblogin?username=chloe"))["OTP"];
+                OpenDrawer(s, "NOTIFICATIONS");
+                s.Device.Pick("listViewNotifications", 0);
+                Assert.Contains("toast: Login request has been approved.", s.Device.Dialog("APPROVE"));
+                Assert.Equal("Approved", (string)JObject.Parse(AppSession.Get("/standin/weblogin/" + listed))["Status"]);
+
+                OpenDrawer(s, "LOGOUT");
+                s.LogIn("chloe", "Wattle2026!", "9753");
                 OpenDrawer(s, "SETTINGS");
                 s.Device.Check("notificationSwitch", true);
 
@@ -207,6 +219,14 @@ namespace MyPay.Tests
                 Assert.StartsWith("LoginPinActivity", s.Device.Tap("notification"));
                 Assert.StartsWith("CodeAuthenticationActivity", TapDigits(s, "2468"));
                 Assert.StartsWith("HomeActivity \"PAYSLIP\"", TapDigits(s, AppSession.Get("/standin/totp/aroha")));
+
+                // Pushes follow the user signed in now, not the one whose PIN the phone keeps.
+                OpenDrawer(s, "LOGOUT");
+                s.Device.Tap("finger_print_layout");
+                s.Device.Tap("change_login_text");
+                s.LogIn("mia", "Banksia2026!");
+                Assert.DoesNotContain("Your payslip is ready.", s.Device.Push(Payslip("aroha")));
+                Assert.Contains("notification 0: Payslip - Your payslip is ready.", s.Device.Push(Payslip("mia")));
             }
         }
 

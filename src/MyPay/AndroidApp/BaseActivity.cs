@@ -13,6 +13,7 @@ using MyPay.AndroidApp.Helper;
 using MyPay.AndroidApp.Services;
 using MyPay.Common.Model;
 using MyPay.Core.API;
+using MyPay.Core.BusinessLayer.Constants;
 using MyPay.Core.BusinessLayer.GoogleAnalytics;
 using AlertDialog = AndroidX.AppCompat.App.AlertDialog;
 
@@ -176,9 +177,16 @@ namespace MyPay.AndroidApp
 
         /// <summary>
         /// Registers this device with the push back end; onRegistered runs once it is known there.
+        /// Without a PIN set up on this phone it says so and starts nothing.
         /// </summary>
         public bool RegisterForPush(Action onRegistered, Func<Exception, string, bool> onError)
         {
+            if (!MyPayApplication.UsePin)
+            {
+                ShowAlertDialog(UIConstants.PINMustBeSetForPushDialog);
+                return false;
+            }
+
             FcmService.RegisterDevice(this, (status, args) =>
             {
                 if (status == PushRegistrationStatus.Success)

@@ -109,8 +109,9 @@ namespace MyPay.AndroidApp
             MyPaySupportActionBar.NavigationClick += (sender, e) => ToggleDrawer();
             SetupDrawer();
 
-            // The push service shows messages only while a user is logged in.
+            // The push service shows messages only for the user logged in now.
             SharedPreferencesHelper.SaveBooleanValue(this, GetString(Resource.String.isLoggedIn), true);
+            SharedPreferencesHelper.SaveStringValue(this, GetString(Resource.String.username), ApiRequest.Username);
 
             _notificationReceiver = new NotificationReceiver(this);
             LocalBroadcastManager.GetInstance(this).RegisterReceiver(_notificationReceiver, new IntentFilter(IncomingNotificationAction));

@@ -44,7 +44,7 @@ namespace MyPay.AndroidApp.Services
             // The indexer throws if "targetUsername" is missing. The same is true for "type",
             // "message", "title" and "id" below; only "data" is checked first.
             var username = message.Data["targetUsername"];
-            var loggedInUsername = SharedPreferencesHelper.ReadStringValue(this, Resources.GetString(Resource.String.usernameUpper), string.Empty);
+            var loggedInUsername = SharedPreferencesHelper.ReadStringValue(this, Resources.GetString(Resource.String.username), string.Empty);
             var isLoggedIn = SharedPreferencesHelper.ReadBooleanValue(this, GetString(Resource.String.isLoggedIn), false);
 
             // A device can stay registered for a user who has since logged out, or who is a

@@ -111,7 +111,7 @@ namespace MyPay.AndroidApp.Helper.Notifications
             var application = (MyPayApplication)_activity.ApplicationContext;
             var mfaRequest = new MfaRequest
             {
-                UserCode = application.Username,
+                UserCode = ApiRequest.Username,
                 DeviceId = application.UniqueID,
                 DeviceCode = Auth.GetDeviceCode(application.UniqueID, application.SsaToken),
                 DeviceModel = MfaHelper.GetDeviceModel(),
