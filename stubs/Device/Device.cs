@@ -329,7 +329,7 @@ namespace Stubs.Device
                     case "dialog" when id != null:
                         return Dialog(line.Trim().Substring(command.Length).Trim());
                     case "menu" when id != null:
-                        return Menu(id);
+                        return Menu(line.Trim().Substring(command.Length).Trim());
                     case "back":
                         return Back();
                     case "away":

@@ -563,8 +563,8 @@ namespace PayrollServer
         }
 
         /// <summary>
-        /// Removes the rows of the run the caller may change and that are not approved. "400"
-        /// says nothing was removed.
+        /// Removes the rows of the run the caller may change and that are not approved, with the
+        /// time entries of their days, as Save replaces them. "400" says nothing was removed.
         /// </summary>
         private static string Delete(Employee caller, PayRun run, List<string> ids)
         {
@@ -586,6 +586,7 @@ namespace PayrollServer
                 }
             }
             Api.Store.TimesheetValues.RemoveAll(rows.Contains);
+            Api.Store.SmartTimesheetEntries.RemoveAll(e => rows.Any(r => r.EmployeeId == e.EmployeeId && r.Day == e.Date));
             return rows.Count + " timesheet entries removed";
         }
 

@@ -90,7 +90,10 @@ namespace MyPay.Tests
                 Assert.StartsWith("HomeActivity \"NEW LEAVE\"", request);
                 Assert.Contains("leaveRequestLeaveType \"Annual Leave\"", request);
 
-                s.Device.Back();
+                Assert.StartsWith("HomeActivity \"MY LEAVE\"", s.Device.Back());
+                s.Device.Dialog("positive");
+                s.Device.Menu("home");
+                s.Device.Pick("drawer_list", 0);
                 s.Device.Pick("landing_fragment_viewpager", 1);
                 Assert.Contains("This leave type is unavailable. Please contact your payroll administrator for assistance.", s.Device.Tap("sickToday"));
                 s.Device.Dialog("positive");

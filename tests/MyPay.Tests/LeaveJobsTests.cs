@@ -32,6 +32,8 @@ namespace MyPay.Tests
                 Assert.Contains("leaveRequestListView 4 rows", approved);
                 Assert.Contains("\"Tue, 17 Nov 26\"", approved);
                 Assert.Contains("var_leaverequest_item_leave_amount \"1 Day\"", approved);
+                Assert.Contains("leaveRequestAmount \"1 Day\"", s.Device.Tap("leaverequest_line#1"));
+                Assert.StartsWith("HomeActivity \"MY LEAVE\"", s.Device.Back());
                 var withdrawn = Tab(s, 2);
                 Assert.Contains("leaveRequestListView 1 rows", withdrawn);
                 Assert.Contains("\"Share\" disabled", withdrawn);
@@ -191,6 +193,9 @@ namespace MyPay.Tests
                 Assert.DoesNotContain("leaveRequestApproveAllButton", pending);
 
                 Assert.Contains("\"Mon, 11 Jan 27 - Mon, 18 Jan 27\"", Tab(s, 1));
+                Assert.StartsWith("HomeActivity \"LEAVE REQUEST\"", s.Device.Tap("leaverequest_line"));
+                Assert.StartsWith("HomeActivity \"APPROVE LEAVE\"", s.Device.Back());
+                Tab(s, 1);
                 SetRange(s, new DateTime(2026, 11, 1), new DateTime(2027, 1, 31));
                 var shared = s.Device.Menu("action_share");
                 Assert.Contains("text \"Please note upcoming leave on the following date(s):\\nBen Walker\\n - Tuesday, 17 Nov 26\\n", shared);

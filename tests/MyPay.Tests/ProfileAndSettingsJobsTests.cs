@@ -91,6 +91,9 @@ namespace MyPay.Tests
                 Assert.Contains("txt_MyProfileItemContent \"Chloe\" disabled", s.Device.Tap("headertextview"));
 
                 Assert.StartsWith("HomeActivity \"EMPLOYEE INFO\"", s.Device.Menu("home"));
+                s.Device.Tap("headertextview#1");
+                s.Device.Type("txt_MyProfileItemContent#1", "027 555 0111");
+                Assert.Contains("toast: Saved successfully", s.Device.Menu("action_save"));
             }
         }
 

@@ -61,6 +61,8 @@ namespace MyPay.Tests
                 s.SignIn("dan", "Rimu2026!", "2580");
                 OpenDrawer(s, "SETTINGS");
                 s.Device.Check("touchIdSwitch", true);
+                Assert.Contains("dialog \"Sign in with fingerprint\"", OpenDrawer(s, "LOGOUT"));
+                Assert.StartsWith("HomeActivity", s.Device.Finger(true));
 
                 Assert.Contains("dialog \"Sign in with fingerprint\"", s.Restart());
                 Assert.Contains("Fingerprint not recognised", s.Device.Finger(false));

@@ -58,7 +58,7 @@ namespace MyPay.Tests
 
         /// <summary>
         /// J30: ben edits a submitted entry on his home costing, adds one with the date picker, a
-        /// costing from the dialog and a note, then deletes it.
+        /// costing from the dialog and a note, then deletes it with the time entry put on its day.
         /// </summary>
         [Fact]
         public void J30_AnEntryIsEditedAddedAndDeleted()
@@ -93,12 +93,21 @@ namespace MyPay.Tests
                 Assert.Contains("toast: Timesheet has been saved.", sheet);
                 Assert.Contains("txtTimesheetHomeCostBoxId \"Kauri Bay Foods->Auckland->Payroll\"", sheet);
 
+                // A time entry on its day goes with it, after a warning.
+                SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+                Call<string>((c, e) => Timesheet.CreateSmartTimesheetEntry(new SmartTimesheetEntryModel
+                {
+                    Date = new DateTime(2026, 12, 10), StartTime = new TimeSpan(9, 0, 0), EndTime = new TimeSpan(10, 0, 0), JobCostBoxId = 521
+                }, c, e));
+                sheet = Open(s, "MY TIMESHEET");
                 entry = s.Device.Pick("list_my_timesheet", RowOf(sheet, "Payroll"));
                 Assert.Contains("txt_Amount \"1.5\"", entry);
-                Assert.Contains("dialog \"Withdraw Timesheet\"", s.Device.Tap("btn_WithdrawTimesheetEdit"));
-                sheet = s.Device.Dialog("Yes");
+                Assert.Contains("Time entries already exist on this day. If you choose to continue they will be deleted.", s.Device.Tap("btn_WithdrawTimesheetEdit"));
+                sheet = s.Device.Dialog("OK");
                 Assert.Contains("toast: Timesheet withdrawn.", sheet);
                 Assert.DoesNotContain("Payroll", sheet);
+                var week = Call<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(new DateTime(2026, 12, 7), DisplayFrequencyType.Weekly, c, e));
+                Assert.Equal(0m, week.DailyHours[3]);
             }
         }
 

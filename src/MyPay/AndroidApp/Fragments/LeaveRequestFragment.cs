@@ -344,7 +344,8 @@ namespace MyPay.AndroidApp.Fragments
 
         private void ShowAmount()
         {
-            _amountText.Text = string.IsNullOrEmpty(_leaveRequest.Unit) ? string.Empty : $"{Amount.ToString("#,##0.####")} {_leaveRequest.Unit}";
+            _amountText.Text = string.IsNullOrEmpty(_leaveRequest.Unit) ? string.Empty
+                : new LeaveRequestInfo { Unit = _leaveRequest.Unit, LeaveDays = _leaveRequest.LeaveDays, AmountTaken = _leaveRequest.AmountTaken }.GetLeaveAmountDisplayText();
         }
 
         private void ShowBalance()

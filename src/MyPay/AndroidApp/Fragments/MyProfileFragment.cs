@@ -70,9 +70,15 @@ namespace MyPay.AndroidApp.Fragments
             ProfileAPI.GetPersonalProfile(MyPayApplication.MyPayAccessInfo.PersonalDetailsFormTemplateId, 0, DateTime.Today, CreateProfileView, HandleExceptionNoAlert);
             ReporteeProfile.GetListEmployeeReportee(MyPayApplication.MyPayAccessInfo.PersonalDetailsFormTemplateId,
                 1, SaveListEmployeeReportee, HandleExceptionNoAlert);
-            SetupMenuForToolbar(Resource.Menu.menu_save);
             _btnReportee.Click += OnReporteeClick;
             return _view;
+        }
+
+        public override void OnResume()
+        {
+            base.OnResume();
+            // Set on every resume, as the toolbar is cleared when the screen stops.
+            SetupMenuForToolbar(Resource.Menu.menu_save);
         }
 
         void SaveListEmployeeReportee(IList<EmployeeReportee> listEmployeeReportee)

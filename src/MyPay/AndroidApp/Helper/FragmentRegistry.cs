@@ -23,6 +23,14 @@ namespace MyPay.AndroidApp.Helper
                     menuTitle = "APPROVE TIMESHEET";
                     return new ApproveTimeSheetFragment();
 
+                case LeaveRequestFragment leaveRequest when leaveRequest.Arguments.GetBoolean(MyPayArgument.IsMyLeave):
+                    menuTitle = "MY LEAVE";
+                    return new MyLeaveFragment();
+
+                case LeaveRequestFragment _:
+                    menuTitle = "APPROVE LEAVE";
+                    return new ApproveLeaveFragment();
+
                 case PayrollSetupFragment _:
                     menuTitle = "HOME";
                     return new LandingPageFragment();

@@ -41,10 +41,16 @@ namespace MyPay.AndroidApp.Helper.Fingerprint
             CurrentInstance = new GoogleFingerAuthentication(activity);
         }
 
+        /// <summary>
+        /// An authentication that is running belongs to the screen that started it, which stops it
+        /// itself, so it is left running.
+        /// </summary>
         public void ReleaseFingerprint()
         {
-            CurrentInstance?.StopAuthenticate();
-            CurrentInstance = null;
+            if (CurrentInstance?.IsAuthenticating != true)
+            {
+                CurrentInstance = null;
+            }
         }
 
         /// <summary>
