@@ -1,6 +1,8 @@
 // Stand-in for the Android platform (Mono.Android): colours, bitmaps, canvas, paint, typefaces and
-// drawables. Nothing is rendered: a bitmap keeps the encoded image it was decoded from and its size.
+// drawables. Nothing is rendered: a bitmap keeps the encoded image it was decoded from and its size,
+// and a canvas keeps a line for each arc, circle, line and string drawn on it.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Android.Content.Res;
 
@@ -293,11 +295,16 @@ namespace Android.Graphics
     }
 
     /// <summary>
-    /// Draws nothing; a bitmap drawn onto an empty one hands it its image.
+    /// Draws nothing; it keeps a line for each arc, circle, line and string drawn on it, numbers
+    /// rounded, and a bitmap drawn onto an empty one hands it its image.
     /// </summary>
     public class Canvas : Java.Lang.Object
     {
         readonly Bitmap _bitmap;
+
+        public Canvas()
+        {
+        }
 
         public Canvas(Bitmap bitmap)
         {
@@ -305,6 +312,23 @@ namespace Android.Graphics
         }
 
         public virtual Matrix Matrix { get; set; }
+
+        internal List<string> Drawn { get; } = new List<string>();
+
+        public virtual void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint)
+        {
+            Drawn.Add(FormattableString.Invariant($"arc {startAngle:0}..{startAngle + sweepAngle:0}°") + (useCenter ? " to centre" : string.Empty));
+        }
+
+        public virtual void DrawCircle(float cx, float cy, float radius, Paint paint)
+        {
+            Drawn.Add(FormattableString.Invariant($"circle {cx:0},{cy:0} r{radius:0}"));
+        }
+
+        public virtual void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint)
+        {
+            Drawn.Add(FormattableString.Invariant($"line {startX:0},{startY:0}..{stopX:0},{stopY:0}"));
+        }
 
         public virtual void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
         {
@@ -317,6 +341,11 @@ namespace Android.Graphics
 
         public virtual void DrawText(Java.Lang.ICharSequence text, int start, int end, float x, float y, Paint paint)
         {
+        }
+
+        public virtual void DrawText(string text, float x, float y, Paint paint)
+        {
+            Drawn.Add("text \"" + text + "\"");
         }
     }
 
@@ -346,6 +375,8 @@ namespace Android.Graphics
 
         public virtual float StrokeWidth { get; set; }
 
+        public virtual Align TextAlign { get; set; }
+
         public virtual float TextSize { get; set; } = 12f;
 
         public virtual Typeface Typeface { get; private set; }
@@ -362,6 +393,18 @@ namespace Android.Graphics
         public virtual void SetStyle(Style style) => PaintStyle = style;
 
         public virtual Typeface SetTypeface(Typeface typeface) => Typeface = typeface;
+
+        public sealed class Align : Java.Lang.Object
+        {
+            Align(string name)
+            {
+                Name = name;
+            }
+
+            public string Name { get; }
+
+            public static Align Center { get; } = new Align("CENTER");
+        }
 
         public class FontMetricsInt : Java.Lang.Object
         {

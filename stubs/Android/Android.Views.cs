@@ -260,8 +260,6 @@ namespace Android.Views
 
         public virtual bool Clickable { get; set; }
 
-        public virtual string ContentDescription { get; set; }
-
         public virtual float Elevation { get; set; }
 
         public virtual bool Enabled { get; set; } = true;
@@ -437,6 +435,18 @@ namespace Android.Views
         public virtual void RequestLayout()
         {
         }
+
+        /// <summary>Nothing to do: the device draws the views afresh each time it shows the screen.</summary>
+        public virtual void Invalidate()
+        {
+        }
+
+        protected virtual void OnDraw(Canvas canvas)
+        {
+        }
+
+        /// <summary>For the device: the view draws itself onto the canvas.</summary>
+        internal void Draw(Canvas canvas) => OnDraw(canvas);
 
         public virtual void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using Android.App;
@@ -16,12 +17,15 @@ namespace Stubs.Device
 {
     /// <summary>
     /// The screen as text: the activity and its title, then its visible views in tree order, each
-    /// with its type, id name and state (layouts with no id are left out, their views kept), list
-    /// rows as their adapters make them and a pager's current page only; then the open dialogs
-    /// and popup menus. Commands reach the views of the top dialog, or with none the activity's.
+    /// with its type, id name and state and, under a view that draws itself, what it draws
+    /// (layouts with no id are left out, their views kept), list rows as their adapters make them
+    /// and a pager's current page only; then the open dialogs and popup menus. Commands reach the
+    /// views of the top dialog, or with none the activity's.
     /// </summary>
     internal static class ScreenText
     {
+        const int DrawnSize = 200;
+
         static readonly HashSet<Type> PlainLayouts = new HashSet<Type>
         {
             typeof(FrameLayout), typeof(LinearLayout), typeof(RelativeLayout), typeof(AbsoluteLayout), typeof(ScrollView),
@@ -147,6 +151,13 @@ namespace Stubs.Device
             {
                 text.Append(' ', depth * 2).AppendLine(line);
                 depth++;
+            }
+            if (Draws(view))
+            {
+                foreach (var drawn in Drawing(view))
+                {
+                    text.Append(' ', depth * 2).AppendLine(drawn);
+                }
             }
             if (view is AdapterView list && !(view is AbsSpinner))
             {
@@ -278,9 +289,8 @@ namespace Stubs.Device
                     shows = text.Length > 0 || textView is EditText || textView is CompoundButton;
                     break;
                 default:
-                    // A drawn view shows what it draws as its content description.
-                    state.Add(Quoted(view.ContentDescription).TrimStart());
-                    shows = !string.IsNullOrEmpty(view.ContentDescription);
+                    // A view that draws itself shows what it draws on the lines under it.
+                    shows = Draws(view);
                     break;
             }
             if (name == null && (PlainLayouts.Contains(view.GetType()) || (!shows && (view is ViewGroup || !view.Clickable))))
@@ -296,6 +306,24 @@ namespace Stubs.Device
                 state.Add("focused");
             }
             return view.GetType().Name + (name == null ? string.Empty : " " + name) + string.Concat(state.Where(s => s.Length > 0).Select(s => " " + s.TrimStart()));
+        }
+
+        static bool Draws(View view) => view.GetType().GetMethod("OnDraw", BindingFlags.Instance | BindingFlags.NonPublic).DeclaringType != typeof(View);
+
+        /// <summary>
+        /// What the view draws onto a recording canvas, one line a call, at its size; one that was
+        /// given none (the stand-in lays out no sizes) is measured to a plain square first.
+        /// </summary>
+        static IEnumerable<string> Drawing(View view)
+        {
+            if (view.Width == 0 || view.Height == 0)
+            {
+                var spec = View.MeasureSpec.MakeMeasureSpec(DrawnSize, MeasureSpecMode.AtMost);
+                view.Measure(spec, spec);
+            }
+            var canvas = new Android.Graphics.Canvas();
+            view.Draw(canvas);
+            return canvas.Drawn;
         }
 
         /// <summary>A picture the app was given, not one of its own drawables.</summary>

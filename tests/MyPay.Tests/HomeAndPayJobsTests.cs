@@ -1,3 +1,7 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace MyPay.Tests
@@ -32,7 +36,10 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J15: the days to pay day, then the last payslip and payroll setup links.</summary>
+        /// <summary>
+        /// J15: the days to pay day on the wheel, ben's fortnightly and dan's monthly, then the
+        /// last payslip and payroll setup links.
+        /// </summary>
         [Fact]
         public void ThePayPageCountsTheDaysToPayDayAndLinksOn()
         {
@@ -40,8 +47,8 @@ namespace MyPay.Tests
             {
                 var home = s.SignIn("ben", "Tui2026!");
                 Assert.StartsWith("HomeActivity \"PAY\"", home);
-                Assert.Matches("WheelView wheelView \"\\d+ of 14 days left \\(Fortnightly\\)\"", home);
                 Assert.Matches("NextPayDateTextView \"\\d\\d \\w+ \\d{4}\"", home);
+                AssertWheel(home, payDay => 14);
                 Assert.DoesNotContain("menu_balances", home);
 
                 var payslip = s.Device.Tap("viewLastPayslipButton");
@@ -51,6 +58,11 @@ namespace MyPay.Tests
 
                 Assert.StartsWith("HomeActivity \"PAY\"", s.Device.Back());
                 Assert.StartsWith("HomeActivity \"PAYROLL SETUP\"", s.Device.Tap("changePayrollSetupButton"));
+            }
+            using (var s = new AppSession())
+            {
+                // dan is paid monthly on the period's last day, so that day counts the period's days.
+                AssertWheel(s.SignIn("dan", "Rimu2026!"), payDay => payDay.Day);
             }
         }
 
@@ -72,8 +84,8 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J17: the annual leave page: its balance, a new annual leave request, sick leave the
-        /// user does not have, and the approved leave.
+        /// J17: the annual leave page: its balance with the gauge's pointer, a new annual leave
+        /// request, sick leave the user does not have, and the approved leave.
         /// </summary>
         [Fact]
         public void TheLeavePageStartsRequestsAndShowsDetails()
@@ -84,7 +96,8 @@ namespace MyPay.Tests
                 var leave = s.Device.Pick("landing_fragment_viewpager", 1);
                 Assert.Contains("leave_balance_value \"2\"", leave);
                 Assert.Contains("leave_balance_unit \"DAYS\"", leave);
-                Assert.Contains("GaugeView gauge_view \"2 of ", leave);
+                // Both dan and ben are entitled to the seeded 20 days a year.
+                AssertGaugePointer(leave, 2m / 20);
 
                 var request = s.Device.Tap("needABreak");
                 Assert.StartsWith("HomeActivity \"NEW LEAVE\"", request);
@@ -98,6 +111,13 @@ namespace MyPay.Tests
                 var details = s.Device.Tap("viewDetails");
                 Assert.StartsWith("HomeActivity \"MY LEAVE\"", details);
                 Assert.Contains("ec=MyLeave el=View details", details);
+            }
+            using (var s = new AppSession())
+            {
+                s.SignIn("ben", "Tui2026!");
+                var leave = s.Device.Pick("landing_fragment_viewpager", 1);
+                Assert.Contains("leave_balance_value \"5\"", leave);
+                AssertGaugePointer(leave, 5m / 20);
             }
         }
 
@@ -138,9 +158,9 @@ namespace MyPay.Tests
                 summary = s.Device.Tap("btnSetDateRange");
                 Assert.Contains("tv_from_to \"From 1 Nov 2026 to 30 Nov 2026\"", summary);
                 Assert.Contains("tv_total_earnings \"$5,351.56\"", summary);
-                Assert.Contains("SimplePieChart pie_chart \"24%\"", summary);
-                Assert.Contains("tv_tax_name \"PAYE\"", summary);
-                Assert.Contains("tv_tax_amount \"$1,284\"", summary);
+                // Each row's slice is its share of the earnings: $1,284 is 24% (86°), $161 is 3% (11°).
+                Assert.Matches("SimplePieChart pie_chart\\s+circle .*\\s+arc 0\\.\\.86° to centre\\s+TextView tv_tax_name \"PAYE\"\\s+TextView tv_tax_amount \"\\$1,284\"", summary);
+                Assert.Matches("SimplePieChart pie_chart\\s+circle .*\\s+arc 0\\.\\.11° to centre\\s+TextView tv_tax_name \"KiwiSaver Employee 3%\"\\s+TextView tv_tax_amount \"\\$161\"", summary);
                 Assert.DoesNotContain("ln_warning", summary);
             }
         }
@@ -302,6 +322,34 @@ namespace MyPay.Tests
                 Assert.Contains("You are currently not a KiwiSaver member.", setup);
                 Assert.Contains("Button buttonRequestChange \"Request Change\"", setup);
             }
+        }
+
+        /// <summary>
+        /// The PAY page's wheel: an arc from 0° for the days left to the pay day shown out of the
+        /// days in the period, and the days left as its number, worked out for today as the app does.
+        /// </summary>
+        static void AssertWheel(string home, Func<DateTime, int> daysInPeriod)
+        {
+            var payDay = DateTime.ParseExact(Regex.Match(home, "NextPayDateTextView \"(.+?)\"").Groups[1].Value, "dd MMMM yyyy", CultureInfo.CurrentCulture);
+            var days = daysInPeriod(payDay);
+            var daysLeft = Math.Min(Math.Max((payDay - DateTime.Today).Days, 0), days);
+            Assert.Matches($"WheelView wheelView\\s+arc 0\\.\\.{Math.Round(360.0 * daysLeft / days)}°\\s+text \"{daysLeft}\"", home);
+        }
+
+        /// <summary>
+        /// The LEAVE page's gauge: its scale over the top half (180° to 360°) and its pointer from
+        /// the centre at the balance's place on it, the entitlement standing at 96 of 100. The
+        /// pointer's angle from the scale's left end is checked to within a degree, as the drawn
+        /// ends are rounded.
+        /// </summary>
+        static void AssertGaugePointer(string leave, decimal balanceOfEntitlement)
+        {
+            var gauge = Regex.Match(leave, "GaugeView gauge_view\\s+arc 180\\.\\.360°\\s+line (-?\\d+),(-?\\d+)\\.\\.(-?\\d+),(-?\\d+)");
+            Assert.True(gauge.Success, leave);
+            var ends = gauge.Groups.Values.Skip(1).Select(g => double.Parse(g.Value)).ToArray();
+            var angle = Math.Atan2(ends[1] - ends[3], ends[0] - ends[2]) * 180 / Math.PI;
+            var expected = 1.8 * (double)Math.Round(balanceOfEntitlement * 96);
+            Assert.InRange(angle, expected - 1, expected + 1);
         }
 
         /// <summary>Logs in from the login screen and sets up the PIN 4321 when asked; returns home.</summary>

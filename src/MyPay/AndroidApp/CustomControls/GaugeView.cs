@@ -1,6 +1,7 @@
 using System;
 using Android.Animation;
 using Android.Content;
+using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -10,19 +11,20 @@ using MyPay.Core.BusinessLayer.Constants;
 namespace MyPay.AndroidApp.CustomControls
 {
     /// <summary>
-    /// Annual-leave gauge. The scale runs from 0 to 100 with the entitlement at the split value
-    /// (96), so a balance above the entitlement moves the pointer into the last part of the
-    /// scale. The state is given as the content description, e.g. "12.5 of 20 Days, pointer at
-    /// 60".
+    /// Annual-leave gauge: a half-circle scale with a pointer from its centre. The scale runs
+    /// from 0 to 100 with the entitlement at the split value (96), so a balance above the
+    /// entitlement moves the pointer into the last part of the scale.
     /// </summary>
     public class GaugeView : View
     {
         private const int ScaleEnd = 100;
         private const long AnimationDurationMillis = 1000;
+        private const float ScaleWidth = 12f;
 
+        private readonly Paint _scalePaint = new Paint(PaintFlags.AntiAlias) { Color = Color.LightGray, StrokeWidth = ScaleWidth };
+        private readonly Paint _pointerPaint = new Paint(PaintFlags.AntiAlias) { StrokeWidth = ScaleWidth / 2 };
         private decimal _balance;
         private decimal _entitlement;
-        private string _unit;
         private int _pointerPosition;
 
         public GaugeView(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -40,8 +42,6 @@ namespace MyPay.AndroidApp.CustomControls
         {
             _balance = annualLeaveInfo.Balance;
             _entitlement = annualLeaveInfo.Entitlement;
-            _unit = annualLeaveInfo.Unit;
-            ShowPointer(_pointerPosition);
         }
 
         public void MoveGaugePointer(bool animate)
@@ -79,7 +79,21 @@ namespace MyPay.AndroidApp.CustomControls
         private void ShowPointer(int position)
         {
             _pointerPosition = position;
-            ContentDescription = $"{_balance:0.##} of {_entitlement:0.##} {_unit}, pointer at {_pointerPosition}";
+            Invalidate();
+        }
+
+        /// <summary>
+        /// The scale runs clockwise over the top half, from the left at 0 to the right at 100.
+        /// </summary>
+        protected override void OnDraw(Canvas canvas)
+        {
+            var radius = Math.Min(Width, Height) / 2f - ScaleWidth / 2;
+            var centreX = Width / 2f;
+            var centreY = Height / 2f;
+            _scalePaint.SetStyle(Paint.Style.Stroke);
+            canvas.DrawArc(new RectF(centreX - radius, centreY - radius, centreX + radius, centreY + radius), 180, 180, false, _scalePaint);
+            var angle = Math.PI * (1 + (double)_pointerPosition / ScaleEnd);
+            canvas.DrawLine(centreX, centreY, centreX + radius * (float)Math.Cos(angle), centreY + radius * (float)Math.Sin(angle), _pointerPaint);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using Android.Content;
+using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -7,11 +8,12 @@ using Android.Views;
 namespace MyPay.AndroidApp.CustomControls
 {
     /// <summary>
-    /// Small pie showing one share of a whole. The share is given as the content description,
-    /// e.g. "3%".
+    /// Small pie showing one share of a whole: a circle with the share's slice.
     /// </summary>
     public class SimplePieChart : View
     {
+        private readonly Paint _wholePaint = new Paint(PaintFlags.AntiAlias) { Color = Color.LightGray };
+        private readonly Paint _sharePaint = new Paint(PaintFlags.AntiAlias) { Color = Color.Red };
         private float _percentage;
 
         public SimplePieChart(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -28,7 +30,16 @@ namespace MyPay.AndroidApp.CustomControls
         public void SetData(float percentage)
         {
             _percentage = Math.Clamp(percentage, 0f, 1f);
-            ContentDescription = (_percentage * 100f).ToString("0.#") + "%";
+            Invalidate();
+        }
+
+        protected override void OnDraw(Canvas canvas)
+        {
+            var radius = Math.Min(Width, Height) / 2f;
+            var centreX = Width / 2f;
+            var centreY = Height / 2f;
+            canvas.DrawCircle(centreX, centreY, radius, _wholePaint);
+            canvas.DrawArc(new RectF(centreX - radius, centreY - radius, centreX + radius, centreY + radius), 0, 360f * _percentage, true, _sharePaint);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using Android.Animation;
 using Android.Content;
+using Android.Graphics;
 using Android.Runtime;
 using Android.Util;
 using Android.Views;
@@ -8,14 +9,16 @@ using Android.Views;
 namespace MyPay.AndroidApp.CustomControls
 {
     /// <summary>
-    /// Pay-day wheel: the days left until pay day out of the days in the pay period. The number
-    /// shown is given as the content description, e.g. "5 of 14 days left (Fortnightly)".
+    /// Pay-day wheel: an arc for the days left until pay day out of the days in the pay period,
+    /// with the number of days left in its middle.
     /// </summary>
     public class WheelView : View
     {
         private const long AnimationDurationMillis = 1000;
+        private const float ArcWidth = 12f;
 
-        private string _payFrequency;
+        private readonly Paint _arcPaint = new Paint(PaintFlags.AntiAlias) { Color = Color.Red, StrokeWidth = ArcWidth };
+        private readonly Paint _textPaint = new Paint(PaintFlags.AntiAlias) { TextAlign = Paint.Align.Center };
         private int _daysInPeriod;
         private int _daysRemaining;
         private int _daysShown;
@@ -34,7 +37,6 @@ namespace MyPay.AndroidApp.CustomControls
         /// </summary>
         public void SetDays(string payFrequency, int daysInPeriod, int daysRemaining)
         {
-            _payFrequency = payFrequency;
             _daysInPeriod = daysInPeriod;
             _daysRemaining = Math.Min(daysRemaining, daysInPeriod);
             ShowDays(_daysRemaining);
@@ -54,7 +56,25 @@ namespace MyPay.AndroidApp.CustomControls
         private void ShowDays(int days)
         {
             _daysShown = days;
-            ContentDescription = $"{_daysShown} of {_daysInPeriod} days left ({_payFrequency})";
+            Invalidate();
+        }
+
+        /// <summary>
+        /// Nothing is drawn until the days are set.
+        /// </summary>
+        protected override void OnDraw(Canvas canvas)
+        {
+            if (_daysInPeriod == 0)
+            {
+                return;
+            }
+            var radius = Math.Min(Width, Height) / 2f - ArcWidth / 2;
+            var centreX = Width / 2f;
+            var centreY = Height / 2f;
+            _arcPaint.SetStyle(Paint.Style.Stroke);
+            canvas.DrawArc(new RectF(centreX - radius, centreY - radius, centreX + radius, centreY + radius), 0, 360f * _daysShown / _daysInPeriod, false, _arcPaint);
+            _textPaint.TextSize = radius / 2;
+            canvas.DrawText(_daysShown.ToString(), centreX, centreY + _textPaint.TextSize / 3, _textPaint);
         }
     }
 }
