@@ -1,6 +1,6 @@
 // Stand-in for the Android platform (AndroidX bindings): AppCompat activity, action bar, dialogs,
 // toolbar and popup menu; Core compat helpers, notifications and fingerprint; fragments; view
-// pager; local broadcasts; the key generator and cipher behind the fingerprint crypto object.
+// pager; local broadcasts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -1191,7 +1191,7 @@ namespace AndroidX.Core.Hardware.Fingerprint
     public sealed class FingerprintManagerCompat : Java.Lang.Object
     {
         static readonly FingerprintManagerCompat _instance = new FingerprintManagerCompat();
-        (CryptoObject Crypto, AuthenticationCallback Callback, CancellationSignal Cancel)? _pending;
+        (AuthenticationCallback Callback, CancellationSignal Cancel)? _pending;
 
         FingerprintManagerCompat()
         {
@@ -1205,7 +1205,7 @@ namespace AndroidX.Core.Hardware.Fingerprint
 
         public void Authenticate(CryptoObject crypto, int flags, CancellationSignal cancel, AuthenticationCallback callback, Handler handler)
         {
-            _pending = (crypto, callback, cancel);
+            _pending = (callback, cancel);
         }
 
         /// <summary>A finger on the reader: recognised or not; false when no authentication waits for one.</summary>
@@ -1218,7 +1218,7 @@ namespace AndroidX.Core.Hardware.Fingerprint
             if (recognised)
             {
                 _pending = null;
-                pending.Callback.OnAuthenticationSucceeded(new AuthenticationResult(pending.Crypto));
+                pending.Callback.OnAuthenticationSucceeded(new AuthenticationResult());
             }
             else
             {
@@ -1251,22 +1251,13 @@ namespace AndroidX.Core.Hardware.Fingerprint
 
         public sealed class AuthenticationResult : Java.Lang.Object
         {
-            internal AuthenticationResult(CryptoObject crypto)
+            internal AuthenticationResult()
             {
-                CryptoObject = crypto;
             }
-
-            public CryptoObject CryptoObject { get; }
         }
 
         public class CryptoObject : Java.Lang.Object
         {
-            public CryptoObject(Javax.Crypto.Cipher cipher)
-            {
-                Cipher = cipher;
-            }
-
-            public Javax.Crypto.Cipher Cipher { get; }
         }
     }
 }
@@ -1319,180 +1310,5 @@ namespace AndroidX.LocalBroadcastManager.Content
 
         /// <summary>A new process has no receivers.</summary>
         internal static void Reset() => _instance = null;
-    }
-}
-
-namespace Javax.Crypto
-{
-    public class Cipher : Java.Lang.Object
-    {
-        Cipher(string transformation)
-        {
-            Algorithm = transformation;
-        }
-
-        public string Algorithm { get; }
-
-        internal CipherMode Mode { get; private set; }
-
-        internal Java.Security.IKey Key { get; private set; }
-
-        public static Cipher GetInstance(string transformation) => new Cipher(transformation);
-
-        public void Init(CipherMode opmode, Java.Security.IKey key)
-        {
-            Mode = opmode;
-            Key = key ?? throw new ArgumentNullException(nameof(key));
-        }
-    }
-
-    public enum CipherMode
-    {
-        EncryptMode = 1,
-        DecryptMode = 2
-    }
-
-    public interface ISecretKey : Java.Security.IKey
-    {
-    }
-
-    /// <summary>
-    /// Makes random keys; with the "AndroidKeyStore" provider the key is kept under the alias of
-    /// its spec, replacing any key of that name.
-    /// </summary>
-    public class KeyGenerator : Java.Lang.Object
-    {
-        internal static readonly Dictionary<string, ISecretKey> AndroidKeyStore = new Dictionary<string, ISecretKey>();
-        readonly string _provider;
-        Java.Security.Spec.IAlgorithmParameterSpec _spec;
-
-        KeyGenerator(string algorithm, string provider)
-        {
-            Algorithm = algorithm;
-            _provider = provider;
-        }
-
-        public string Algorithm { get; }
-
-        public static KeyGenerator GetInstance(string algorithm, string provider) => new KeyGenerator(algorithm, provider);
-
-        public void Init(Java.Security.Spec.IAlgorithmParameterSpec @params) => _spec = @params;
-
-        public ISecretKey GenerateKey()
-        {
-            var key = new SecretKey(Algorithm, System.Security.Cryptography.RandomNumberGenerator.GetBytes(32));
-            if (_provider == "AndroidKeyStore" && _spec is Android.Security.Keystore.KeyGenParameterSpec spec)
-            {
-                lock (AndroidKeyStore)
-                {
-                    AndroidKeyStore[spec.KeystoreAlias] = key;
-                }
-            }
-            return key;
-        }
-
-        sealed class SecretKey : Java.Lang.Object, ISecretKey
-        {
-            internal SecretKey(string algorithm, byte[] encoded)
-            {
-                Algorithm = algorithm;
-                Encoded = encoded;
-            }
-
-            public string Algorithm { get; }
-
-            internal byte[] Encoded { get; }
-        }
-    }
-}
-
-namespace Java.Security
-{
-    public interface IKey : IJavaObject
-    {
-    }
-}
-
-namespace Java.Security.Spec
-{
-    public interface IAlgorithmParameterSpec : IJavaObject
-    {
-    }
-}
-
-namespace Android.Security.Keystore
-{
-    public static class KeyProperties
-    {
-        public const string BlockModeCbc = "CBC";
-        public const string EncryptionPaddingPkcs7 = "PKCS7Padding";
-        public const string KeyAlgorithmAes = "AES";
-    }
-
-    [Flags]
-    public enum KeyStorePurpose
-    {
-        Encrypt = 1,
-        Decrypt = 2
-    }
-
-    /// <summary>
-    /// Holds what the key is for; the stand-in's cipher does not enforce it.
-    /// </summary>
-    public sealed class KeyGenParameterSpec : Java.Lang.Object, Java.Security.Spec.IAlgorithmParameterSpec
-    {
-        KeyGenParameterSpec(string keystoreAlias, KeyStorePurpose purposes, string[] blockModes, string[] paddings, bool userAuthenticationRequired)
-        {
-            KeystoreAlias = keystoreAlias;
-            Purposes = purposes;
-            BlockModes = blockModes;
-            EncryptionPaddings = paddings;
-            IsUserAuthenticationRequired = userAuthenticationRequired;
-        }
-
-        public string KeystoreAlias { get; }
-
-        public KeyStorePurpose Purposes { get; }
-
-        public string[] BlockModes { get; }
-
-        public string[] EncryptionPaddings { get; }
-
-        public bool IsUserAuthenticationRequired { get; }
-
-        public sealed class Builder : Java.Lang.Object
-        {
-            readonly string _alias;
-            readonly KeyStorePurpose _purposes;
-            string[] _blockModes = new string[0];
-            string[] _paddings = new string[0];
-            bool _userAuthenticationRequired;
-
-            public Builder(string keystoreAlias, KeyStorePurpose purposes)
-            {
-                _alias = keystoreAlias;
-                _purposes = purposes;
-            }
-
-            public Builder SetBlockModes(params string[] blockModes)
-            {
-                _blockModes = blockModes;
-                return this;
-            }
-
-            public Builder SetEncryptionPaddings(params string[] paddings)
-            {
-                _paddings = paddings;
-                return this;
-            }
-
-            public Builder SetUserAuthenticationRequired(bool required)
-            {
-                _userAuthenticationRequired = required;
-                return this;
-            }
-
-            public KeyGenParameterSpec Build() => new KeyGenParameterSpec(_alias, _purposes, _blockModes, _paddings, _userAuthenticationRequired);
-        }
     }
 }

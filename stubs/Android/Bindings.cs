@@ -40,17 +40,6 @@ namespace Google.Android.Material.FloatingActionButton
     }
 }
 
-namespace Com.Google.Android.Material.TextField
-{
-    /// <summary>The text field layout of com.google.android.material.textfield.</summary>
-    public class TextInputLayout : LinearLayout
-    {
-        public TextInputLayout(Context context) : base(context)
-        {
-        }
-    }
-}
-
 namespace Android.Gms.Tasks
 {
     public abstract class Task : Java.Lang.Object

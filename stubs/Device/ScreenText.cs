@@ -29,7 +29,7 @@ namespace Stubs.Device
         static readonly HashSet<Type> PlainLayouts = new HashSet<Type>
         {
             typeof(FrameLayout), typeof(LinearLayout), typeof(RelativeLayout), typeof(AbsoluteLayout), typeof(ScrollView),
-            typeof(HorizontalScrollView), typeof(Com.Google.Android.Material.TextField.TextInputLayout)
+            typeof(HorizontalScrollView)
         };
 
         internal static string Print()

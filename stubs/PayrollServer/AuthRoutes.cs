@@ -215,7 +215,7 @@ namespace PayrollServer
                 {
                     OTP = RandomNumberGenerator.GetInt32(0, 1000000).ToString("D6"),
                     Username = employee.Username,
-                    Browser = Api.Query(ctx, "browser") ?? "Chrome on Windows",
+                    Browser = Api.Query(ctx, "browser") ?? "a web browser",
                     Status = "Pending",
                     Requested = DateTime.Now
                 };

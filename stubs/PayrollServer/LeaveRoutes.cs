@@ -137,7 +137,6 @@ namespace PayrollServer
                 return Api.Json(employee.LeaveBalances.Where(b => typeId == 0 || b.LeaveTypeId == typeId).Select(b => new AccruedLeave
                 {
                     LeaveTypeId = b.LeaveTypeId,
-                    AsAtDate = day,
                     Balance = Projected(employee, b, day, excludeId),
                     Unit = Api.Store.LeaveType(b.LeaveTypeId).Unit
                 }).ToList());

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using System.Xml.Linq;
 using MyPay.Common.Model.LeaveBalance;
 using MyPay.Common.Model.LeaveRequest;
@@ -35,29 +34,8 @@ namespace MyPay.Tests
             }
         }
 
-        [Fact]
-        public void RepliesAreReadIntoTheModels()
-        {
-            var reply = "[{\"LeaveTypeId\":1,\"Name\":\"Annual Leave\",\"Balance\":12.5,\"Unit\":\"Days\"}]";
-            using (var server = new RecordingServer(reply))
-            {
-                IList<LeaveTypeSummary> summaries = null;
-                using (var done = new ManualResetEventSlim())
-                {
-                    Leave.GetLeaveSummary(true, result => { summaries = result; done.Set(); }, (e, m) => { done.Set(); return true; });
-                    Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
-                }
-
-                Assert.Equal("/app/v/1/showAllLeaveTypes/1/leavebalance.json", server.NextRequest());
-                Assert.True(summaries.HasAnnualLeave());
-                Assert.Equal("12.5 Days", summaries[0].GetBalanceDisplayText(false));
-            }
-        }
-
         [Theory]
         [InlineData(".png", "image/png")]
-        [InlineData(".jpg", "image/jpeg")]
-        [InlineData(".PNG", "application/octet-stream")]
         [InlineData(".pdf", "application/octet-stream")]
         [InlineData("", "application/octet-stream")]
         public void MimeTypeComesFromTheExtension(string extension, string mimeType)

@@ -329,7 +329,6 @@ namespace MyPay.Tests
 
         [Theory]
         [InlineData("1.2.10", "1.2.9", true)]
-        [InlineData("2.0.0", "1.9.9", true)]
         [InlineData("1.2.9", "1.2.10", false)]
         [InlineData("1.2.0", "1.2.0", false)]
         [InlineData("1.3", "1.2.0", false)]

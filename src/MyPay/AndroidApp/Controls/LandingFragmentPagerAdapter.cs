@@ -39,11 +39,6 @@ namespace MyPay.AndroidApp.Controls
             return _pages[position];
         }
 
-        public override Java.Lang.ICharSequence GetPageTitleFormatted(int position)
-        {
-            return new Java.Lang.String(_pages[position].Title);
-        }
-
         /// <summary>
         /// Adds a page of type T after the others, with the given arguments.
         /// </summary>

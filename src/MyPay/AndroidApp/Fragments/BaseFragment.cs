@@ -1,6 +1,5 @@
 using System;
 using Android.Content;
-using Android.OS;
 using Android.Views;
 using AndroidX.AppCompat.Widget;
 using AndroidX.Fragment.App;
@@ -31,11 +30,6 @@ namespace MyPay.AndroidApp.Fragments
         public Toolbar MyPaySupportActionBar
         {
             get { return (Activity as HomeActivity)?.MyPaySupportActionBar; }
-        }
-
-        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
-        {
-            return base.OnCreateView(inflater, container, savedInstanceState);
         }
 
         public override void OnStop()

@@ -5,7 +5,6 @@ using Android.OS;
 using AndroidX.Core.Content;
 using AndroidX.Core.Hardware.Fingerprint;
 using Java.Lang;
-using MyPay.AndroidApp.Helper.Fingerprint.Crypto;
 
 namespace MyPay.AndroidApp.Helper.Fingerprint
 {
@@ -62,7 +61,7 @@ namespace MyPay.AndroidApp.Helper.Fingerprint
             StopAuthenticate();
             _replyHandler = replyHandler;
             _cancellationSignal = new CancellationSignal();
-            _fingerprintManager.Authenticate(CryptoObjectHelper.BuildCryptoObject(), 0, _cancellationSignal, this, null);
+            _fingerprintManager.Authenticate(null, 0, _cancellationSignal, this, null);
         }
 
         /// <summary>

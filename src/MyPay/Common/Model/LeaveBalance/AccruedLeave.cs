@@ -9,7 +9,6 @@ namespace MyPay.Common.Model.LeaveBalance
     public class AccruedLeave
     {
         public int LeaveTypeId { get; set; }
-        public DateTime AsAtDate { get; set; }
         public decimal Balance { get; set; }
         public string Unit { get; set; }
     }
