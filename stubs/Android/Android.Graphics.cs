@@ -390,6 +390,8 @@ namespace Android.Graphics
 
         public virtual ColorFilter SetColorFilter(ColorFilter filter) => ColorFilter = filter;
 
+        public virtual Style GetStyle() => PaintStyle;
+
         public virtual void SetStyle(Style style) => PaintStyle = style;
 
         public virtual Typeface SetTypeface(Typeface typeface) => Typeface = typeface;

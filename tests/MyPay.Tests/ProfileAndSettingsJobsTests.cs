@@ -84,6 +84,7 @@ namespace MyPay.Tests
                 var reportee = s.Device.Tap("headertextview#1");
                 Assert.Contains("txt_MyProfileItemContent \"ben.walker@kauribay.example\" disabled", reportee);
                 Assert.Contains("Switch swh_ToggleMyProfile unchecked disabled", reportee);
+                Assert.Contains("Switch swh_ToggleMyProfile unchecked disabled", s.Device.Tap("txt_MyProfileItemTitle#4"));
 
                 s.Device.Tap("btnReporteeDetail");
                 s.Device.Type("autocomplete_table", "Chloe Martin");
@@ -94,6 +95,8 @@ namespace MyPay.Tests
                 s.Device.Tap("headertextview#1");
                 s.Device.Type("txt_MyProfileItemContent#1", "027 555 0111");
                 Assert.Contains("toast: Saved successfully", s.Device.Menu("action_save"));
+                s.Device.Tap("headertextview");
+                Assert.DoesNotContain("dialog \"Date of birth\"", s.Device.Tap("txt_MyProfileItemTitle#3"));
             }
         }
 

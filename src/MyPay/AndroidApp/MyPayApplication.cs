@@ -391,9 +391,9 @@ namespace MyPay.AndroidApp
             _stayLoggedIn = null;
             _rememberUsername = null;
             _pinSetupPromptShown = null;
+            _touchidToken = null;
+            _preferredLandingPage = null;
 
-            // The touch ID token cache is not reset here, so it can still return the value read
-            // before clearing.
             _username = null;
             // These two are written back right after clearing, so they hold their resource
             // defaults rather than being absent; the landing page write only takes effect for the

@@ -24,6 +24,8 @@ namespace MyPay.AndroidApp
         {
             // The box spans the full line height from top to bottom, not just the glyph height.
             var fullBackgroundBounds = new RectF(x, top, (x + paint.MeasureText(text, start, end)), bottom);
+            var textStyle = paint.GetStyle();
+            var textColor = paint.Color;
             paint.SetStyle(Paint.Style.Stroke);
 
             paint.Color = new Color(ContextCompat.GetColor(_context, Resource.Color.dc_plum));
@@ -38,9 +40,11 @@ namespace MyPay.AndroidApp
             borderBounds.Bottom = fullBackgroundBounds.Bottom - (paint.StrokeWidth / 2f);
             canvas.DrawRoundRect(borderBounds, 20, 20, paint);
 
-            // Clears the stroke width before drawing the text. The paint is shared, so the colour
-            // and Stroke style set above still apply to the text.
+            // Clears the stroke width and puts back the text's own style and colour before drawing
+            // the text, as the paint is shared with the text drawn after it.
             paint.StrokeWidth = 0f;
+            paint.SetStyle(textStyle);
+            paint.Color = textColor;
             canvas.DrawText(text, start, end, x, y, paint);
         }
 

@@ -101,13 +101,15 @@ namespace MyPay.AndroidApp.CustomControls
                 // change drawable of arrow
                 HeaderTextView.SetCompoundDrawablesWithIntrinsicBounds(null, null, ContextCompat.GetDrawable(_context, Resource.Drawable.right_arrow), null);
 
-                // Hidden only after the collapse finishes, so the shrinking is visible. This
-                // handler is attached after the one from slideAnimator, so the end event reports
-                // the section as still open.
+                // Hidden only after the collapse finishes, so the shrinking is visible. The end
+                // report from slideAnimator is moved after this handler, so it sees the section
+                // hidden and reports it as closed.
+                mAnimator.AnimationEnd -= Animator_AnimationEnd;
                 mAnimator.AnimationEnd += (IntentSender, arg) => 
                 {
                     ContentLayout.Visibility = ViewStates.Gone;
                 };
+                mAnimator.AnimationEnd += Animator_AnimationEnd;
             }
         }       
 

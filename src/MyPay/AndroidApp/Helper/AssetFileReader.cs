@@ -10,11 +10,14 @@ namespace MyPay.AndroidApp.Helper
 		public static void ReadAppConfig(Context context)
 		{
 			// Throws if the App.config asset is missing or is not valid XML.
-			ConfigurationManager.ReadSettingsFromXml(XDocument.Load(context.Assets.Open("App.config")));
+			using (var stream = context.Assets.Open("App.config"))
+			{
+				ConfigurationManager.ReadSettingsFromXml(XDocument.Load(stream));
+			}
 		}
 
 		/// <summary>
-		/// Every case loads MyriadProBold.ttf, so MyriadRegular currently looks bold. A new
+		/// MyriadRegular loads MyriadProRegular.ttf; every other case loads MyriadProBold.ttf. A new
 		/// typeface is built on each call, with no caching.
 		/// </summary>
 		public static Typeface GetCustomTypeface(Context context, AssetTypeface fontType)
@@ -22,7 +25,7 @@ namespace MyPay.AndroidApp.Helper
 			switch (fontType)
 			{
 				case AssetTypeface.MyriadRegular:
-					return Typeface.CreateFromAsset(context.Assets, "fonts/MyriadProBold.ttf");
+					return Typeface.CreateFromAsset(context.Assets, "fonts/MyriadProRegular.ttf");
 
 				case AssetTypeface.MyriadBold:
 					return Typeface.CreateFromAsset(context.Assets, "fonts/MyriadProBold.ttf");

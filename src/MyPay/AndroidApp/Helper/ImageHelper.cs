@@ -279,7 +279,10 @@ namespace MyPay.AndroidApp.Helper
                 options.InJustDecodeBounds = false;
             }
 
-            return BitmapFactory.DecodeStream(new FileStream(filePath, FileMode.Open), null, options);
+            using (var stream = new FileStream(filePath, FileMode.Open))
+            {
+                return BitmapFactory.DecodeStream(stream, null, options);
+            }
         }
 
         /// <summary>

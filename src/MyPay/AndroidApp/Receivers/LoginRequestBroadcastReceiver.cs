@@ -38,10 +38,13 @@ namespace MyPay.AndroidApp.Receivers
                     OTP = otp
                 };
 
-                // Sets ApiRequest.BaseUrl through a callback. ApproveAuth is called right after
-                // without waiting for this callback, so the order of the two depends on when
-                // GetEnvironment finishes.
-                Authorize.GetEnvironment(application.Username, url => ApiRequest.BaseUrl = url, null);
+                // Failures are dropped, as a receiver has no screen to show them on; the API calls
+                // its error handler without a null check, e.g. when offline, so one is given.
+                Func<Exception, string, bool> onError = (e, message) => true;
+
+                // Sets ApiRequest.BaseUrl through a callback. GetEnvironment waits for the answer,
+                // so the URL is set before ApproveAuth below is sent.
+                Authorize.GetEnvironment(application.Username, url => ApiRequest.BaseUrl = url, onError);
 
                 var retryCounter = 0;
                 Action<MfaResponse> onApproveAuth = null;
@@ -56,17 +59,17 @@ namespace MyPay.AndroidApp.Receivers
                         {
                             retryCounter++;
                             mfaRequest.DeviceCode = Auth.GetDeviceCode(mfaRequest.DeviceId, response.Token);
-                            MFA.ApproveAuth(mfaRequest, onApproveAuth, null);
+                            MFA.ApproveAuth(mfaRequest, onApproveAuth, onError);
                         }
                     }
-                    else
+                    else if (!string.IsNullOrEmpty(response.Token))
                     {
-                        // Any other response stores its token, even when the result is false and
-                        // the token is empty.
+                        // Any other response that carries a token stores it; one without keeps the
+                        // stored token, which later device codes are made from.
                         application.SsaToken = response.Token;
                     }
                 };
-                MFA.ApproveAuth(mfaRequest, onApproveAuth, null);
+                MFA.ApproveAuth(mfaRequest, onApproveAuth, onError);
             }
         }
     }

@@ -25,6 +25,9 @@ namespace MyPay.AndroidApp.Controls.LeaveBalance
             convertView.FindViewById<TextView>(Resource.Id.LeaveAggregatedBalance_ExpanableGroupHeaderText).Text = _helper.GetGroupName(groupPosition).ToUpper();
             convertView.FindViewById<TextView>(Resource.Id.LeaveAggregatedBalance_ExpanableGroupHeaderBalance).Text = _helper.GetGroupBalanceText(groupPosition);
 
+            // A recycled header may have been hidden for another group, so it is shown again first.
+            convertView.Visibility = ViewStates.Visible;
+
             // If there are no children and there is no leave type then need to wipe f the group view
             if (GetChildrenCount(groupPosition) == 0 && !_helper.HasHeaderLeaveType())
             {

@@ -130,8 +130,8 @@ namespace MyPay.AndroidApp.Controls.LeaveRequest
                         viewHolder.ViewSelectApproveLeave.Enabled = false;
                     }
                     
-                    // Set only when the row is inflated; a recycled row keeps the warning state of
-                    // the request it first showed.
+                    // Set when the row is inflated, and again on every bind below, since a
+                    // recycled row could still show the warning state of another request.
                     if (leaveRequestRow.HasProjectedLeaveBalance
                         && leaveRequestRow.GetProjectedBalanceReducedByLeaveTaken() < 0)
                     {
@@ -170,6 +170,8 @@ namespace MyPay.AndroidApp.Controls.LeaveRequest
             if (!_isMyLeave)
             {
                 viewHolder.LeaveRequestEmployeeName.Text = _leaveRequestData[groupPosition].EmployeeName;
+                viewHolder.NegativeWarning.Visibility = leaveRequestRow.HasProjectedLeaveBalance
+                    && leaveRequestRow.GetProjectedBalanceReducedByLeaveTaken() < 0 ? ViewStates.Visible : ViewStates.Gone;
                 if (_leaveRequestStatus.Equals(LeaveStatus.Pending.ToString()))
                 {
                     var key = new KeyValuePair<int, LeaveRequestInfo>(viewHolder.GroupPosition, viewHolder.ChildObject);

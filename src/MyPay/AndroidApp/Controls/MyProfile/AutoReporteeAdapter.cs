@@ -87,9 +87,6 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                                     where i.ToLower().Contains(searchFor.Trim().ToLower())
                                     select i;
 
-                    // The adapter's match list is replaced here, and Count and GetItem read from
-                    // it.
-                    _customeAdapter._matchEmployeeReportee = matchList.ToList();
                     returnObj.Values = matchList.ToArray();
                     returnObj.Count = matchList.ToList().Count;
                 }
@@ -99,8 +96,12 @@ namespace MyPay.AndroidApp.Controls.MyProfile
 
             protected override void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results)
             {
-                // Publishing only triggers a refresh, because the match list was already swapped
-                // during filtering.
+                // The match list that Count and GetItem read is swapped here, on the UI thread,
+                // right before the refresh; a null constraint brings no values and keeps it.
+                if (results.Values.IsNotNullValue())
+                {
+                    _customeAdapter._matchEmployeeReportee = ((string[])results.Values).ToList();
+                }
                 _customeAdapter.NotifyDataSetChanged();
             }
         }

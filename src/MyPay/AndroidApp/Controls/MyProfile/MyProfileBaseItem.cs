@@ -88,9 +88,11 @@ namespace MyPay.AndroidApp.Controls.MyProfile
         private void SetReadonly()
         {
             // The row is locked when either the field itself or the whole reportee screen is
-            // read-only.
+            // read-only; the row itself is disabled too, so a tap on it reaches no picker or
+            // toggle.
             if (_controlViewModel.ReadOnly || ProfileReporteeActivity.ReadOnly)
             {
+                Enabled = false;
                 View viewToBeDisabled = ViewToBeDisabled();
                 viewToBeDisabled.Enabled = false;
                 viewToBeDisabled.Focusable = false;

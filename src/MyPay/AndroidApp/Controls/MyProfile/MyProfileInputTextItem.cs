@@ -52,9 +52,8 @@ namespace MyPay.AndroidApp.Controls.MyProfile
             }
             else if (_controlViewModel.ControlType.Equals("Text Area", StringComparison.OrdinalIgnoreCase))
             {
-                // Setting InputType to only the multi-line flag leaves no text class set; it is
-                // then made non-single-line below.
-                EditTextValue.InputType = InputTypes.TextFlagMultiLine;
+                // Plain text that takes several lines; it is then made non-single-line below.
+                EditTextValue.InputType = InputTypes.ClassText | InputTypes.TextFlagMultiLine;
                 EditTextValue.SetLines(5);
                 EditTextValue.SetMaxLines(20);
                 EditTextValue.Gravity = GravityFlags.Top;

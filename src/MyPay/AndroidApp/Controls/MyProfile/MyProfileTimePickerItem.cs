@@ -5,6 +5,7 @@ using Android.Widget;
 using AndroidX.Core.Content;
 using MyPay.Common.Model.HR;
 using System;
+using System.Globalization;
 
 namespace MyPay.AndroidApp.Controls.MyProfile
 {
@@ -40,17 +41,17 @@ namespace MyPay.AndroidApp.Controls.MyProfile
             {
                 // Parses the text shown in the field; this is the "h:mm tt" text this item writes,
                 // e.g. "2:05 PM" opens the dialog at 14:05.
-                dateStringToDateTime = Convert.ToDateTime(view.EditTextValue.Text);
+                dateStringToDateTime = Convert.ToDateTime(view.EditTextValue.Text, CultureInfo.InvariantCulture);
             }
 
             var timePickerDialog = new TimePickerDialog(_context, Resource.Style.DateTimePickerTheme, (sender, e) =>
             {
                 // Starts from DateTime's default date, so only hour and minute matter; 14 and 5
-                // format as "2:05 PM".
+                // format as "2:05 PM" whatever the device locale's AM/PM designators are.
                 DateTime dateTime = new DateTime();
                 dateTime = dateTime.AddHours(e.HourOfDay);
                 dateTime = dateTime.AddMinutes(e.Minute);
-                string date = dateTime.ToString(TimeFormat);
+                string date = dateTime.ToString(TimeFormat, CultureInfo.InvariantCulture);
                 callback(this, date, date, _controlViewModel, false);
             }, dateStringToDateTime.Hour, dateStringToDateTime.Minute, false);
 

@@ -28,21 +28,19 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                 }
 
                 // Groups with the same Name share one child list; the children of each are
-                // appended in order.
+                // appended in order. Only the first group of a name takes a position, so there is
+                // one position for each name that GetGroupCount counts.
                 if (!_dictionary.ContainsKey(model.Name))
                 {
                     _dictionary[model.Name] = new List<FormControlViewModel>();
+                    _groupDictionary[groupCount] = model;
+                    groupCount++;
                 }
 
                 foreach (FormControlViewModel child in model.Controls)
                 {
                     _dictionary[model.Name].Add(child);
                 }
-
-                // A repeated name still takes a new position, but GetGroupCount counts names, so
-                // the two counts differ when names repeat.
-                _groupDictionary[groupCount] = model;
-                groupCount++;
             }
         }
 

@@ -218,8 +218,17 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                         if (isFocusEvent)
                         {
                             // Posted so the scroll runs after the layout change above has taken
-                            // effect.
-                            _scrollView.Post(new Action(delegate () { _scrollView.SmoothScrollTo(0, clickedView.Top); }));
+                            // effect. Top is within the field's own section, so the tops of the
+                            // sections around it are added up to the scroll view.
+                            _scrollView.Post(new Action(delegate ()
+                            {
+                                var top = 0;
+                                for (var view = (View)clickedView; view != null && view != _scrollView; view = view.Parent as View)
+                                {
+                                    top += view.Top;
+                                }
+                                _scrollView.SmoothScrollTo(0, top);
+                            }));
                         }
 
                         // Each field is listed at most once; while the list is not empty, saving

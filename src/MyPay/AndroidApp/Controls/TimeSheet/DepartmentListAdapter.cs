@@ -113,9 +113,8 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
 
                         if (filteredList.IsNotNullValue())
                         {
-                            // The shown list is replaced here, on the filter's worker thread,
-                            // before PublishResults refreshes the view.
-                            _departmentAdapter._listDepartmentShow = filteredList.ToList();
+                            // The shown list is not touched on the filter's worker thread;
+                            // PublishResults puts these values in its place.
                             results.Values = filteredList.Select<ChildrenModel, Java.Lang.Object>(x => new JavaObjectWrapper(x)).ToArray();
                             results.Count = filteredList.ToList().Count;
                         }
@@ -124,7 +123,7 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
                     else
                     {
                         // An empty search restores the full original list.
-                        _departmentAdapter._listDepartmentShow = _departmentAdapter._listOriginalDepartment;
+                        results.Values = _departmentAdapter._listOriginalDepartment.Select<ChildrenModel, Java.Lang.Object>(x => new JavaObjectWrapper(x)).ToArray();
                     }
                 }
                 catch (System.Exception e)
@@ -142,6 +141,12 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
 
                 try
                 {
+                    // The shown list is swapped on the UI thread, right before the refresh, so Count
+                    // and GetView never read a list that changes under them.
+                    if (results.Values.IsNotNullValue())
+                    {
+                        _departmentAdapter._listDepartmentShow = ((Java.Lang.Object[])results.Values).Select(x => (ChildrenModel)((JavaObjectWrapper)x).Object).ToList();
+                    }
                     _departmentAdapter.NotifyDataSetChanged();
 
                     if (!string.IsNullOrEmpty(constraint.ToString()) || constraint.Length() > 0)
