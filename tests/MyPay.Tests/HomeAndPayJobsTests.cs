@@ -124,7 +124,10 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J18: the holidays of the user's country, then of another from the chip.</summary>
+        /// <summary>
+        /// J18: the holidays of the user's country, each year after the first under its separator,
+        /// then of another from the chip.
+        /// </summary>
         [Fact]
         public void PublicHolidaysOfAnotherCountry()
         {
@@ -134,6 +137,8 @@ namespace MyPay.Tests
                 var holidays = s.Device.Pick("landing_fragment_viewpager", 2);
                 Assert.Contains("toolbar_country \"NZ\"", holidays);
                 Assert.Contains("holiday_title \"Waitangi Day\"", holidays);
+                Assert.Contains("tv_next_year \"LAST YEAR\"", holidays);
+                Assert.Contains("tv_next_year \"NEXT YEAR\"", holidays);
 
                 Assert.Contains("popup menu: action_country \"Select Country\", item \"New Zealand\", item \"Australia\"", s.Device.Tap("toolbar_country"));
                 holidays = s.Device.Menu("Australia");

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Xunit;
@@ -123,7 +124,8 @@ namespace MyPay.Tests
 
         /// <summary>
         /// J26: a photo chosen in the picker is shown, saved with the request and uploaded; the
-        /// saved request fetches it from the server, and the viewer saves it to the pictures.
+        /// saved request fetches it from the server, and the viewer saves it to the pictures; after
+        /// a failed download the viewer has nothing to save.
         /// </summary>
         [Fact]
         public void J26_AnAttachmentIsUploadedViewedAndSavedToThePictures()
@@ -153,6 +155,10 @@ namespace MyPay.Tests
                 Assert.Contains("Toolbar home_toolbar \"LEAVE REQUEST\"", kept);
                 var picture = Directory.GetFiles(Path.Combine(s.DataFolder, "sdcard", "Pictures"), "DocumentFile_*.jpg").Single();
                 Assert.Equal(File.ReadAllBytes(photo), File.ReadAllBytes(picture));
+
+                AppSession.Post("/standin/reset");
+                s.Device.Tap("leaveRequestAttachment");
+                Assert.DoesNotContain("crash", s.Device.Tap("save_image_button"));
             }
         }
 
@@ -240,11 +246,12 @@ namespace MyPay.Tests
         /// <summary>
         /// The request's checks stop a save with their texts: no leave type, the start after the
         /// end, a comment of 256 characters, no days, more than the balance; the keypad takes four
-        /// decimals only.
+        /// decimals only, and its point is the decimal point on a phone set to German.
         /// </summary>
         [Fact]
         public void TheLeaveRequestChecksStopASave()
         {
+            CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
             using (var s = new AppSession())
             {
                 s.SignIn("dan", "Rimu2026!");
@@ -276,6 +283,7 @@ namespace MyPay.Tests
                 Assert.Contains("message \"Please enter the leave days\"", s.Device.Menu("action_save"));
                 s.Device.Dialog("positive");
 
+                Assert.Contains("leaveRequestAmount \"1,5 Days\"", EnterAmount(s, "1.5"));
                 EnterAmount(s, "3");
                 var balance = s.Device.Menu("action_save");
                 Assert.Contains("message \"The leave request would exceed your leave balance of 2 Days.\"", balance);

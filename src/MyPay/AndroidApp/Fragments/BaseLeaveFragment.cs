@@ -122,9 +122,10 @@ namespace MyPay.AndroidApp.Fragments
             // The listener is added before CurrentItem is set, so OnPageSelected also runs for a
             // restored tab. Each call adds this fragment again as a listener.
             _viewPager.CurrentItem = _selectedTab;
-            // This reads HomeActivity.CurrentTabPosition rather than _selectedTab; they differ
-            // when the tab came from the arguments and the pager did not fire OnPageSelected.
-            ChangeStatusShareButton(IsMyLeave, HomeActivity.CurrentTabPosition);
+            // The pager does not fire OnPageSelected for its initial item, so the tab shown is
+            // stored here too, for the share button and the share it sends.
+            HomeActivity.CurrentTabPosition = _selectedTab;
+            ChangeStatusShareButton(IsMyLeave, _selectedTab);
         }
 
         protected void SetupFirstLeavePageFragments(IList<LeaveRequestData> listLeaveRequestData)

@@ -12,7 +12,7 @@ namespace MyPay.AndroidApp.Fragments
     {
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            base.OnCreate(savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
 
             var view = inflater.Inflate(Resource.Layout.dialog_incorrect_password, container, false);
             // Feature 1 is Window.FEATURE_NO_TITLE, so the dialog shows no title bar and the

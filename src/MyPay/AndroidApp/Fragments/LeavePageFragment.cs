@@ -34,7 +34,8 @@ namespace MyPay.AndroidApp.Fragments
 
         /// <summary>
         /// These static maps outlive any one fragment and are keyed by employee name. In manager
-        /// mode they are never cleared here, so a second Add for the same name throws.
+        /// mode they are never cleared here, so the dates of a name already there are added to its
+        /// list, as for two employees of the same name.
         /// </summary>
         public static Dictionary<string, List<string>> PendingLeaveRequests { get; set; } = new Dictionary<string, List<string>>();
         public static Dictionary<string, List<string>> ApprovedLeaveRequests { get; set; } = new Dictionary<string, List<string>>();
@@ -181,7 +182,10 @@ namespace MyPay.AndroidApp.Fragments
                 dictionaryShare.Clear();
             }
 
-            dictionaryShare.Add(data.EmployeeName, listValueShare);
+            if (!dictionaryShare.TryAdd(data.EmployeeName, listValueShare))
+            {
+                dictionaryShare[data.EmployeeName].AddRange(listValueShare);
+            }
         }
 
         public static LeavePageFragment CreateLeavePageFragment(IList<LeaveRequestData> leaveRequestData, string leaveRequestStatus, bool isMyLeave)

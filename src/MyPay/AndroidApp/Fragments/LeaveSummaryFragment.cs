@@ -257,9 +257,9 @@ namespace MyPay.AndroidApp.Fragments
 
         private void CreateNewAnnualLeave()
         {
-            // Annual leave is matched by its display name, not by AnnualLeaveTypeIds as in
-            // HasAnnualLeave.
-            var annualLeaveType = _availableLeaveTypes.FirstOrDefault(leave => leave.Name == "Annual Leave");
+            // Annual leave is matched by AnnualLeaveTypeIds, as in HasAnnualLeave, whatever its
+            // display name.
+            var annualLeaveType = _availableLeaveTypes.FirstOrDefault(leave => MyPayConstants.AnnualLeaveTypeIds.Contains(leave.LeaveTypeId));
 
             var annualLeaveBalance = annualLeaveType == null
                 ? null

@@ -10,8 +10,7 @@ namespace MyPay.AndroidApp.Fragments
     {
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            // This calls base.OnCreate from inside OnCreateView, not base.OnCreateView.
-            base.OnCreate(savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
             var view = inflater.Inflate(Resource.Layout.change_password_successfully, container, false);
             // The title feature has to be requested before the dialog content is shown, which is
             // why it is set here while the view is still being built.

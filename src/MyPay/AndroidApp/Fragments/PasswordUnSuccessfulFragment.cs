@@ -10,7 +10,7 @@ namespace MyPay.AndroidApp.Fragments
     {
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            base.OnCreate(savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
             var view = inflater.Inflate(Resource.Layout.change_password_error, container, false);
             // The title feature has to be requested before the dialog content is shown.
             Dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);

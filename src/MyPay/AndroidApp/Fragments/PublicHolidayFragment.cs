@@ -144,6 +144,13 @@ namespace MyPay.AndroidApp.Fragments
             base.OnStop();
         }
 
+        public override void OnDestroy()
+        {
+            // The chip outlives this fragment, so it lets go of this fragment as its listener.
+            _tvCountry?.SetOnClickListener(null);
+            base.OnDestroy();
+        }
+
         public void OnClick(View v)
         {
             if (v.Id == Resource.Id.toolbar_country)
@@ -191,8 +198,8 @@ namespace MyPay.AndroidApp.Fragments
         }
 
         /// <summary>
-        /// A single separator view is reused for every separator row, so it carries the latest date
-        /// text set.
+        /// The separator view made last; each separator row gets a view of its own, as a view can
+        /// show in one row only.
         /// </summary>
         private View _separateItem;
         private TextView _tvNextYear;
@@ -205,8 +212,8 @@ namespace MyPay.AndroidApp.Fragments
             // Separate item
             if (item.SeparateItem)
             {
-                if (_separateItem == null) _separateItem = LayoutInflater.From(_baseActivity).Inflate(Resource.Layout.public_holiday_separate_item, null);
-                if (_tvNextYear == null) _tvNextYear = _separateItem.FindViewById<TextView>(Resource.Id.tv_next_year);
+                _separateItem = LayoutInflater.From(_baseActivity).Inflate(Resource.Layout.public_holiday_separate_item, null);
+                _tvNextYear = _separateItem.FindViewById<TextView>(Resource.Id.tv_next_year);
                 _tvNextYear.Text = item.FormattedDate;
                 return _separateItem;
             }

@@ -142,10 +142,11 @@ namespace MyPay.AndroidApp.Fragments
             {
                 SaveImageToGallery(_bitmap);
             }
-            else
+            else if (Arguments.ContainsKey(KeyImagePath))
             {
-                // Without a downloaded bitmap, the local file is copied instead. The tick count in
-                // the name keeps each save unique.
+                // Without a downloaded bitmap, the local file is copied instead; with neither, as
+                // while a download runs or after it failed, there is nothing to save. The tick
+                // count in the name keeps each save unique.
                 var tempPath = Android.OS.Environment.GetExternalStoragePublicDirectory(Android.OS
                                     .Environment.DirectoryDcim)
                                 + File.Separator + string.Format(DocumentFileName, DateTime.Now.Ticks);
@@ -188,15 +189,23 @@ namespace MyPay.AndroidApp.Fragments
             Task.Factory.StartNew(() => { ImageHelper.MakeImageFile(filePath, bitmap); })
                 .ContinueWith(task =>
                 {
-                    ImageHelper.SaveImageToGallery(Activity, filePath);
+                    // A failed write registers nothing and keeps the image shown, so the user can
+                    // try again.
+                    if (task.IsFaulted)
+                    {
+                        Activity.RunOnUiThread(() => ShowToastMessage("Unable to save image."));
+                        return;
+                    }
 
-                    // The bitmap is recycled after saving, so the fragment removes itself rather
-                    // than keep showing it.
-                    bitmap.Recycle();
-                    bitmap.Dispose();
+                    ImageHelper.SaveImageToGallery(Activity, filePath);
 
                     Activity.RunOnUiThread(() =>
                     {
+                        // The bitmap is recycled after saving, on the UI thread once the image
+                        // view no longer shows it, and the fragment removes itself.
+                        _imageView.SetImageBitmap(null);
+                        bitmap.Recycle();
+                        bitmap.Dispose();
                         SelfDestroy();
                         ShowToastMessage("Image saved.");
                     });

@@ -9,9 +9,7 @@ namespace MyPay.AndroidApp.Fragments
     {
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            // This calls OnCreate, not OnCreateView, from inside OnCreateView; moving or renaming
-            // it changes which base lifecycle step runs.
-            base.OnCreate(savedInstanceState);
+            base.OnCreateView(inflater, container, savedInstanceState);
             var customView = inflater.Inflate(Resource.Layout.what_is_mypay, container, false);
             Dialog.RequestWindowFeature(1);
             customView.FindViewById<Button>(Resource.Id.button_ok).Click += delegate

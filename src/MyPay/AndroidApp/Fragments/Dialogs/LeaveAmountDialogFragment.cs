@@ -87,10 +87,11 @@ namespace MyPay.AndroidApp.Fragments.Dialogs
         void OkClicked(object sender, DialogClickEventArgs e)
         {
             // A trailing point such as "12." is dropped before parsing; any other text that fails
-            // to parse is reported as 0.
+            // to parse is reported as 0. The keypad's point is the decimal point whatever the
+            // device's culture, so the text is parsed with the invariant culture.
             if (_leaveAmountTextView.Text.EndsWith("."))
                 _leaveAmountTextView.Text = _leaveAmountTextView.Text.Replace(".", string.Empty);
-            _listener.OnHoursDialogOkClick(this, decimal.TryParse(_leaveAmountTextView.Text, out decimal result) ? result : 0);
+            _listener.OnHoursDialogOkClick(this, decimal.TryParse(_leaveAmountTextView.Text, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal result) ? result : 0);
         }
 
         void CancelClicked(object sender, DialogClickEventArgs e)
