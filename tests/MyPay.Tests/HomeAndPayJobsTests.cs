@@ -144,7 +144,7 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J19: earnings and deductions with their shares over a chosen range.</summary>
+        /// <summary>J19: earnings and deductions with their shares over a chosen range, then a range with no pay.</summary>
         [Fact]
         public void PayrollSummaryOverAChosenRange()
         {
@@ -165,6 +165,12 @@ namespace MyPay.Tests
                 Assert.Matches("SimplePieChart pie_chart\\s+circle .*\\s+arc 0\\.\\.86° to centre\\s+TextView tv_tax_name \"PAYE\"\\s+TextView tv_tax_amount \"\\$1,284\"", summary);
                 Assert.Matches("SimplePieChart pie_chart\\s+circle .*\\s+arc 0\\.\\.11° to centre\\s+TextView tv_tax_name \"KiwiSaver Employee 3%\"\\s+TextView tv_tax_amount \"\\$161\"", summary);
                 Assert.DoesNotContain("ln_warning", summary);
+
+                s.Device.Tap("tv_from_to");
+                s.Device.Date("startDatePicker", new System.DateTime(2020, 11, 1));
+                s.Device.Pick("tabHost", 1);
+                s.Device.Date("endDatePicker", new System.DateTime(2020, 11, 30));
+                Assert.Contains("tv_total_earnings \"$0.00\"", s.Device.Tap("btnSetDateRange"));
             }
         }
 

@@ -305,12 +305,15 @@ namespace MyPay.Tests
 
         [Theory]
         [InlineData("", "Text", true, "This field is required.")]
+        [InlineData(null, "Text", true, "This field is required.")]
         [InlineData("", "Email", false, null)]
         [InlineData("mere.fraser@example.org", "Email", true, null)]
         [InlineData("a@b", "Email", false, "This field should be an e-mail address")]
         [InlineData("3000000000", "Integer", false, "The value of this field should between")]
         [InlineData("12a", "Integer", false, "Must be an integer with characters 0 - 9")]
         [InlineData("not a link", "Hyperlink", false, "Invalid URL format.")]
+        [InlineData("see notes.txt", "Hyperlink", false, "Invalid URL format.")]
+        [InlineData("https://www.example.com/leave?id=5", "Hyperlink", false, null)]
         [InlineData("$12.345", "Money", false, "Must be a monetary value")]
         [InlineData("$12.34", "Money", false, null)]
         public void ProfileFieldsAreCheckedByTheirValueType(string value, string type, bool mandatory, string message)

@@ -14,15 +14,17 @@ namespace MyPay.Tests
 {
     /// <summary>
     /// A listener on this machine that records the path and query of each request and answers
-    /// with a fixed body, so a test can see what the API layer sends. It points ApiRequest at
-    /// itself and gives the test thread a synchronisation context, as the UI thread has one.
+    /// with the next of its bodies (the last one over again), or drops the connection midway for
+    /// a null body, so a test can see what the API layer sends. It points ApiRequest at itself and
+    /// gives the test thread a synchronisation context, as the UI thread has one.
     /// </summary>
     public sealed class RecordingServer : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
+        private int _count;
         public readonly BlockingCollection<string> Requests = new BlockingCollection<string>();
 
-        public RecordingServer(string reply)
+        public RecordingServer(params string[] replies)
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
@@ -35,13 +37,21 @@ namespace MyPay.Tests
                 while (_listener.IsListening)
                 {
                     var context = await _listener.GetContextAsync();
+                    var reply = replies[Math.Min(_count++, replies.Length - 1)];
                     Requests.Add(context.Request.RawUrl);
+                    if (reply == null)
+                    {
+                        context.Response.ContentLength64 = 2;
+                        context.Response.OutputStream.Write(new byte[1], 0, 1);
+                        context.Response.Abort();
+                        continue;
+                    }
                     var body = Encoding.UTF8.GetBytes(reply);
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
             });
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            SynchronizationContext.SetSynchronizationContext(new PoolContext());
             ApiRequest.IsReachable = _ => true;
             ApiRequest.BaseUrl = $"http://127.0.0.1:{port}";
         }
@@ -56,6 +66,22 @@ namespace MyPay.Tests
         {
             _listener.Close();
             ApiRequest.BaseUrl = null;
+        }
+
+        /// <summary>
+        /// Runs what is posted on the thread pool with itself as the context there, as the UI
+        /// thread keeps its own.
+        /// </summary>
+        private sealed class PoolContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                ThreadPool.QueueUserWorkItem(_ =>
+                {
+                    SetSynchronizationContext(this);
+                    d(state);
+                });
+            }
         }
     }
 }

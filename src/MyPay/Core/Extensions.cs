@@ -332,10 +332,11 @@ namespace MyPay.Core
                 return null;
             }
 
-            // Gated by IsDate; input that passes the gate but cannot be parsed still throws.
-            if (input.IsDate())
+            // Gated by IsDate; input that passes the gate but is no real date, such as 31/02/2024,
+            // gives null.
+            if (input.IsDate() && DateTime.TryParse(input, new CultureInfo("en-NZ", true), DateTimeStyles.AssumeLocal, out var date))
             {
-                return DateTime.Parse(input, new CultureInfo("en-NZ", true), DateTimeStyles.AssumeLocal);
+                return date;
             }
 
             return null;
@@ -399,9 +400,9 @@ namespace MyPay.Core
                 type = "Text";
             }
 
-            // A null input throws here. Empty input passes unless the field is mandatory, and this
-            // check comes before any check for the type.
-            if (input.Length == 0)
+            // Null or empty input passes unless the field is mandatory, and this check comes before
+            // any check for the type.
+            if (string.IsNullOrEmpty(input))
             {
                 if (isMandatory)
                 {
@@ -642,9 +643,9 @@ namespace MyPay.Core
 
         public static bool IsDate(this string dateString)
         {
-            // The alternation is not grouped, so any one branch can match on its own; a string
-            // ending in two or four digits, or holding a "/", passes.
-            var result = Regex.IsMatch(dateString, @"^(([0-9])|([0-2][0-9])|([3][0-1]))([ +])|\/|([ +])(Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec|(([0-9])|([0-1][0-2])|([1][2])))([ +])|\/|([ +])(\d{2}$|\d{4}$)");
+            // Day, month (a number or the short name) and year, each separated by a space, a "+"
+            // or a "/".
+            var result = Regex.IsMatch(dateString, @"^(([0-9])|([0-2][0-9])|([3][0-1]))(([ +])|\/|([ +]))(Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec|(([0-9])|([0-1][0-2])|([1][2])))(([ +])|\/|([ +]))(\d{2}$|\d{4}$)");
 
             return result;
         }
@@ -723,9 +724,9 @@ namespace MyPay.Core
 
         public static bool IsHyperlink(this string input)
         {
-            // The pattern has no anchors, so a match anywhere in the input is enough, even without
-            // a scheme.
-            return Regex.IsMatch(input, @"(([\-\w]+\.)+\w{2,3}(\/[%\-\w]+(\.\w{2,})?)*(([\w\-\.\?\\\/+@&#;`~=%!]*)(\.\w{2,})?)*\/?)");
+            // The input must start with http:// or https:// and a dotted host; what follows the
+            // host is not checked.
+            return Regex.IsMatch(input, @"^(?i:https?):\/\/(([\-\w]+\.)+\w{2,3}(\/[%\-\w]+(\.\w{2,})?)*(([\w\-\.\?\\\/+@&#;`~=%!]*)(\.\w{2,})?)*\/?)");
         }
 
         public static bool IsFileName(this string input)

@@ -24,9 +24,8 @@ namespace MyPay.Core
         public IList<DeductionInfo> Deductions;
         public string DisplayTotalEarningsString()
         {
-            // With the format "#,###.##", trailing zeros are dropped and a zero total prints as
-            // "$" alone. For example, 1234.5 becomes "$1,234.5".
-            return "$" + String.Format("{0:#,###.##}", TotalEarnings);
+            // Always two decimal places, so 1234.5 becomes "$1,234.50" and zero "$0.00".
+            return "$" + String.Format("{0:#,##0.00}", TotalEarnings);
         }
     }
 
@@ -44,8 +43,8 @@ namespace MyPay.Core
         public string DisplayAmountString()
         {
             // The amount is rounded to a whole dollar, so 12.6 becomes "$13", and zero becomes
-            // "$".
-            return "$" + String.Format("{0:#,###}", Amount);
+            // "$0".
+            return "$" + String.Format("{0:#,##0}", Amount);
         }
     }
 }

@@ -204,7 +204,10 @@ namespace MyPay.Core.API
             client.DefaultRequestHeaders.Add("x-api-token", Token);
             client.DefaultRequestHeaders.Add("x-mfa-token", MfaToken);
 
-            return client.PostAsync(ApiRequest.BaseUrl + urlPath, content);
+            var task = client.PostAsync(ApiRequest.BaseUrl + urlPath, content);
+            // The reply is read in full before the task ends, so the client is disposed then.
+            task.ContinueWith(t => client.Dispose());
+            return task;
         }
 
         public static Task<System.Net.Http.HttpResponseMessage> DownloadImageFile(string url, int documentId, Func<Exception, string, bool> errorHandler)
@@ -223,7 +226,9 @@ namespace MyPay.Core.API
                 client.DefaultRequestHeaders.Add("x-api-token", Token);
                 client.DefaultRequestHeaders.Add("x-mfa-token", MfaToken);
 
-                return client.PostAsync(ApiRequest.BaseUrl + url, content);
+                var task = client.PostAsync(ApiRequest.BaseUrl + url, content);
+                task.ContinueWith(t => client.Dispose());
+                return task;
             }
             catch (Exception e)
             {
@@ -474,9 +479,8 @@ namespace MyPay.Core.API
             if (args is UploadValuesCompletedEventArgs)
             {
                 var uploadValuesCompleted = args as UploadValuesCompletedEventArgs;
-                // Upload-values responses are decoded as ASCII, so non-ASCII characters in the
-                // reply come out as '?'.
-                return Encoding.ASCII.GetString(uploadValuesCompleted.Result);
+                // Upload-values responses are decoded as UTF-8, as the service sends its JSON.
+                return Encoding.UTF8.GetString(uploadValuesCompleted.Result);
             }
 
             throw new NotSupportedException();
@@ -484,8 +488,8 @@ namespace MyPay.Core.API
 
         /// <summary>
         /// Both continuations run on the caller's synchronization context, so this must be called
-        /// from a thread that has one, such as the UI thread. The second continuation also runs on
-        /// fault, and reading t.Result there throws again inside that continuation.
+        /// from a thread that has one, such as the UI thread. The first runs only on a fault, the
+        /// second only on success.
         /// </summary>
         private static void ProcessTask<T>(Task<T> task, Action<T> callback, Func<Exception, string, bool> errorHandler)
         {
@@ -494,7 +498,7 @@ namespace MyPay.Core.API
                 TaskContinuationOptions.OnlyOnFaulted,
                 TaskScheduler.FromCurrentSynchronizationContext());
 
-            task.ContinueWith(t => callback(t.Result), TaskScheduler.FromCurrentSynchronizationContext());
+            task.ContinueWith(t => callback(t.Result), CancellationToken.None, TaskContinuationOptions.OnlyOnRanToCompletion, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public static void ProcessTasks(Task[] tasks, Action<Task[]> callback,

@@ -35,10 +35,11 @@ namespace MyPay.Core.API
                 return;
             }
 
-            // The stream from File.OpenRead is never disposed, so the file handle stays open until
-            // it is finalized.
-            var doc = XDocument.Load(File.OpenRead(AppConfigFileName));
-            ReadSettingsFromXml(doc);
+            using (var stream = File.OpenRead(AppConfigFileName))
+            {
+                var doc = XDocument.Load(stream);
+                ReadSettingsFromXml(doc);
+            }
         }
 
         /// <summary>

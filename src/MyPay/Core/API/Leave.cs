@@ -3,6 +3,7 @@ using MyPay.Common.Model.LeaveRequest;
 using MyPay.Common.Model.Summary;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -132,14 +133,13 @@ namespace MyPay.Core.API
 			if (startDate.HasValue)
 			{
 				// Dates use day-first "d/M/yyyy" without leading zeros, e.g. 5 March 2024 becomes
-				// "5/3/2024". ToString uses the current culture's date separator, so "/" is not
-				// guaranteed on every device.
-				urlParams.Add(String.Format("startdate={0}", startDate.Value.ToString("d/M/yyyy")));
+				// "5/3/2024", with "/" on every device whatever its culture.
+				urlParams.Add(String.Format("startdate={0}", startDate.Value.ToString("d/M/yyyy", CultureInfo.InvariantCulture)));
 			}
 
 			if (endDate.HasValue)
 			{
-				urlParams.Add(String.Format("enddate={0}", endDate.Value.ToString("d/M/yyyy")));
+				urlParams.Add(String.Format("enddate={0}", endDate.Value.ToString("d/M/yyyy", CultureInfo.InvariantCulture)));
 			}
 
 			// There is always at least one parameter, so the "?" prefix never produces an empty
@@ -203,7 +203,7 @@ namespace MyPay.Core.API
 							// Only a 200 response counts as success; any other status keeps the
 							// file on the returned request so the caller can show the error and
 							// retry.
-							if (uploadResult.StatusCode == System.Net.HttpStatusCode.OK)
+							if (uploadResult?.StatusCode == System.Net.HttpStatusCode.OK)
 							{
 								obj.HasLeaveDocument = true;
 								obj.AttachmentErrorMessage = null;
@@ -212,8 +212,8 @@ namespace MyPay.Core.API
 							else
 							{
 								// This stores the whole response's text, not its body, as the
-								// error message.
-								obj.AttachmentErrorMessage = uploadTask.Result.ToString();
+								// error message; with no response, the upload's fault or status.
+								obj.AttachmentErrorMessage = uploadResult?.ToString() ?? uploadTask.Exception?.GetBaseException().Message ?? uploadTask.Status.ToString();
 								obj.AttachmentFileInfo = leaveRequest.AttachmentFileInfo;
 							}
 
@@ -223,10 +223,9 @@ namespace MyPay.Core.API
 						};
 
 					// The continuation is scheduled on the context captured here, so the callback
-					// runs on the thread that handled the save response. If the upload task
-					// faults, reading t.Result throws inside the continuation and the callback is
-					// never invoked.
-					uploadTask.ContinueWith((t) => uploadTaskCompletedCallback(t.Result), TaskScheduler.FromCurrentSynchronizationContext());
+					// runs on the thread that handled the save response. An upload that faults or
+					// is cancelled passes no response, so it counts as a failed upload.
+					uploadTask.ContinueWith((t) => uploadTaskCompletedCallback(t.Status == TaskStatus.RanToCompletion ? t.Result : null), TaskScheduler.FromCurrentSynchronizationContext());
 				};
 
 				ApiRequest.PostAsync(_saveNewLeaveRequestUrl, leaveRequest, successfulCallback, errorHandler, null, ApiRequest.ApiType.MyPay);
@@ -260,7 +259,7 @@ namespace MyPay.Core.API
 
 					Action<HttpResponseMessage> uploadTaskCompletedCallback = (uploadResult) =>
 					{
-						if (uploadResult.StatusCode == System.Net.HttpStatusCode.OK)
+						if (uploadResult?.StatusCode == System.Net.HttpStatusCode.OK)
 						{
 							// On success the attachment state is cleared on the caller's own
 							// object, not on a returned copy.
@@ -271,7 +270,7 @@ namespace MyPay.Core.API
 						{
 							// On failure AttachmentFileInfo is left set, so the caller's object
 							// still holds the file for a retry.
-							leaveRequest.AttachmentErrorMessage = uploadTask.Result.ToString();
+							leaveRequest.AttachmentErrorMessage = uploadResult?.ToString() ?? uploadTask.Exception?.GetBaseException().Message ?? uploadTask.Status.ToString();
 						}
 
 						callback(obj);
@@ -279,7 +278,7 @@ namespace MyPay.Core.API
 
 					// The continuation runs on the captured synchronization context, as for a new
 					// request.
-					uploadTask.ContinueWith((t) => uploadTaskCompletedCallback(t.Result), TaskScheduler.FromCurrentSynchronizationContext());
+					uploadTask.ContinueWith((t) => uploadTaskCompletedCallback(t.Status == TaskStatus.RanToCompletion ? t.Result : null), TaskScheduler.FromCurrentSynchronizationContext());
 				};
 
 				ApiRequest.PostAsync(_updateLeaveRequestUrl, leaveRequest, successfulCallback, errorHandler, null, ApiRequest.ApiType.MyPay);
@@ -325,7 +324,7 @@ namespace MyPay.Core.API
 		/// <param name="employeeId"></param>
 		public static void GetWorkPatternByDay(DateTime startDate, DateTime endDate, Action<IList<WorkPatternByDay>> callback, Func<Exception, string, bool> errorHandler, int employeeId = 0)
 		{
-			string url = String.Format(_workPatternUrl, startDate.ToString("d/M/yyyy"), endDate.ToString("d/M/yyyy"));
+			string url = String.Format(_workPatternUrl, startDate.ToString("d/M/yyyy", CultureInfo.InvariantCulture), endDate.ToString("d/M/yyyy", CultureInfo.InvariantCulture));
 
 			// An employeeId of 0 means the current user, so the parameter is left out.
 			if (employeeId != 0)
@@ -401,7 +400,7 @@ namespace MyPay.Core.API
 		public static void GetStandardHoursPerWeekForCurrentUser(DateTime startDate, Action<StandardHoursPerWeek> successfulCallback, Func<Exception, string, bool> errorHandler)
 		{
 			// A person id of 0 is always sent here, which selects the current user.
-			string url = String.Format(_standardHoursPerWeekUrl, startDate.ToString("d/M/yyyy"), 0);
+			string url = String.Format(_standardHoursPerWeekUrl, startDate.ToString("d/M/yyyy", CultureInfo.InvariantCulture), 0);
 			ApiRequest.GetAsync<StandardHoursPerWeek>(url, successfulCallback, errorHandler, ApiRequest.ApiType.MyPay);
 		}
 	}

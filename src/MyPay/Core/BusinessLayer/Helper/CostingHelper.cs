@@ -24,7 +24,7 @@ namespace MyPay.Core.BusinessLayer.Helper
                 {
                     if (childrenModel.IsLeafCostBox)
                     {
-                        hasInactiveCostBox = hasInactiveCostBox || !childrenModel.Inactive;
+                        hasInactiveCostBox = hasInactiveCostBox || childrenModel.Inactive;
 
                         if (!childrenModel.Inactive)
                         {

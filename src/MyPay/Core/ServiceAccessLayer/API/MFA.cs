@@ -36,11 +36,11 @@ namespace MyPay.Core.ServiceAccessLayer.API
 
         /// <summary>
         /// The setup, device list and deregister calls all take the user from ApiRequest.Username,
-        /// so it must be set before they are called.
+        /// escaped for the URL, so it must be set before they are called.
         /// </summary>
         public static void GetSetup(Action<AuthSetup> callback, Func<Exception, string, bool> errorHandler)
         {
-            ApiRequest.GetAsync(string.Format(_mfaSetupUrl, ApiRequest.Username), callback, errorHandler);
+            ApiRequest.GetAsync(string.Format(_mfaSetupUrl, Uri.EscapeDataString(ApiRequest.Username)), callback, errorHandler);
         }
 
         public static void ApproveAuth(MfaRequest mfaRequest, Action<MfaResponse> callback, Func<Exception, string, bool> errorHandler)
@@ -50,7 +50,7 @@ namespace MyPay.Core.ServiceAccessLayer.API
 
         public static void GetAuthDevices(Action<AuthDevicesResponse> callback, Func<Exception, string, bool> errorHandler)
         {
-            ApiRequest.GetAsync(string.Format(_mfaAuthDevicesUrl, ApiRequest.Username), callback, errorHandler);
+            ApiRequest.GetAsync(string.Format(_mfaAuthDevicesUrl, Uri.EscapeDataString(ApiRequest.Username)), callback, errorHandler);
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace MyPay.Core.ServiceAccessLayer.API
         /// </summary>
         public static void MfaDeregisterDevice(Guid deviceId, Action<string> callback, Func<Exception, string, bool> errorHandler)
         {
-            ApiRequest.PutAsync(string.Format(_mfaDeregisterDeviceUrl, ApiRequest.Username, deviceId), callback, errorHandler);
+            ApiRequest.PutAsync(string.Format(_mfaDeregisterDeviceUrl, Uri.EscapeDataString(ApiRequest.Username), deviceId), callback, errorHandler);
         }
     }
 }
