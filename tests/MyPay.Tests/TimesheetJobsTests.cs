@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -17,7 +18,8 @@ namespace MyPay.Tests
     {
         /// <summary>
         /// J29: aroha's own timesheet opens on the newest run, the picker shows another run and
-        /// back; with an overtime entry she submits the period, then withdraws the entry.
+        /// back; with an overtime entry she submits the period, then withdraws the entry. A
+        /// service that gives no user info leaves the page blank.
         /// </summary>
         [Fact]
         public void J29_MyTimesheetPicksARunSubmitsThePeriodAndWithdraws()
@@ -25,6 +27,13 @@ namespace MyPay.Tests
             using (var s = new AppSession())
             {
                 s.SignIn("aroha", "Kowhai2026!");
+                using (new RecordingServer("null"))
+                {
+                    var blank = Open(s, "MY TIMESHEET");
+                    Assert.Contains("LinearLayout txt_timesheet_blank", blank);
+                    Assert.DoesNotContain("dialog progress", blank);
+                }
+
                 var sheet = Open(s, "MY TIMESHEET");
                 Assert.Contains("txt_select_payrun \"PE 20 Dec 2026, Pay Run 303\"", sheet);
                 Assert.Contains("list_my_timesheet 10 rows", sheet);
@@ -59,6 +68,7 @@ namespace MyPay.Tests
         /// <summary>
         /// J30: ben edits a submitted entry on his home costing, adds one with the date picker, a
         /// costing from the dialog and a note, then deletes it with the time entry put on its day.
+        /// The inactive pay type of the closed run he looked at first is no warning on this one.
         /// </summary>
         [Fact]
         public void J30_AnEntryIsEditedAddedAndDeleted()
@@ -66,7 +76,10 @@ namespace MyPay.Tests
             using (var s = new AppSession())
             {
                 s.SignIn("ben", "Tui2026!");
-                var sheet = Open(s, "MY TIMESHEET");
+                Open(s, "MY TIMESHEET");
+                Assert.Contains("\"On Call Allowance\"", PickRun(s, 1));
+                var sheet = PickRun(s, 0);
+                Assert.Contains("txt_message_submit \"Your timesheet for this period has been submitted.\"", sheet);
                 var entry = s.Device.Pick("list_my_timesheet", RowOf(sheet, "Overtime x1.5"));
                 Assert.StartsWith("HomeActivity \"My Timesheet Details\"", entry);
                 Assert.Contains("items: Kauri Bay Foods->Auckland->Operations (Home Costing)", entry);
@@ -142,7 +155,7 @@ namespace MyPay.Tests
 
         /// <summary>
         /// J32: aroha reminds the pay group whose run still has a draft; chloe gets the push and
-        /// the mail.
+        /// the mail. While a service with no pay run gives the blank page, a reminder sends nothing.
         /// </summary>
         [Fact]
         public void J32_EmployeesAreNotifiedToEnterTimesheets()
@@ -150,6 +163,13 @@ namespace MyPay.Tests
             using (var s = new AppSession())
             {
                 s.SignIn("aroha", "Kowhai2026!");
+                using (new RecordingServer("[]"))
+                {
+                    Assert.Contains("LinearLayout linearlayoutBlank", Open(s, "APPROVE TIMESHEET"));
+                    s.Device.Menu("action_notifyTimesheet");
+                    Assert.DoesNotContain("crash:", s.Device.Dialog("Yes"));
+                }
+
                 OpenApproval(s);
                 PickPayGroup(s, 1);
                 Assert.Contains("notify employees to enter their timesheets?", s.Device.Menu("action_notifyTimesheet"));
@@ -189,7 +209,7 @@ namespace MyPay.Tests
         /// <summary>
         /// The entry form's checks: a pay type, an amount, a date the picker keeps within the run,
         /// a note cut at 255 characters; what the server refuses comes back as its message or as
-        /// the form's own.
+        /// the form's own. On a phone whose numbers take a decimal comma an amount is kept as shown.
         /// </summary>
         [Fact]
         public void TheEntryFormChecksWhatItSends()
@@ -224,6 +244,20 @@ namespace MyPay.Tests
                 var duplicate = s.Device.Menu("action_save");
                 Assert.Contains("message \"A timesheet entry already exists for the same PGCP/day/costing/employee.\"", duplicate);
                 Assert.DoesNotContain("dialog progress", duplicate);
+
+                s.Device.Dialog("positive");
+                var sheet = s.Device.Back();
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+                try
+                {
+                    Assert.Contains("txt_Amount \"1,5\"", s.Device.Pick("list_my_timesheet", RowOf(sheet, "Overtime x1.5")));
+                    s.Device.Type("txt_Comment", "Stocktake and tidy");
+                    Assert.Contains("tvDetailApprovedTimesheetShowValue \"1,5\"", s.Device.Menu("action_save"));
+                }
+                finally
+                {
+                    CultureInfo.DefaultThreadCurrentCulture = null;
+                }
             }
         }
 

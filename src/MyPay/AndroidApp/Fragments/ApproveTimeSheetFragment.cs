@@ -179,7 +179,7 @@ namespace MyPay.AndroidApp.Fragments
 
         protected void GetListPayRun(IList<OnlinePayRunInfo> listOnlinePayRun)
         {
-            if (listOnlinePayRun.IsNotNullValue()) 
+            if (listOnlinePayRun.IsNotNullValue() && listOnlinePayRun.Count > 0)
             {
                 IList<OnlinePayRunInfo> inProgressData = listOnlinePayRun;
                 // Pay groups that have an unlocked "In Progress" run lose their "Pending" runs.
@@ -199,9 +199,9 @@ namespace MyPay.AndroidApp.Fragments
                 _txtSelectPayrunAprrove.Click += OnClickSelectPayRun;
 
                 GetListPayGroup(inProgressData);
-                // The list is non-null at this point, so at least one group is expected. The first
-                // group comes from the order of the first appearance of each PayGroupId in the
-                // filtered list.
+                // The list holds at least one run at this point, so there is at least one group.
+                // The first group comes from the order of the first appearance of each PayGroupId
+                // in the filtered list.
                 var firstGroup = _dictionaryPayRunByGroup.First();
                 _onlinePayRuns = new List<OnlinePayRunInfo>(firstGroup.Value);
                 var firstPayRun = _onlinePayRuns.OrderByDescending(x => x.PeriodEndDate).First();
@@ -458,6 +458,11 @@ namespace MyPay.AndroidApp.Fragments
             {
                 _companyCode = userInfo.CompanyCode;
                 API.TimeSheet.GetReporteeTimesheetSummary(int.Parse(_payrunId), _companyCode, GetListTimesheetApprove, GetListPayRunFailure);
+            }
+            else
+            {
+                ShowBlankPage(true);
+                HideProgressDialog();
             }
         }
 
@@ -726,9 +731,11 @@ namespace MyPay.AndroidApp.Fragments
             BaseActivity.ShowPrompt("Warning", message,
                                           (a, b) =>
                                           {
-                                              // _payrunId must already be set by a loaded run, or
-                                              // int.Parse throws.
-                                              NotifyEmployeesTimesheet((int.Parse(_payrunId)));
+                                              // Nothing is sent while no pay run is loaded.
+                                              if (_payrunId != null)
+                                              {
+                                                  NotifyEmployeesTimesheet((int.Parse(_payrunId)));
+                                              }
                                           },
                                           (a, b) =>
                                           {

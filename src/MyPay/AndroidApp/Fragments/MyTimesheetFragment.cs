@@ -331,11 +331,16 @@ namespace MyPay.AndroidApp.Fragments
                 _employeeId = userInfo.EmployeeId.ToString();
                 MyPay.Core.ServiceAccessLayer.API.TimeSheet.GetEmployeeOnlinePayRuns(GetListPayRun, GetListPayRunFailure);
             }
+            else
+            {
+                ShowTimesheetBlankView();
+                _actionBarMenu.FindItem(Resource.Id.menu_new).SetEnabled(false);
+            }
         }
 
         protected void GetListPayRun(IList<OnlinePayRunInfo> listOnlinePayRun)
         {
-            if (listOnlinePayRun.IsNotNullValue())
+            if (listOnlinePayRun.IsNotNullValue() && listOnlinePayRun.Count > 0)
             {
                 _onlinePayRuns = listOnlinePayRun;
                 // If any pay run is In Progress and unlocked, Pending runs are dropped from the
@@ -345,8 +350,8 @@ namespace MyPay.AndroidApp.Fragments
                     _onlinePayRuns = listOnlinePayRun.Where(x => !x.Status.Equals("Pending")).ToList();
                 }
                 _txtSelectPayRun.Click += OnClickSelectPayRun;
-                // The run with the latest period end date is selected first. First() throws if the
-                // filtered list is empty, so at least one run must be returned.
+                // The run with the latest period end date is selected first. The filter keeps at
+                // least one run, so First() finds one.
                 var onlinePayRun = _onlinePayRuns.OrderByDescending(x => x.PeriodEndDate).First();
                 _txtSelectPayRun.Text = string.Format("PE {0}, Pay Run {1}", onlinePayRun.PeriodEndDate.ToString("d MMM yyyy"), onlinePayRun.Id);
                 // Index 1 is the first real row of the picker, because the ordered list starts
@@ -358,6 +363,11 @@ namespace MyPay.AndroidApp.Fragments
                 _isLockedPayrun = onlinePayRun.Locked;
                 ShowNewButton(_statusPayrun, _isLockedPayrun);
                 MyPay.Core.ServiceAccessLayer.API.TimeSheet.GetDailyEmployeeTimesheet(int.Parse(_payrunId), _employeeCode, GetListDailyTimesheet, HandleException);
+            }
+            else
+            {
+                ShowTimesheetBlankView();
+                _actionBarMenu.FindItem(Resource.Id.menu_new).SetEnabled(false);
             }
         }
 
@@ -392,14 +402,13 @@ namespace MyPay.AndroidApp.Fragments
 
         protected void GetListDailyTimesheet(DailyTimesheet dailyTimesheetData)
         {
-            // Checking Count before the null check throws when the values list is null. The data
-            // counts as blank when there are no value rows and no leave, or when every value row
-            // is zero.
-            if ((dailyTimesheetData.EmployeeDailyTimesheetValues.Count == 0 || dailyTimesheetData.EmployeeDailyTimesheetValues.IsNullValue()) && (dailyTimesheetData.Leave.IsNullValue() || dailyTimesheetData.Leave.Count == 0))
+            // The data counts as blank when there are no value rows and no leave, or when every
+            // value row is zero, which holds too when there are no value rows.
+            if ((dailyTimesheetData.EmployeeDailyTimesheetValues.IsNullValue() || dailyTimesheetData.EmployeeDailyTimesheetValues.Count == 0) && (dailyTimesheetData.Leave.IsNullValue() || dailyTimesheetData.Leave.Count == 0))
             {
                 ShowTimesheetBlankView();
             }
-            else if (dailyTimesheetData.EmployeeDailyTimesheetValues.All(timesheet => timesheet.Value == 0))
+            else if (dailyTimesheetData.EmployeeDailyTimesheetValues.IsNullValue() || dailyTimesheetData.EmployeeDailyTimesheetValues.All(timesheet => timesheet.Value == 0))
             {
                 ShowTimesheetBlankView();
             }
@@ -441,6 +450,9 @@ namespace MyPay.AndroidApp.Fragments
         private void GetTimeSheetConfigData(string timeSheetConfigData)
         {
             _jsonTimesheetInfo = timeSheetConfigData;
+            // The inactive sets describe the run being loaded only.
+            _inactivePayComponents.Clear();
+            _inactiveCostBoxes.Clear();
             foreach (var timesheet in _listDailyTimesheet)
             {
                 // Rows that already have a display name are skipped. This covers leave rows and
@@ -511,9 +523,9 @@ namespace MyPay.AndroidApp.Fragments
             {
                 // The cost box display name is pulled from the raw config JSON with a pattern, not
                 // through the parsed object. The pattern matches a DisplayName followed directly
-                // by an Id equal to this cost box id. If there is no match, Groups[1] is empty, so
-                // the display name becomes an empty string.
-                var regex = new System.Text.RegularExpressions.Regex("\"DisplayName\":\"(((?!}).)*)\",\"Id\":" + timeSheetInfo.HomeCostBoxId, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                // by an Id equal to this cost box id, and not by a longer id that starts with it. If
+                // there is no match, Groups[1] is empty, so the display name becomes an empty string.
+                var regex = new System.Text.RegularExpressions.Regex("\"DisplayName\":\"(((?!}).)*)\",\"Id\":" + timeSheetInfo.HomeCostBoxId + "\\b", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                 var match = regex.Match(_jsonTimesheetInfo.ToString());
                 var displayName = match.Groups[1];
                 timeSheetInfo.HomeCostBoxDisplayName = displayName.ToString();
@@ -723,9 +735,9 @@ namespace MyPay.AndroidApp.Fragments
         private void SubmitAllSuccess(string message)
         {
             // After a submit, the current run is reloaded so the status message and buttons
-            // reflect the new state.
-            UpdateTimeSheetUI(int.Parse(_payrunId), _employeeCode);
+            // reflect the new state; the reload hides its own progress dialog when done.
             HideProgressDialog();
+            UpdateTimeSheetUI(int.Parse(_payrunId), _employeeCode);
         }
 
         private void CreatNewTimeSheet()

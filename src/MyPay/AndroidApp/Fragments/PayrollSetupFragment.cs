@@ -36,7 +36,8 @@ namespace MyPay.AndroidApp.Fragments
         private Button _btnRequestChange;
         private PayrollSetupExpandableLayout _payrollSetupExpandableLayout;
         private FormViewModel _payrollDetailData = new FormViewModel();
-        private string _currentCountry;
+        private string _currentCountry = string.Empty;
+        private bool _payrollDetailsLoaded;
         private IList<AccountBankDetailsModel> _listAccountBankDetails;
         private IList<GivingDetailsModel> _listGivingDetails;
         private KiwiSaverDetailsModel _kiwiSaverDetails;
@@ -68,14 +69,13 @@ namespace MyPay.AndroidApp.Fragments
 
         private void GetCountryDataSuccess(IList<CountryInfo> countries)
         {
-            // If the country list is null the chain stops here, and the progress dialog stays on
-            // screen.
+            // A null country list is taken as no default country, and the chain goes on.
             if (Core.Extensions.IsNotNullValue(countries))
             {
                 foreach (var country in countries)
                 {
                     // Only the default country sets the code. If neither New Zealand nor Australia
-                    // is the default, _currentCountry stays null.
+                    // is the default, _currentCountry stays empty.
                     if (country.Name.Equals("New Zealand") && country.Default)
                     {
                         _currentCountry = "NZ";
@@ -85,13 +85,14 @@ namespace MyPay.AndroidApp.Fragments
                         _currentCountry = "OZ";
                     }
                 }
-                Profile.GetPersonalProfile(MyPayApplication.MyPayAccessInfo.PayrollDetailsFormTemplatedId, 0, DateTime.Today, GetPayrollDetailsSuccess, LoadPayrollSetupFailure);
             }
+            Profile.GetPersonalProfile(MyPayApplication.MyPayAccessInfo.PayrollDetailsFormTemplatedId, 0, DateTime.Today, GetPayrollDetailsSuccess, LoadPayrollSetupFailure);
         }
 
         private void GetPayrollDetailsSuccess(FormViewModel formViewModel)
         {
             _payrollDetailData = formViewModel;
+            _payrollDetailsLoaded = true;
             PayrollSetup.GetBankAccountDetail(GetBankAccountDetailsSuccess, LoadPayrollSetupFailure);
         }
 
@@ -104,8 +105,8 @@ namespace MyPay.AndroidApp.Fragments
         private void GetGivingDetailsSuccess(IList<GivingDetailsModel> listGivingDetails)
         {
             _listGivingDetails = listGivingDetails;
-            // A null _currentCountry throws here. Any code other than "NZ" or "OZ" ends the chain
-            // without building the view.
+            // Any code other than "NZ" or "OZ" builds the view without KiwiSaver or
+            // superannuation.
             if (_currentCountry.Equals("NZ"))
             {
                 PayrollSetup.GetKiwisaverDetails(GetKiwisaverDetailsSuccess, LoadPayrollSetupFailure);
@@ -113,6 +114,10 @@ namespace MyPay.AndroidApp.Fragments
             else if (_currentCountry.Equals("OZ"))
             {
                 PayrollSetup.GetSuperannuationDetails(GetSuperannuationDetailsSuccess, LoadPayrollSetupFailure);
+            }
+            else
+            {
+                CreatePayrollSetupView();
             }
         }
 
@@ -169,24 +174,24 @@ namespace MyPay.AndroidApp.Fragments
             {
                 foreach (var info in resolveInfo)
                 {
-                    // Only apps whose package or activity name contains ".android.email" get a
-                    // chooser. The loop starts one for every match, and if none match, nothing
-                    // opens.
+                    // The first app whose package or activity name contains ".android.email" is
+                    // the one the chooser offers. If none match, it offers every mail app.
                     if (info.ActivityInfo.PackageName.ToLower().Contains(".android.email") || info.ActivityInfo.Name.ToLower().Contains(".android.email"))
                     {
                         emailIntent.SetPackage(info.ActivityInfo.PackageName);
-                        StartActivity(Intent.CreateChooser(emailIntent, "Send mail..."));
+                        break;
                     }
                 }
             }
+            StartActivity(Intent.CreateChooser(emailIntent, "Send mail..."));
         }
 
         public bool LoadPayrollSetupFailure(Exception ex, string result)
         {
-            // A "not permitted" error is treated as having no profile form: the chain goes on with
-            // a null form, and on to bank details. Any other error ends loading with the error
-            // dialog.
-            if (ex.Message.Contains("The current operation is not permitted"))
+            // A "not permitted" error of the profile form request is treated as having no profile
+            // form: the chain goes on with a null form, and on to bank details. Any other error
+            // ends loading with the error dialog.
+            if (!_payrollDetailsLoaded && result.Contains("The current operation is not permitted"))
             {
                 GetPayrollDetailsSuccess(null);
             }

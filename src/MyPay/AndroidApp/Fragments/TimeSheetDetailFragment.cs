@@ -640,7 +640,7 @@ namespace MyPay.AndroidApp.Fragments
             {
                 Id = _isNewTimesheet ? null : _initialTimesheet.Id,
                 PayComponentId = _spPayType.SelectedItem.Cast<PayComponent>().Id,
-                Value = string.IsNullOrEmpty(_txtAmount.Text) ? default(decimal) : decimal.Parse(_txtAmount.Text, System.Globalization.CultureInfo.InvariantCulture),
+                Value = string.IsNullOrEmpty(_txtAmount.Text) ? default(decimal) : decimal.Parse(_txtAmount.Text),
                 Day = _selectDateValue,
                 Status = _isNewTimesheet ? "0" : _initialTimesheet.Status,
                 EmployeeId = int.Parse(_employeeId),
