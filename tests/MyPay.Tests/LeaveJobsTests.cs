@@ -251,6 +251,7 @@ namespace MyPay.Tests
         [Fact]
         public void TheLeaveRequestChecksStopASave()
         {
+            var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
             using (var s = new AppSession())
             {
@@ -290,6 +291,7 @@ namespace MyPay.Tests
                 Assert.Contains("buttons: positive \"Ok\", negative \"Cancel\"", balance);
                 Assert.StartsWith("HomeActivity \"NEW LEAVE\"", s.Device.Dialog("Cancel"));
             }
+            CultureInfo.CurrentCulture = culture;
         }
 
         /// <summary>
