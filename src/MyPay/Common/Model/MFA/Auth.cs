@@ -43,10 +43,10 @@ namespace MyPay.Common.Model.MFA
         /// </summary>
         public static string GetDeviceCode(string deviceId, string token)
         {
-            var temp = new SHA1CryptoServiceProvider();
+            var sha1 = new SHA1CryptoServiceProvider();
             byte[] source = Encoding.UTF8.GetBytes(token + deviceId);
-            byte[] hash = temp.ComputeHash(source);
-            temp.Clear();
+            byte[] hash = sha1.ComputeHash(source);
+            sha1.Clear();
             return Convert.ToBase64String(hash);
         }
     }

@@ -23,7 +23,7 @@ namespace MyPay.Common.Model.Summary
         /// </summary>
         public string GetBalanceInAlternativeUnitText()
         {
-            return Unit.Equals("Weeks") && BalanceInAlternativeUnit != decimal.Zero && !AlternativeUnit.Equals(string.Empty) ? $"({@BalanceInAlternativeUnit.ToString("#,##0.00")} {AlternativeUnit})" : string.Empty;
+            return Unit.Equals("Weeks") && BalanceInAlternativeUnit != decimal.Zero && !AlternativeUnit.Equals(string.Empty) ? $"({BalanceInAlternativeUnit.ToString("#,##0.00")} {AlternativeUnit})" : string.Empty;
         }
     }
 }
