@@ -218,8 +218,8 @@ namespace MyPay.Core.API
                 // documentId 42 gives "[42]".
                 var content = new MultipartFormDataContent("----WebKitFormBoundary4nXBE1IaqDN08tNK");
 
-                var ApiDataContent = new StringContent(string.Format("[{0}]", documentId));
-                content.Add(ApiDataContent, "ApiData");
+                var apiDataContent = new StringContent(string.Format("[{0}]", documentId));
+                content.Add(apiDataContent, "ApiData");
 
                 var client = new System.Net.Http.HttpClient();
                 client.DefaultRequestHeaders.Add("x-username", Username);
@@ -294,8 +294,7 @@ namespace MyPay.Core.API
                     (sender, args) => TaskCompleted<T>(tcs, args);
                 var values = new NameValueCollection();
                 values.Add("ApiData", formData);
-                var dict = values;
-                client.UploadValuesAsync(uri, "POST", dict);
+                client.UploadValuesAsync(uri, "POST", values);
             }
             else
             {

@@ -23,12 +23,12 @@ namespace MyPay.Core.API
         }
 
        
-        public static void SetEnableTouchId(string username, bool enable, System.Action<string> callback, System.Func<System.Exception, string, bool> errorHandle)
+        public static void SetEnableTouchId(string username, bool enable, System.Action<string> callback, System.Func<System.Exception, string, bool> errorHandler)
         {
             ApiRequest.Username = username;
             // The flag goes in the query string as "?enable=true" or "?enable=false". The body is
             // empty.
-            ApiRequest.PostAsync<string>(_enableTouchIdUrl + "?enable=" + (enable ? "true" : "false"), string.Empty, callback, errorHandle);
+            ApiRequest.PostAsync<string>(_enableTouchIdUrl + "?enable=" + (enable ? "true" : "false"), string.Empty, callback, errorHandler);
         }
 
         public static void LoginWithTouchId(string username, string touchIdToken, System.Action<string> callback, System.Func<System.Exception, string, bool> errorHandler)
