@@ -189,11 +189,11 @@ namespace MyPay.Core.API
 			}
 			else
 			{
-				Action<MyPayLeaveRequest> successfulCallback = (obj) =>
+				Action<MyPayLeaveRequest> successfulCallback = (savedLeaveRequest) =>
 				{
 					// RequestId comes from the saved request returned by the server, not from the
 					// outgoing one, since a new request has no Id until it is saved.
-					var model = new { FileName = leaveRequest.AttachmentFileInfo.Name, Reference = string.Empty, Description = string.Empty, RequestId = obj.Id };
+					var model = new { FileName = leaveRequest.AttachmentFileInfo.Name, Reference = string.Empty, Description = string.Empty, RequestId = savedLeaveRequest.Id };
 					StringContent requestContent = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(model));
 
 					var uploadTask = ApiRequest.UploadImageFile(_uploadDocumentApi, leaveRequest.AttachmentFileInfo, requestContent);
@@ -205,21 +205,21 @@ namespace MyPay.Core.API
 							// retry.
 							if (uploadResult?.StatusCode == System.Net.HttpStatusCode.OK)
 							{
-								obj.HasLeaveDocument = true;
-								obj.AttachmentErrorMessage = null;
-								obj.AttachmentFileInfo = null;
+								savedLeaveRequest.HasLeaveDocument = true;
+								savedLeaveRequest.AttachmentErrorMessage = null;
+								savedLeaveRequest.AttachmentFileInfo = null;
 							}
 							else
 							{
 								// This stores the whole response's text, not its body, as the
 								// error message; with no response, the upload's fault or status.
-								obj.AttachmentErrorMessage = uploadResult?.ToString() ?? uploadTask.Exception?.GetBaseException().Message ?? uploadTask.Status.ToString();
-								obj.AttachmentFileInfo = leaveRequest.AttachmentFileInfo;
+								savedLeaveRequest.AttachmentErrorMessage = uploadResult?.ToString() ?? uploadTask.Exception?.GetBaseException().Message ?? uploadTask.Status.ToString();
+								savedLeaveRequest.AttachmentFileInfo = leaveRequest.AttachmentFileInfo;
 							}
 
 							// The caller gets the saved request whether or not the upload worked,
 							// so a failed upload must be detected through AttachmentErrorMessage.
-							callback(obj);
+							callback(savedLeaveRequest);
 						};
 
 					// The continuation is scheduled on the context captured here, so the callback
@@ -248,7 +248,7 @@ namespace MyPay.Core.API
 			}
 			else
 			{
-				Action<string> successfulCallback = (obj) =>
+				Action<string> successfulCallback = (response) =>
 				{
 					// RequestId comes from the outgoing request, since the update response is only
 					// a string.
@@ -273,7 +273,7 @@ namespace MyPay.Core.API
 							leaveRequest.AttachmentErrorMessage = uploadResult?.ToString() ?? uploadTask.Exception?.GetBaseException().Message ?? uploadTask.Status.ToString();
 						}
 
-						callback(obj);
+						callback(response);
 					};
 
 					// The continuation runs on the captured synchronization context, as for a new
