@@ -14,17 +14,17 @@ namespace MyPay.Core.BusinessLayer.Helper
         /// </summary>
         public static NumberFormatInfo GetMoneyFormat()
         {
-            var mNumberFormat = new NumberFormatInfo();
-            mNumberFormat.CurrencyDecimalDigits = 2;
-            mNumberFormat.CurrencyDecimalSeparator = ".";
-            mNumberFormat.CurrencyGroupSeparator = ",";
-            mNumberFormat.CurrencyGroupSizes = new[] { 3 };
-            mNumberFormat.CurrencySymbol = "$";
+            var numberFormat = new NumberFormatInfo();
+            numberFormat.CurrencyDecimalDigits = 2;
+            numberFormat.CurrencyDecimalSeparator = ".";
+            numberFormat.CurrencyGroupSeparator = ",";
+            numberFormat.CurrencyGroupSizes = new[] { 3 };
+            numberFormat.CurrencySymbol = "$";
 
             //http://msdn.microsoft.com/en-us/library/system.globalization.numberformatinfo.currencynegativepattern(v=vs.80).aspx
-            mNumberFormat.CurrencyNegativePattern = 1; //-$n
+            numberFormat.CurrencyNegativePattern = 1; //-$n
 
-            return mNumberFormat;
+            return numberFormat;
         }
 
         /// <summary>
@@ -32,15 +32,15 @@ namespace MyPay.Core.BusinessLayer.Helper
         /// </summary>
         public static NumberFormatInfo GetDecimalFormat()
         {
-            var mNumberFormat = new NumberFormatInfo();
-            mNumberFormat.NumberDecimalDigits = 2;
-            mNumberFormat.NumberDecimalSeparator = ".";
-            mNumberFormat.NumberGroupSeparator = ",";
-            mNumberFormat.NumberGroupSizes = new[] { 3 };
+            var numberFormat = new NumberFormatInfo();
+            numberFormat.NumberDecimalDigits = 2;
+            numberFormat.NumberDecimalSeparator = ".";
+            numberFormat.NumberGroupSeparator = ",";
+            numberFormat.NumberGroupSizes = new[] { 3 };
 
-            mNumberFormat.NumberNegativePattern = 1; //-n
+            numberFormat.NumberNegativePattern = 1; //-n
 
-            return mNumberFormat;
+            return numberFormat;
         }
     }
 }

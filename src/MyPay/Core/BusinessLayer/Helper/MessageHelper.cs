@@ -12,13 +12,13 @@ namespace MyPay.Core.BusinessLayer.Helper
         /// Example: {"Pay": {"A","B"}, "Cost": {"C"}} gives "Pay - A, B, Cost - C". Order follows
         /// how the dictionary enumerates, and an empty dictionary gives "".
         /// </summary>
-        public static string CreateInactiveWarningMessage(Dictionary<string, HashSet<string>> strings)
+        public static string CreateInactiveWarningMessage(Dictionary<string, HashSet<string>> inactiveItems)
         {
             var inactiveWarningsList = new List<string>();
                 
-            foreach (var key in strings)
+            foreach (var inactiveItem in inactiveItems)
             {
-                    inactiveWarningsList.Add(key.Key + " - " + string.Join(", ", key.Value));
+                    inactiveWarningsList.Add(inactiveItem.Key + " - " + string.Join(", ", inactiveItem.Value));
             }
 
             return string.Join(", ", inactiveWarningsList);
