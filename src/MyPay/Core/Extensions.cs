@@ -70,7 +70,7 @@ namespace MyPay.Core
 
         public static bool IsNewLeaveRequest(this MyPayLeaveRequest leaveRequest)
         {
-            return leaveRequest.Id == 0;
+            return leaveRequest.Id == MyPayConstants.NewLeaveRequestId;
         }
 
         /// <summary>
@@ -416,7 +416,7 @@ namespace MyPay.Core
 
             if (type.Equals("Text", StringComparison.InvariantCultureIgnoreCase))
             {
-                maxLength = 255;
+                maxLength = UIConstants.MaxLengthText;
                 if (input.Length > maxLength)
                 {
                     errorHandler?.Invoke("The maximum number of characters of this field is " + maxLength);
@@ -427,7 +427,7 @@ namespace MyPay.Core
 
             if (type.Equals("Hyperlink", StringComparison.InvariantCultureIgnoreCase))
             {
-                maxLength = 2083;
+                maxLength = UIConstants.MaxLengthHyperlink;
 
                 if (input.Length > maxLength)
                 {
@@ -448,7 +448,7 @@ namespace MyPay.Core
 
             if (type.Equals("Email", StringComparison.InvariantCultureIgnoreCase))
             {
-                maxLength = 255;
+                maxLength = UIConstants.MaxLengthEmail;
                 if (input.Length > maxLength)
                 {
                     errorHandler?.Invoke("The maximum number of characters of this field is " + maxLength);
@@ -472,10 +472,10 @@ namespace MyPay.Core
             {
                 if (input.IsInteger())
                 {
-                    var v = 0;
+                    var number = 0;
                     // The pattern allows any number of digits, so TryParse catches values outside
                     // the Int32 range, e.g. "3000000000".
-                    if (!int.TryParse(input, out v))
+                    if (!int.TryParse(input, out number))
                     {
                         errorHandler?.Invoke("The value of this field should between -2,147,483,648 and 2,147,483,647");
 
@@ -645,9 +645,7 @@ namespace MyPay.Core
         {
             // Day, month (a number or the short name) and year, each separated by a space, a "+"
             // or a "/".
-            var result = Regex.IsMatch(dateString, @"^(([0-9])|([0-2][0-9])|([3][0-1]))(([ +])|\/|([ +]))(Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec|(([0-9])|([0-1][0-2])|([1][2])))(([ +])|\/|([ +]))(\d{2}$|\d{4}$)");
-
-            return result;
+            return Regex.IsMatch(dateString, @"^(([0-9])|([0-2][0-9])|([3][0-1]))(([ +])|\/|([ +]))(Jan|Feb|Mar|Apr|May|Jun|Jul|Aug|Sep|Oct|Nov|Dec|(([0-9])|([0-1][0-2])|([1][2])))(([ +])|\/|([ +]))(\d{2}$|\d{4}$)");
         }
 
         public static bool IsBankAccountNumber(this string input)
