@@ -67,9 +67,9 @@ namespace MyPay.Core.ServiceAccessLayer.API
             Core.API.ApiRequest.GetAsync(string.Format(API_GET_TIMESHEET_CONFIG, payrunId.ToString()), callback, errorHandler, Core.API.ApiRequest.ApiType.MyPay);
         }
 
-        public static void SaveTimeSheet(int payrunId, DailyTimesheet dailyTimesheetInfo, Action<string> callback, Func<Exception, string, bool> errorHandler)
+        public static void SaveTimeSheet(int payrunId, DailyTimesheet dailyTimesheet, Action<string> callback, Func<Exception, string, bool> errorHandler)
         {
-            Core.API.ApiRequest.PostAsync(string.Format(API_SAVE_TIMESHEET, payrunId.ToString()), dailyTimesheetInfo, callback, errorHandler, null, Core.API.ApiRequest.ApiType.MyPay);
+            Core.API.ApiRequest.PostAsync(string.Format(API_SAVE_TIMESHEET, payrunId.ToString()), dailyTimesheet, callback, errorHandler, null, Core.API.ApiRequest.ApiType.MyPay);
         }
 
         /// <summary>

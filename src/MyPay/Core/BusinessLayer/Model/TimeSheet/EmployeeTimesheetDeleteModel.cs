@@ -15,7 +15,7 @@ namespace MyPay.Core.BusinessLayer.Model.TimeSheet
         /// </summary>
         public EmployeeTimesheetDeleteModel()
         {
-            EmployeeTimesheetValueIdsToDelete = new List<int>(); ;
+            EmployeeTimesheetValueIdsToDelete = new List<int>();
         }
     }
 }
