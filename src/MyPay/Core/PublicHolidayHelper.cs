@@ -26,7 +26,7 @@ namespace MyPay.Core
             }
         }
 
-        public int NearestEventInThePastIndex { get; set; }
+        public int NearestUpcomingEventIndex { get; set; }
 
         public PublicHolidayHelper()
         {
@@ -38,7 +38,7 @@ namespace MyPay.Core
         /// </summary>
         private void SetupList(IList<PublicHolidayInfo> publicHolidays)
         {
-            NearestEventInThePastIndex = -1;
+            NearestUpcomingEventIndex = -1;
             _publicHolidays = new List<PublicHolidayInfo>();
 
             // An empty input leaves an empty list and an index of -1, meaning no upcoming holiday.
@@ -68,14 +68,14 @@ namespace MyPay.Core
                 {
                     // The first holiday that is not passed is the closest one. Later holidays on
                     // the same calendar day are flagged as closest too, so ties all show.
-                    if (NearestEventInThePastIndex == -1)
+                    if (NearestUpcomingEventIndex == -1)
                     {
-                        NearestEventInThePastIndex = i;
+                        NearestUpcomingEventIndex = i;
                         item.IsClosestEvent = true;
                     }
                     else
                     {
-                        if (sortedholidaysList[NearestEventInThePastIndex].Date.Date == item.Date.Date)
+                        if (sortedholidaysList[NearestUpcomingEventIndex].Date.Date == item.Date.Date)
                         {
                             item.IsClosestEvent = true;
                         }
@@ -83,7 +83,7 @@ namespace MyPay.Core
                 }
 
                 // The counter keeps pace with sortedholidaysList, not with _publicHolidays, so
-                // NearestEventInThePastIndex points into the sorted list, which does not include
+                // NearestUpcomingEventIndex points into the sorted list, which does not include
                 // separator rows.
                 i++;
 

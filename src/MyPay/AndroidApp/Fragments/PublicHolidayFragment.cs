@@ -60,7 +60,7 @@ namespace MyPay.AndroidApp.Fragments
             _listview.Divider = null;
             // Scrolls so the most recent past holiday is at the top, leaving upcoming ones just
             // below it.
-            _listview.SetSelection(phHelper.NearestEventInThePastIndex);
+            _listview.SetSelection(phHelper.NearestUpcomingEventIndex);
 
             HideProgressDialog();
         }
