@@ -101,7 +101,7 @@ namespace MyPay.AndroidApp.Helper
             int order = 0;
             while (length >= 1024 && ++order < sizes.Length)
             {
-                length = (float)length / 1024;
+                length = length / 1024;
             }
 
             // A fixed culture keeps '.' as the decimal separator whatever the device locale is.
@@ -298,8 +298,7 @@ namespace MyPay.AndroidApp.Helper
             using (var stream = new MemoryStream())
             {
                 bitmap.Compress(Bitmap.CompressFormat.Jpeg, 100, stream);
-                var bitmapData = stream.ToArray();
-                return bitmapData;
+                return stream.ToArray();
             }
         }
 
@@ -320,30 +319,30 @@ namespace MyPay.AndroidApp.Helper
 		{
 			Bitmap originalBitmap = ImageHelper.DecodeBitmapFromFile(path, true);
 
-			int w = originalBitmap.Height;
-			Bitmap grayScaleBitmap = Bitmap.CreateBitmap(originalBitmap.Width, w, Bitmap.Config.Argb8888);
-			Canvas c = new Canvas(grayScaleBitmap);
+			int height = originalBitmap.Height;
+			Bitmap grayScaleBitmap = Bitmap.CreateBitmap(originalBitmap.Width, height, Bitmap.Config.Argb8888);
+			Canvas canvas = new Canvas(grayScaleBitmap);
 			Paint paint = new Paint();
 			ColorMatrix colorMatrix = new ColorMatrix();
 			// Saturation 0 reduces every pixel to its luminance.
 			colorMatrix.SetSaturation(0);
 			ColorMatrixColorFilter colorMatrixColorFilter = new ColorMatrixColorFilter(colorMatrix);
 			paint.SetColorFilter(colorMatrixColorFilter);
-			c.DrawBitmap(originalBitmap, 0, 0, paint);
+			canvas.DrawBitmap(originalBitmap, 0, 0, paint);
 			ImageHelper.MakeImageFile(ImageHelper.GrayScaleImageFilePath, grayScaleBitmap);
 
 			// Recycled only after drawing, since the canvas reads from it.
 			originalBitmap.Recycle();
 			paint.Dispose();
-			c.Dispose();
+			canvas.Dispose();
 		}
 
         /// <summary>
         /// Resize file larger than 10mb
         /// </summary>
-        /// <param name="c">Context to open file stream</param>
+        /// <param name="context">Context to open file stream</param>
         /// <param name="filePath">image file path</param>
-        public static void ResizeImageFile(Context c, string filePath)
+        public static void ResizeImageFile(Context context, string filePath)
         {
             try
             {

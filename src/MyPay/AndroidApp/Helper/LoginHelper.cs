@@ -173,7 +173,7 @@ namespace MyPay.AndroidApp.Helper
 				// straight to OnAuthenticated.
 				if (response.Result == false && !string.IsNullOrEmpty(response.Token))
 				{
-					if (retryCounter < 3)
+					if (retryCounter < Core.ServiceAccessLayer.API.MFA.MAX_RETRY_COUNT)
 					{
 						retryCounter++;
 						auth.DeviceCode = Auth.GetDeviceCode(auth.DeviceId, response.Token);
