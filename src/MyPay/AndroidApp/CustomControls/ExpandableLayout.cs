@@ -71,7 +71,7 @@ namespace MyPay.AndroidApp.CustomControls
             HeaderTextView.SetOnClickListener(this);
         }
 
-        public void OnClick(View v1)
+        public void OnClick(View v)
         {
             if (ContentLayout.Visibility.Equals(ViewStates.Gone))
             {
@@ -85,8 +85,8 @@ namespace MyPay.AndroidApp.CustomControls
                 int heightSpec = MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
                 ContentLayout.Measure(widthSpec, heightSpec);
 
-                ValueAnimator mAnimator = slideAnimator(0, ContentLayout.MeasuredHeight);
-                mAnimator.Start();
+                ValueAnimator animator = slideAnimator(0, ContentLayout.MeasuredHeight);
+                animator.Start();
 
                 // change drawable of arrow            
                 HeaderTextView.SetCompoundDrawablesWithIntrinsicBounds(null, null, ContextCompat.GetDrawable(_context, Resource.Drawable.down_arrow), null);
@@ -95,8 +95,8 @@ namespace MyPay.AndroidApp.CustomControls
             {
                 // Collapses from the current on-screen height.
                 int finalHeight = ContentLayout.Height;
-                ValueAnimator mAnimator = slideAnimator(finalHeight, 0);
-                mAnimator.Start();
+                ValueAnimator animator = slideAnimator(finalHeight, 0);
+                animator.Start();
 
                 // change drawable of arrow
                 HeaderTextView.SetCompoundDrawablesWithIntrinsicBounds(null, null, ContextCompat.GetDrawable(_context, Resource.Drawable.right_arrow), null);
@@ -104,12 +104,12 @@ namespace MyPay.AndroidApp.CustomControls
                 // Hidden only after the collapse finishes, so the shrinking is visible. The end
                 // report from slideAnimator is moved after this handler, so it sees the section
                 // hidden and reports it as closed.
-                mAnimator.AnimationEnd -= Animator_AnimationEnd;
-                mAnimator.AnimationEnd += (IntentSender, arg) => 
+                animator.AnimationEnd -= Animator_AnimationEnd;
+                animator.AnimationEnd += (sender, args) => 
                 {
                     ContentLayout.Visibility = ViewStates.Gone;
                 };
-                mAnimator.AnimationEnd += Animator_AnimationEnd;
+                animator.AnimationEnd += Animator_AnimationEnd;
             }
         }       
 
