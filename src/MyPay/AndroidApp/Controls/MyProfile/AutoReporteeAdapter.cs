@@ -66,16 +66,16 @@ namespace MyPay.AndroidApp.Controls.MyProfile
 
         class SuggestionsFilter : Filter
         {
-            readonly AutoReporteeAdapter _customeAdapter;
+            readonly AutoReporteeAdapter _adapter;
 
             public SuggestionsFilter(AutoReporteeAdapter adapter)
             {
-                _customeAdapter = adapter;
+                _adapter = adapter;
             }
 
             protected override FilterResults PerformFiltering(Java.Lang.ICharSequence constraint)
             {
-                FilterResults returnObj = new FilterResults();
+                FilterResults results = new FilterResults();
                 // A null constraint leaves the current matches unchanged and returns empty
                 // results.
                 if (constraint.IsNotNullValue())
@@ -83,15 +83,15 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                     var searchFor = constraint.ToString();
                     // Matching trims the typed text and ignores case, e.g. " ann" matches
                     // "Joanne".
-                    var matchList = from i in _customeAdapter._allEmployeeReportee
+                    var matchList = from i in _adapter._allEmployeeReportee
                                     where i.ToLower().Contains(searchFor.Trim().ToLower())
                                     select i;
 
-                    returnObj.Values = matchList.ToArray();
-                    returnObj.Count = matchList.ToList().Count;
+                    results.Values = matchList.ToArray();
+                    results.Count = matchList.ToList().Count;
                 }
 
-                return returnObj;
+                return results;
             }
 
             protected override void PublishResults(Java.Lang.ICharSequence constraint, FilterResults results)
@@ -100,9 +100,9 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                 // right before the refresh; a null constraint brings no values and keeps it.
                 if (results.Values.IsNotNullValue())
                 {
-                    _customeAdapter._matchEmployeeReportee = ((string[])results.Values).ToList();
+                    _adapter._matchEmployeeReportee = ((string[])results.Values).ToList();
                 }
-                _customeAdapter.NotifyDataSetChanged();
+                _adapter.NotifyDataSetChanged();
             }
         }
 

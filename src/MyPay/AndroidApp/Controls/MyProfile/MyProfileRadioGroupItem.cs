@@ -54,12 +54,12 @@ namespace MyPay.AndroidApp.Controls.MyProfile
             // that check from being saved as an edit.
             RadioGroup.SetOnCheckedChangeListener(this);
 
-            RadioButton checkText = RadioGroup.FindViewById<RadioButton>(_checkedItemIndex);
+            RadioButton checkedButton = RadioGroup.FindViewById<RadioButton>(_checkedItemIndex);
             // An index with no matching button, such as a negative one, leaves every button
             // unchecked.
-            if (checkText != null)
+            if (checkedButton != null)
             {
-                checkText.Checked = true;
+                checkedButton.Checked = true;
             }
             _initialized = true;
         }
@@ -69,7 +69,7 @@ namespace MyPay.AndroidApp.Controls.MyProfile
             // Only the labels (index 1) are kept; the key is looked up again from the label when a
             // choice is made.
             _choiceItems = _controlViewModel.Config.ComboOptions.Where(option => true)
-                                                                .Select(index => index[1])
+                                                                .Select(option => option[1])
                                                                 .ToArray();
 
             _checkedItemIndex = _controlViewModel.IndexOfSelectedValue();

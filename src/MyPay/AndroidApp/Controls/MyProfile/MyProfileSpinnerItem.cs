@@ -63,7 +63,7 @@ namespace MyPay.AndroidApp.Controls.MyProfile
         {
             // Each option is a pair: index 0 is the stored key, index 1 the label shown.
             _itemList = _controlViewModel.Config.ComboOptions.Where(option => true)
-                                                             .Select(index => index[1])
+                                                             .Select(option => option[1])
                                                              .ToList();
 
             _checkedItemIndex = _controlViewModel.IndexOfSelectedValue();

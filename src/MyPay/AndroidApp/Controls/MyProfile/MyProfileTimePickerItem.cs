@@ -31,17 +31,17 @@ namespace MyPay.AndroidApp.Controls.MyProfile
 
         public override void OnClickListener(MyProfileBaseItem view, OnFinishInput callback)
         {
-            DateTime dateStringToDateTime;
+            DateTime initialTime;
 
             if (string.IsNullOrEmpty(view.EditTextValue.Text))
             {
-                dateStringToDateTime = DateTime.Now;
+                initialTime = DateTime.Now;
             }
             else
             {
                 // Parses the text shown in the field; this is the "h:mm tt" text this item writes,
                 // e.g. "2:05 PM" opens the dialog at 14:05.
-                dateStringToDateTime = Convert.ToDateTime(view.EditTextValue.Text, CultureInfo.InvariantCulture);
+                initialTime = Convert.ToDateTime(view.EditTextValue.Text, CultureInfo.InvariantCulture);
             }
 
             var timePickerDialog = new TimePickerDialog(_context, Resource.Style.DateTimePickerTheme, (sender, e) =>
@@ -51,9 +51,9 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                 DateTime dateTime = new DateTime();
                 dateTime = dateTime.AddHours(e.HourOfDay);
                 dateTime = dateTime.AddMinutes(e.Minute);
-                string date = dateTime.ToString(TimeFormat, CultureInfo.InvariantCulture);
-                callback(this, date, date, _controlViewModel, false);
-            }, dateStringToDateTime.Hour, dateStringToDateTime.Minute, false);
+                string time = dateTime.ToString(TimeFormat, CultureInfo.InvariantCulture);
+                callback(this, time, time, _controlViewModel, false);
+            }, initialTime.Hour, initialTime.Minute, false);
 
             timePickerDialog.SetTitle(EditTextValue.Text);
             timePickerDialog.Show();

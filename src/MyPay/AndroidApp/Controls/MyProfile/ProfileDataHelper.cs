@@ -9,17 +9,17 @@ namespace MyPay.AndroidApp.Controls.MyProfile
     /// </summary>
     public class ProfileDataHelper
     {
-        private readonly IDictionary<string, List<FormControlViewModel>> _dictionary;
-        private readonly IDictionary<int, FormControlViewModel> _groupDictionary;
+        private readonly IDictionary<string, List<FormControlViewModel>> _childrenByGroupName;
+        private readonly IDictionary<int, FormControlViewModel> _groupByPosition;
 
-        public ProfileDataHelper(IList<FormControlViewModel> newList)
+        public ProfileDataHelper(IList<FormControlViewModel> controls)
         {
-            _dictionary = new Dictionary<string, List<FormControlViewModel>>();
-            _groupDictionary = new Dictionary<int, FormControlViewModel>();
+            _childrenByGroupName = new Dictionary<string, List<FormControlViewModel>>();
+            _groupByPosition = new Dictionary<int, FormControlViewModel>();
 
             // Positions count only groups that were kept, so skipped controls leave no gaps.
             int groupCount = 0;
-            foreach (FormControlViewModel model in newList)
+            foreach (FormControlViewModel model in controls)
             {
                 // do not bind if model is a panel. all should be groups
                 if (!model.Type.Equals(FormControlViewModel.ControlType.Group) || model.Controls == null)
@@ -30,23 +30,23 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                 // Groups with the same Name share one child list; the children of each are
                 // appended in order. Only the first group of a name takes a position, so there is
                 // one position for each name that GetGroupCount counts.
-                if (!_dictionary.ContainsKey(model.Name))
+                if (!_childrenByGroupName.ContainsKey(model.Name))
                 {
-                    _dictionary[model.Name] = new List<FormControlViewModel>();
-                    _groupDictionary[groupCount] = model;
+                    _childrenByGroupName[model.Name] = new List<FormControlViewModel>();
+                    _groupByPosition[groupCount] = model;
                     groupCount++;
                 }
 
                 foreach (FormControlViewModel child in model.Controls)
                 {
-                    _dictionary[model.Name].Add(child);
+                    _childrenByGroupName[model.Name].Add(child);
                 }
             }
         }
 
         public int GetGroupCount()
         {
-            return _dictionary.Keys.Count;
+            return _childrenByGroupName.Keys.Count;
         }
 
         /// <summary>
@@ -54,10 +54,10 @@ namespace MyPay.AndroidApp.Controls.MyProfile
         /// </summary>
         public FormControlViewModel GetChild(int groupPosition, int childPosition)
         {
-            if (_groupDictionary.ContainsKey(groupPosition))
+            if (_groupByPosition.ContainsKey(groupPosition))
             {
-                FormControlViewModel groupModel = _groupDictionary[groupPosition];
-                List<FormControlViewModel> childModelList = _dictionary[groupModel.Name];
+                FormControlViewModel groupModel = _groupByPosition[groupPosition];
+                List<FormControlViewModel> childModelList = _childrenByGroupName[groupModel.Name];
 
                 if (childModelList.Count > childPosition)
                 {
@@ -70,19 +70,19 @@ namespace MyPay.AndroidApp.Controls.MyProfile
 
         public int GetChildrenCount(int groupPosition)
         {
-            if (_groupDictionary.ContainsKey(groupPosition))
+            if (_groupByPosition.ContainsKey(groupPosition))
             {
-                FormControlViewModel groupModel = _groupDictionary[groupPosition];
-                return _dictionary[groupModel.Name].Count;
+                FormControlViewModel groupModel = _groupByPosition[groupPosition];
+                return _childrenByGroupName[groupModel.Name].Count;
             }
             return 0;
         }
 
         public string GetGroupText(int position)
         {
-            if (_groupDictionary.ContainsKey(position))
+            if (_groupByPosition.ContainsKey(position))
             {
-                return _groupDictionary[position].Name;
+                return _groupByPosition[position].Name;
             }
 
             return string.Empty;

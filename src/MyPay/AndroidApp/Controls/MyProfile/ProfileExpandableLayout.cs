@@ -102,13 +102,13 @@ namespace MyPay.AndroidApp.Controls.MyProfile
 
         private void GroupOnExpandingAnimationEndEvent(object sender, CustomControls.ExpandableLayout.OnAnimationEndEvent e)
         {
-            var isExpandable = sender as CustomControls.ExpandableLayout;
-            if (isExpandable == null)
+            var expandable = sender as CustomControls.ExpandableLayout;
+            if (expandable == null)
             {
                 return;
             }
 
-            View view = isExpandable.Parent as ViewGroup;
+            View view = expandable.Parent as ViewGroup;
             // Resets the parent to wrap content so a height measured earlier does not cut off the
             // newly expanded child.
             view.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
@@ -197,7 +197,7 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                 model.ControlType.Equals("Combobox", StringComparison.OrdinalIgnoreCase) ||
                 model.ControlType.Equals("Radio Group", StringComparison.OrdinalIgnoreCase))
             {
-                UpdateViewMode(model, newValue);
+                UpdateViewModel(model, newValue);
             }
             else
             {
@@ -205,9 +205,9 @@ namespace MyPay.AndroidApp.Controls.MyProfile
                 {
                     if (clickedView is MyProfileInputTextItem)
                     {
-                        MyProfileInputTextItem tempEditTextValue = clickedView as MyProfileInputTextItem;
-                        tempEditTextValue.ErrorLayout.Visibility = ViewStates.Visible;
-                        tempEditTextValue.ErrorText.Text = message;
+                        MyProfileInputTextItem inputTextItem = clickedView as MyProfileInputTextItem;
+                        inputTextItem.ErrorLayout.Visibility = ViewStates.Visible;
+                        inputTextItem.ErrorText.Text = message;
 
                         var viewGroup = clickedView.Parent as ViewGroup;
                         // Reset to wrap content so the parent section grows to show the new error
@@ -255,7 +255,7 @@ namespace MyPay.AndroidApp.Controls.MyProfile
 
                     // The text is only rewritten when the value really changed; writing it on each
                     // focus loss would raise TextChanged again.
-                    if (UpdateViewMode(model, newValue))
+                    if (UpdateViewModel(model, newValue))
                     {
                         //Update EditText Text
                         clickedView.EditTextValue.Text = newDisplayValue;
@@ -276,7 +276,7 @@ namespace MyPay.AndroidApp.Controls.MyProfile
         /// Stores the value in the model and in the save list; returns true only if it differs from
         /// the current value.
         /// </summary>
-        private bool UpdateViewMode(ControlViewModel controlViewModel, string newValue)
+        private bool UpdateViewModel(ControlViewModel controlViewModel, string newValue)
         {
             // update model
             if (controlViewModel.Value != newValue)

@@ -59,14 +59,14 @@ namespace MyPay.AndroidApp.Controls.MyProfile
             });
             alertBuilder.SetPositiveButton(Resource.String.text_ok, (sender, e) =>
             {
-                var result = ValidateReportee(alertBuilder, autoAlert);
-                if (!result)
+                var isValid = ValidateReportee(alertBuilder, autoAlert);
+                if (!isValid)
                 {
                     callback.Invoke(false);
                     alertBuilder.Dispose();
                     // The error dialog reopens this dialog on OK, so the caller's callback can
                     // fire again for each retry.
-                    ShowErrorDialog(delegate(bool result2) {callback(result2);});
+                    ShowErrorDialog(delegate(bool result) {callback(result);});
                 }
                 else
                 {
