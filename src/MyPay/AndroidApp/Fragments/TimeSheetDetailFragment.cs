@@ -351,7 +351,7 @@ namespace MyPay.AndroidApp.Fragments
                 DepartmentListAdapter departmentAdapter = new DepartmentListAdapter(Activity, _listDepartmentShow);
                 // Sets the selection from a department id, not a row index; 0 means no department,
                 // matching the "none" radio button.
-                departmentAdapter.SelectedPosition = IdDepartmentSelect;
+                departmentAdapter.SelectedDepartmentId = IdDepartmentSelect;
                 lvDepartment.Adapter = departmentAdapter;
                 AddEventForSearchDialog(lvDepartment, departmentAdapter, rbNoSelectDepartment, txtSearchDepartment);
                 InitViewSearchDialog(alertLayout, btnCancel, btnOk);
@@ -379,7 +379,7 @@ namespace MyPay.AndroidApp.Fragments
             // again.
             rbNoSelectDepartment.Click += (a, b) =>
             {
-                departmentAdapter.SelectedPosition = 0;
+                departmentAdapter.SelectedDepartmentId = 0;
                 IdDepartmentSelect = 0;
                 departmentAdapter.NotifyDataSetChanged();
             };

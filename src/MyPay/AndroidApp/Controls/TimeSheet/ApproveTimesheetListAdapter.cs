@@ -152,9 +152,9 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
         /// </summary>
         private void ChangeColorByStatus(View colorApproveTimesheet, int status)
         {
-            if (status == (int)TimesheetStatus.Submitted) (colorApproveTimesheet as View).SetBackgroundColor(new Color(ContextCompat.GetColor(_context, Resource.Color.color_C6B940)));
-            else if (status == (int)TimesheetStatus.HasNote) colorApproveTimesheet.SetBackgroundColor(new Color(ContextCompat.GetColor(_context, Resource.Color.color_gotNote)));
-            else if (status == (int)TimesheetStatus.Confirmed) colorApproveTimesheet.SetBackgroundColor(new Color(ContextCompat.GetColor(_context, Resource.Color.colorGreenBg)));
+            if (status == TimesheetStatus.Submitted) colorApproveTimesheet.SetBackgroundColor(new Color(ContextCompat.GetColor(_context, Resource.Color.color_C6B940)));
+            else if (status == TimesheetStatus.HasNote) colorApproveTimesheet.SetBackgroundColor(new Color(ContextCompat.GetColor(_context, Resource.Color.color_gotNote)));
+            else if (status == TimesheetStatus.Confirmed) colorApproveTimesheet.SetBackgroundColor(new Color(ContextCompat.GetColor(_context, Resource.Color.colorGreenBg)));
         }
 
         private void TotalLeavecell(IList<Leavecell> listTotalLeavecell, IList<Leavecell> listLeavecell)

@@ -22,10 +22,9 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
         public delegate void UpdateOnRadioButtonChange(bool allUnchecked);
         public event UpdateOnRadioButtonChange RadioButtonChanged = null;
         /// <summary>
-        /// Despite its name this holds a department Id, compared against ChildrenModel.Id, not a
-        /// list position.
+        /// A department Id, compared against ChildrenModel.Id, not a list position.
         /// </summary>
-        public int SelectedPosition { get; set; }
+        public int SelectedDepartmentId { get; set; }
         private Context _context;
         private IList<ChildrenModel> _listDepartmentShow;
         private IList<ChildrenModel> _listOriginalDepartment;
@@ -65,7 +64,7 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
             ChildrenModel childrenModel = _listDepartmentShow[position];
             tvDisplayNameDepartment.Text = childrenModel.DisplayName;
             tvNameDepartment.Text = childrenModel.Name;
-            rbSelectDepartment.Checked = childrenModel.Id == SelectedPosition;
+            rbSelectDepartment.Checked = childrenModel.Id == SelectedDepartmentId;
             rbSelectDepartment.Tag = childrenModel.Id;
 
             // Hides the keyboard first, since the list is usually picked while the search field
@@ -73,8 +72,8 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
             rbSelectDepartment.Click += delegate
             {
                 InputMethodManager inputMethodManager = (InputMethodManager)_context.GetSystemService(Context.InputMethodService);
-                inputMethodManager.HideSoftInputFromWindow(convertView.WindowToken, 0);
-                SelectedPosition = (int)rbSelectDepartment.Tag;
+                inputMethodManager.HideSoftInputFromWindow(convertView.WindowToken, HideSoftInputFlags.None);
+                SelectedDepartmentId = (int)rbSelectDepartment.Tag;
                 // The chosen department is also published through a static field that other
                 // screens read.
                 TimeSheetDetailFragment.IdDepartmentSelect = childrenModel.Id;

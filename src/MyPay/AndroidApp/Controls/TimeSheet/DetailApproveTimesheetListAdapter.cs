@@ -20,11 +20,11 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
         private bool _isLockedPayrun;
         private string _payrunStatus;
 
-        public DetailApproveTimesheetListAdapter(Context context, IList<DailyTimesheetInfo> dailyTimesheets, bool IsSalaried, string payrunStatus, bool isLocked)
+        public DetailApproveTimesheetListAdapter(Context context, IList<DailyTimesheetInfo> dailyTimesheets, bool isSalaried, string payrunStatus, bool isLocked)
         {
             _context = context;
             _dailyTimesheets = dailyTimesheets;
-            _isSalaried = IsSalaried;
+            _isSalaried = isSalaried;
             _payrunStatus = payrunStatus;
             _isLockedPayrun = isLocked;
         }

@@ -2,8 +2,7 @@ namespace MyPay.AndroidApp.Controls.TimeSheet
 {
     /// <summary>
     /// Summary status of a reportee's timesheet row (Row.Status). Constants rather than an enum,
-    /// because the code compares them with the int status both directly and through an (int)
-    /// cast.
+    /// because the code compares them directly with the int status.
     /// </summary>
     public static class TimesheetStatus
     {
