@@ -16,28 +16,28 @@ namespace MyPay.AndroidApp.Controls.LeaveBalance
         private readonly List<LeaveTypeSummary> _leaveTypeList;
         private readonly LeaveTypeSummary _headerLeaveType;
         /// <summary>
-        /// Used when headerLeaveTypeId is zero or negative; a positive value replaces it.
+        /// Annual leave (1) when headerLeaveTypeId is zero or negative; a positive value replaces it.
         /// </summary>
-        private readonly int _annualLeaveId = 1;
+        private readonly int _headerLeaveTypeId = 1;
 
-        public LeaveDataHelper(IList<LeaveTypeSummary> newList, int headerLeaveTypeId)
+        public LeaveDataHelper(IList<LeaveTypeSummary> leaveTypes, int headerLeaveTypeId)
         {
             _leaveTypeList = new List<LeaveTypeSummary>();
             _decimalFormat = FormatHelper.GetDecimalFormat();
             if (headerLeaveTypeId > 0)
             {
-                _annualLeaveId = headerLeaveTypeId;
+                _headerLeaveTypeId = headerLeaveTypeId;
             }
 
             // Only the first type with the header id becomes the header; later entries with the
             // same id are dropped from the list as well.
-            _headerLeaveType = newList.FirstOrDefault(x => (x.LeaveTypeId == _annualLeaveId));
+            _headerLeaveType = leaveTypes.FirstOrDefault(x => (x.LeaveTypeId == _headerLeaveTypeId));
 
             if (_headerLeaveType != null)
             {
-                foreach (var leaveType in newList)
+                foreach (var leaveType in leaveTypes)
                 {
-                    if (leaveType.LeaveTypeId != _annualLeaveId)
+                    if (leaveType.LeaveTypeId != _headerLeaveTypeId)
                     {
                         _leaveTypeList.Add(leaveType);
                     }
@@ -47,7 +47,7 @@ namespace MyPay.AndroidApp.Controls.LeaveBalance
             {
                 // With no header type found, every type stays in the list and GetGroupName falls
                 // back to a fixed title.
-                _leaveTypeList = new List<LeaveTypeSummary>(newList);
+                _leaveTypeList = new List<LeaveTypeSummary>(leaveTypes);
             }
         }
 
@@ -78,8 +78,7 @@ namespace MyPay.AndroidApp.Controls.LeaveBalance
         {
             if (_leaveTypeList.Count > childPosition)
             {
-                var data = _leaveTypeList[childPosition];
-                return ToBalanceText(data);
+                return ToBalanceText(_leaveTypeList[childPosition]);
             }
 
             return string.Empty;
@@ -105,9 +104,9 @@ namespace MyPay.AndroidApp.Controls.LeaveBalance
             return "LEAVE BALANCES";
         }
 
-        private string ToBalanceText(LeaveTypeSummary data)
+        private string ToBalanceText(LeaveTypeSummary leaveType)
         {
-            return data.GetBalanceDisplayText(false);
+            return leaveType.GetBalanceDisplayText(false);
         }
 
         public bool HasHeaderLeaveType()

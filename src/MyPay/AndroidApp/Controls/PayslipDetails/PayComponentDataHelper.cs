@@ -11,30 +11,30 @@ namespace MyPay.AndroidApp.Controls.PayslipDetails
 	public class PayComponentDataHelper
 	{
 
-		private readonly Dictionary<ComponentCategoryGroup, List<PayslipLine>> _dictionary;
+		private readonly Dictionary<ComponentCategoryGroup, List<PayslipLine>> _linesByGroup;
 		private readonly Dictionary<ComponentCategoryGroup, decimal> _groupTotal;
-		private readonly Dictionary<int, ComponentCategoryGroup> _groupDictionary;
+		private readonly Dictionary<int, ComponentCategoryGroup> _groupByPosition;
 		
-		public PayComponentDataHelper(IList<PayslipLine> newList)
+		public PayComponentDataHelper(IList<PayslipLine> lines)
 		{
-			_dictionary = new Dictionary<ComponentCategoryGroup, List<PayslipLine>>();
+			_linesByGroup = new Dictionary<ComponentCategoryGroup, List<PayslipLine>>();
 			_groupTotal = new Dictionary<ComponentCategoryGroup, decimal>();
 
-			// map the key to the _dictionary
-			_groupDictionary = new Dictionary<int, ComponentCategoryGroup>();
+			// map the key to the _linesByGroup
+			_groupByPosition = new Dictionary<int, ComponentCategoryGroup>();
 
 			// Next group position to hand out; it rises only when a new category is seen, so
 			// positions stay dense from 0 to count minus 1.
 			int groupPos = 0;
-			foreach (var line in newList)
+			foreach (var line in lines)
 			{
-				if (!_dictionary.ContainsKey(line.Category))
+				if (!_linesByGroup.ContainsKey(line.Category))
 				{
-					_dictionary[line.Category] = new List<PayslipLine>();
-					_groupDictionary[groupPos] = line.Category;
+					_linesByGroup[line.Category] = new List<PayslipLine>();
+					_groupByPosition[groupPos] = line.Category;
 					groupPos++;
 				}
-				_dictionary[line.Category].Add(line);
+				_linesByGroup[line.Category].Add(line);
 
 
 				// The first line of a category starts its total at zero, so the subtotal is the
@@ -51,7 +51,7 @@ namespace MyPay.AndroidApp.Controls.PayslipDetails
 
 		public int GetGroupCount()
         {
-			return _dictionary.Keys.Count;
+			return _linesByGroup.Keys.Count;
         }
 
 		/// <summary>
@@ -59,22 +59,22 @@ namespace MyPay.AndroidApp.Controls.PayslipDetails
 		/// </summary>
 		public PayslipLine GetChild(int groupPosition, int childPosition)
 		{
-			if (_groupDictionary.ContainsKey(groupPosition))
+			if (_groupByPosition.ContainsKey(groupPosition))
 			{
-				var key = _groupDictionary[groupPosition];
-				if (_dictionary[key].Count > childPosition)
-					return _dictionary[key][childPosition];
+				var key = _groupByPosition[groupPosition];
+				if (_linesByGroup[key].Count > childPosition)
+					return _linesByGroup[key][childPosition];
 			}
 			return null;
 		}
 
 		public int GetChildrenCount(int groupPosition)
         {
-			// groupPosition should "band" the _dictionary values
-			if (_groupDictionary.ContainsKey(groupPosition))
+			// groupPosition should "band" the _linesByGroup values
+			if (_groupByPosition.ContainsKey(groupPosition))
 			{
-				var key = _groupDictionary[groupPosition];
-				return _dictionary[key].Count;
+				var key = _groupByPosition[groupPosition];
+				return _linesByGroup[key].Count;
 			}
 
 			return 0;
@@ -83,8 +83,8 @@ namespace MyPay.AndroidApp.Controls.PayslipDetails
 
 		public string GetGroupText(int groupPosition)
         {
-			if (_groupDictionary.ContainsKey(groupPosition))
-				return _groupDictionary[groupPosition].Name;
+			if (_groupByPosition.ContainsKey(groupPosition))
+				return _groupByPosition[groupPosition].Name;
 
 			return string.Empty;
 		}
@@ -94,9 +94,9 @@ namespace MyPay.AndroidApp.Controls.PayslipDetails
 		/// </summary>
 		public decimal GetGroupTotal(int groupPosition)
         {
-			if (_groupDictionary.ContainsKey(groupPosition))
+			if (_groupByPosition.ContainsKey(groupPosition))
             {
-				var key = _groupDictionary[groupPosition];
+				var key = _groupByPosition[groupPosition];
 				return _groupTotal[key];
 
             }
