@@ -96,9 +96,9 @@ namespace MyPay.AndroidApp.Controls.LeaveRequest
             var isValid = false;
             if (ListAssignProxy.IsNotNullValue())
             {
-                var item = ListAssignProxy.Where(x => autoAlert.Text.Trim().ToLower().Equals(x.ToString().ToLower()));
+                var matches = ListAssignProxy.Where(x => autoAlert.Text.Trim().ToLower().Equals(x.ToString().ToLower()));
                 // Only the first matching entry is taken; the loop breaks after it.
-                foreach (var itemAssignProxy in item)
+                foreach (var itemAssignProxy in matches)
                 {
                     isValid = true;
                     AssignProxySuccess = true;

@@ -12,7 +12,7 @@ namespace MyPay.AndroidApp.Controls.LeaveRequest
     /// </summary>
     public class LeaveRequestShare
     {
-        private Fragment _context;
+        private Fragment _fragment;
         /// <summary>
         /// Must match the tab order in HomeActivity.CurrentTabPosition: pending, approved, then
         /// withdrawn.
@@ -21,9 +21,9 @@ namespace MyPay.AndroidApp.Controls.LeaveRequest
         const int APPROVED = 1;
         const int WITHDRAWN = 2;
 
-        public LeaveRequestShare(Fragment context)
+        public LeaveRequestShare(Fragment fragment)
         {
-            _context = context;
+            _fragment = fragment;
         }
         public void ShareLeaveRequest(bool isMyLeave)
         {
@@ -36,35 +36,35 @@ namespace MyPay.AndroidApp.Controls.LeaveRequest
             sharingIntent.PutExtra(Intent.ExtraSubject, "Upcoming Leave");
             sharingIntent.PutExtra(Intent.ExtraText, shareBodyText);
             sharingIntent.PutExtra(Intent.ExtraTitle, "Upcoming Leave");
-            _context.StartActivity(Intent.CreateChooser(sharingIntent, "Sharing Options"));
+            _fragment.StartActivity(Intent.CreateChooser(sharingIntent, "Sharing Options"));
         }
 
         private string ConvertDataForShare(bool isMyLeave)
         {
-            StringBuilder ShareBodyText;
+            StringBuilder shareBodyText;
             if (isMyLeave)
             {
-                ShareBodyText = new StringBuilder("Please note my upcoming leave on the following date(s):" + System.Environment.NewLine);
+                shareBodyText = new StringBuilder("Please note my upcoming leave on the following date(s):" + System.Environment.NewLine);
             }
             else
             {
-                ShareBodyText = new StringBuilder("Please note upcoming leave on the following date(s):" + System.Environment.NewLine);
+                shareBodyText = new StringBuilder("Please note upcoming leave on the following date(s):" + System.Environment.NewLine);
             }
 
             // Any other tab position shares only the header line.
             if (HomeActivity.CurrentTabPosition == PENDING)
             {
-                AddDataToShareText(LeavePageFragment.PendingLeaveRequests, ShareBodyText, isMyLeave);
+                AddDataToShareText(LeavePageFragment.PendingLeaveRequests, shareBodyText, isMyLeave);
             }
             else if (HomeActivity.CurrentTabPosition == APPROVED)
             {
-                AddDataToShareText(LeavePageFragment.ApprovedLeaveRequests, ShareBodyText, isMyLeave);
+                AddDataToShareText(LeavePageFragment.ApprovedLeaveRequests, shareBodyText, isMyLeave);
             }
             else if (HomeActivity.CurrentTabPosition == WITHDRAWN)
             {
-                AddDataToShareText(LeavePageFragment.WithdrawnLeaveRequests, ShareBodyText, isMyLeave);
+                AddDataToShareText(LeavePageFragment.WithdrawnLeaveRequests, shareBodyText, isMyLeave);
             }
-            return ShareBodyText.ToString();
+            return shareBodyText.ToString();
         }
 
         /// <summary>
