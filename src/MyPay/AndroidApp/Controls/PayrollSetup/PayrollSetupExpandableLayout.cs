@@ -88,10 +88,10 @@ namespace MyPay.AndroidApp.Controls.PayrollSetup
                 // A null or empty giving list shows a message instead of an empty section.
                 if (_listGivingDetails.IsNotNullValue() && _listGivingDetails.Count != 0)
                 {
-                    (payrollGivingDetailLayout.ContentLayout as ViewGroup).SetPadding(0, 0, 0, 30);
-                    (payrollGivingDetailLayout.ContentLayout as ViewGroup).AddView(CreatePayrollGivingDetailGroup());
+                    payrollGivingDetailLayout.ContentLayout.SetPadding(0, 0, 0, 30);
+                    payrollGivingDetailLayout.ContentLayout.AddView(CreatePayrollGivingDetailGroup());
                 }
-                else (payrollGivingDetailLayout.ContentLayout as ViewGroup).AddView(ErrorBaseItem("You have no payroll giving setup."));
+                else payrollGivingDetailLayout.ContentLayout.AddView(ErrorBaseItem("You have no payroll giving setup."));
                 _rootView.AddView(payrollGivingDetailLayout);
 
                 _rootView.AddView(CreateKiwisaverDetailGroup());
@@ -101,10 +101,10 @@ namespace MyPay.AndroidApp.Controls.PayrollSetup
                 ExpandableLayout workPlaceGivingDetailLayout = new ExpandableLayout(_context, "WORKPLACE GIVING DETAILS");
                 if (_listGivingDetails.IsNotNullValue() && _listGivingDetails.Count != 0)
                 {
-                    (workPlaceGivingDetailLayout.ContentLayout as ViewGroup).SetPadding(0, 0, 0, 30);
-                    (workPlaceGivingDetailLayout.ContentLayout as ViewGroup).AddView(CreatePayrollGivingDetailGroup());
+                    workPlaceGivingDetailLayout.ContentLayout.SetPadding(0, 0, 0, 30);
+                    workPlaceGivingDetailLayout.ContentLayout.AddView(CreatePayrollGivingDetailGroup());
                 }
-                else (workPlaceGivingDetailLayout.ContentLayout as ViewGroup).AddView(ErrorBaseItem("You have no workplace giving setup."));
+                else workPlaceGivingDetailLayout.ContentLayout.AddView(ErrorBaseItem("You have no workplace giving setup."));
                 _rootView.AddView(workPlaceGivingDetailLayout);
 
                 _rootView.AddView(CreateSuperannuationDetailGroup());
@@ -141,9 +141,9 @@ namespace MyPay.AndroidApp.Controls.PayrollSetup
                     indexView++;
                 }
 
-                (bankAccountLayout.ContentLayout as ViewGroup).AddView(bankAccountGroup);
+                bankAccountLayout.ContentLayout.AddView(bankAccountGroup);
             }
-            else (bankAccountLayout.ContentLayout as ViewGroup).AddView(ErrorBaseItem("You have no bank account setup."));
+            else bankAccountLayout.ContentLayout.AddView(ErrorBaseItem("You have no bank account setup."));
 
             return bankAccountLayout;
         }
@@ -176,9 +176,9 @@ namespace MyPay.AndroidApp.Controls.PayrollSetup
                 kiwisaverDetailGroup.AddView(BaseItem("Employee Percentage", _kiwiSaverDetails.EmployeePercentage + "%"));
                 kiwisaverDetailGroup.AddView(BaseItem("Employer Percentage", _kiwiSaverDetails.EmployerPercentage + "%"));
 
-                (kiwisaverTitleLayout.ContentLayout as ViewGroup).AddView(kiwisaverDetailGroup);
+                kiwisaverTitleLayout.ContentLayout.AddView(kiwisaverDetailGroup);
             }
-            else if (_kiwiSaverDetails.IsNullValue() || !_kiwiSaverDetails.IsKiwiSaverMember) (kiwisaverTitleLayout.ContentLayout as ViewGroup).AddView(ErrorBaseItem("You are currently not a KiwiSaver member."));
+            else if (_kiwiSaverDetails.IsNullValue() || !_kiwiSaverDetails.IsKiwiSaverMember) kiwisaverTitleLayout.ContentLayout.AddView(ErrorBaseItem("You are currently not a KiwiSaver member."));
 
             return kiwisaverTitleLayout;
         }
@@ -197,9 +197,9 @@ namespace MyPay.AndroidApp.Controls.PayrollSetup
                 superannuationDetailGroup.AddView(BaseItem("Plan Number", _superannuationDetails.PlanNumber));
                 superannuationDetailGroup.AddView(BaseItem("Superannuation Guarantee", _superannuationDetails.GuaranteedPercentage + "%"));
 
-                (superannuationDetailLayout.ContentLayout as ViewGroup).AddView(superannuationDetailGroup);
+                superannuationDetailLayout.ContentLayout.AddView(superannuationDetailGroup);
             }
-            else (superannuationDetailLayout.ContentLayout as ViewGroup).AddView(ErrorBaseItem("You have no superannuation setup."));
+            else superannuationDetailLayout.ContentLayout.AddView(ErrorBaseItem("You have no superannuation setup."));
 
             return superannuationDetailLayout;
         }
@@ -214,7 +214,7 @@ namespace MyPay.AndroidApp.Controls.PayrollSetup
             // empty list shows an empty section.
             if (listItemForPayrollDetail.IsNotNullValue())
             {
-                (payrollDetailLayout.ContentLayout as ViewGroup).SetPadding(0, 0, 0, 30);
+                payrollDetailLayout.ContentLayout.SetPadding(0, 0, 0, 30);
                 foreach (ControlViewModel item in listItemForPayrollDetail)
                 {
                     if (!item.ControlType.Equals("Group"))
@@ -223,11 +223,11 @@ namespace MyPay.AndroidApp.Controls.PayrollSetup
                         // is built, so the child shows the formatted text.
                         item.Value = ConvertValueByValueType(item.Value, item.ValueType);
                         View childView = GetCorrectChildView(item);
-                        (payrollDetailLayout.ContentLayout as ViewGroup).AddView(childView);
+                        payrollDetailLayout.ContentLayout.AddView(childView);
                     }
                 }
             }
-            else (payrollDetailLayout.ContentLayout as ViewGroup).AddView(ErrorBaseItem("You do not have access to view your payroll details."));
+            else payrollDetailLayout.ContentLayout.AddView(ErrorBaseItem("You do not have access to view your payroll details."));
 
             return payrollDetailLayout;
         }
