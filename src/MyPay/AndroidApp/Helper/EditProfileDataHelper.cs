@@ -13,9 +13,9 @@ namespace MyPay.AndroidApp.Helper
         IList<ControlViewModel> _profileData;
         protected Dictionary<int, ControlViewModel> _groupSectionMap = new Dictionary<int, ControlViewModel>();
 
-        public EditProfileDataHelper(FormViewModel newList)
+        public EditProfileDataHelper(FormViewModel form)
         {
-            _profileData = newList.Controls;
+            _profileData = form.Controls;
             // Controls are stripped before indexing, so child counts and positions never include
             // Rich Text or Hyperlink entries.
             foreach (var item in _profileData)
@@ -91,10 +91,10 @@ namespace MyPay.AndroidApp.Helper
             // Returns null for an unknown group or a child position at or beyond the count.
             if (_groupSectionMap.ContainsKey(groupPosition))
             {
-                var item = _groupSectionMap[groupPosition].Controls;
-                if (item.Count > childPosition)
+                var controls = _groupSectionMap[groupPosition].Controls;
+                if (controls.Count > childPosition)
                 {
-                    return item[childPosition];
+                    return controls[childPosition];
                 }
             }
 
@@ -132,7 +132,7 @@ namespace MyPay.AndroidApp.Helper
             // Matches by Label only, so the first group holding a child with the same label wins.
             // Returns 0 when nothing matches, the same value as the first group.
             return _groupSectionMap.SelectMany(groupControl => groupControl.Value.Controls, (groupControl, childControl) => new { groupControl, childControl })
-                .Where(a => a.childControl.Label == item.Label).Select(a => a.groupControl.Key).FirstOrDefault();
+                .Where(pair => pair.childControl.Label == item.Label).Select(pair => pair.groupControl.Key).FirstOrDefault();
         }
     }
 }

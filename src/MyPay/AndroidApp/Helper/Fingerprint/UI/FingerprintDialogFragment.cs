@@ -60,21 +60,21 @@ namespace MyPay.AndroidApp.Helper.Fingerprint.UI
                 this.Dismiss();
             };
 
-            var fingerPrintDialog = ((LayoutInflater)Activity.GetSystemService(Context.LayoutInflaterService))
+            var dialogView = ((LayoutInflater)Activity.GetSystemService(Context.LayoutInflaterService))
                 .Inflate(Resource.Layout.fingerprint_dialog_layout, null);
 
-            _icon = (ImageView)fingerPrintDialog.FindViewById(Resource.Id.fingerprint_icon);
-            _errorTextView = (TextView)fingerPrintDialog.FindViewById(Resource.Id.fingerprint_error);
+            _icon = (ImageView)dialogView.FindViewById(Resource.Id.fingerprint_icon);
+            _errorTextView = (TextView)dialogView.FindViewById(Resource.Id.fingerprint_error);
 
             // One handler queues both the delayed reset and the delayed dismiss, so
             // RemoveCallbacksAndMessages(null) cancels whichever of them is pending.
             _handler = new Handler();
 
             // Do nothing and dismiss the dialog when cancel is pressed
-            var cancelButton = fingerPrintDialog.FindViewById<Button>(Resource.Id.cancel_button);
+            var cancelButton = dialogView.FindViewById<Button>(Resource.Id.cancel_button);
             cancelButton.Click += (sender, e) => this.Dismiss();
 
-            return fingerPrintDialog;
+            return dialogView;
         }
 
         public override void OnResume()
