@@ -9,8 +9,8 @@ namespace MyPay.AndroidApp.Controls.LeaveBalance
         private const int HeaderHeightDp = 45;
         private const int ChildHeightDp = 40;
 
-        public LeaveExpandableDataAdapter(Android.App.Activity newContext,
-         LeaveDataHelper helper, int dividerHeight) : base(newContext, helper.GetGroupCount(),
+        public LeaveExpandableDataAdapter(Android.App.Activity context,
+         LeaveDataHelper helper, int dividerHeight) : base(context, helper.GetGroupCount(),
             dividerHeight, HeaderHeightDp, ChildHeightDp)
         {
             _helper = helper;

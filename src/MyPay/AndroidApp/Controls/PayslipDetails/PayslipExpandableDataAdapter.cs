@@ -15,8 +15,8 @@ namespace MyPay.AndroidApp.Controls.PayslipDetails
         private const int HeaderHeightDp = 45;
         private const int ChildHeightDp = 40;
 
-        public PayslipExpandableDataAdapter(BaseActivity newContext, PayComponentDataHelper helper, int dividerHeight)
-            : base(newContext, helper.GetGroupCount(), dividerHeight, HeaderHeightDp, ChildHeightDp)
+        public PayslipExpandableDataAdapter(BaseActivity context, PayComponentDataHelper helper, int dividerHeight)
+            : base(context, helper.GetGroupCount(), dividerHeight, HeaderHeightDp, ChildHeightDp)
         {
             _helper = helper;
         }
