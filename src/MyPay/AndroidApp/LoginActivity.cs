@@ -152,14 +152,14 @@ namespace MyPay.AndroidApp
         {
             if (resultCode == Result.Ok)
             {
-                // Request code 100 is followed by device registration, and 101
-                // (CodeAuthenticationActivity.ACTIVITY_CODE) by the normal post-login flow once
+                // MfaDeclarationActivity.ACTIVITY_CODE is followed by device registration, and
+                // CodeAuthenticationActivity.ACTIVITY_CODE by the normal post-login flow once
                 // the code check succeeds.
-                if (requestCode == 100)
+                if (requestCode == MfaDeclarationActivity.ACTIVITY_CODE)
                 {
                     _loginHelper.RegisterDevice();
                 }
-                else if (requestCode == 101)
+                else if (requestCode == CodeAuthenticationActivity.ACTIVITY_CODE)
                 {
                     LoginCallback();
                 }

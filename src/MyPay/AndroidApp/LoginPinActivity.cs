@@ -351,8 +351,9 @@ namespace MyPay.AndroidApp
         #region Navigation
         protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
-            // Only request code 100 with an OK result leads to device registration here.
-            if (resultCode == Result.Ok && (requestCode == 100))
+            // Only MfaDeclarationActivity.ACTIVITY_CODE with an OK result leads to device
+            // registration here.
+            if (resultCode == Result.Ok && (requestCode == MfaDeclarationActivity.ACTIVITY_CODE))
             {
                 _loginHelper.RegisterDevice();
             }
