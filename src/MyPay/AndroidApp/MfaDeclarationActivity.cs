@@ -63,7 +63,7 @@ namespace MyPay.AndroidApp
             base.OnCreate(savedInstanceState);
 
             // Status bar colouring needs API 21 or later; older versions keep the theme's bar.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 var window = Window;
                 window.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);

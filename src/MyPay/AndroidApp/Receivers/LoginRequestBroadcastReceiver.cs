@@ -55,7 +55,7 @@ namespace MyPay.AndroidApp.Receivers
                 {
                     if (!response.Result && !string.IsNullOrEmpty(response.Token))
                     {
-                        if (retryCounter < 3)
+                        if (retryCounter < MFA.MAX_RETRY_COUNT)
                         {
                             retryCounter++;
                             mfaRequest.DeviceCode = Auth.GetDeviceCode(mfaRequest.DeviceId, response.Token);
