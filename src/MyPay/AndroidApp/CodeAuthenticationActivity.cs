@@ -138,7 +138,7 @@ namespace MyPay.AndroidApp
             nineButton.Click += NumberButtonClick;
             nineButton.Tag = GetString(Resource.String.Numeric_Key_9);
 
-            backspaceButton.Click += (a, b) => BackSpaceClicked();
+            backspaceButton.Click += (sender, e) => BackSpaceClicked();
         }
 
         private void ActionButtonClicked(object sender, EventArgs e)

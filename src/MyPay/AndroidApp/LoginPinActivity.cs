@@ -202,7 +202,7 @@ namespace MyPay.AndroidApp
             FindViewById(Resource.Id.whatismypay_text).Click += ActionButtonClicked;
             FindViewById(Resource.Id.change_login_text).Click += ActionButtonClicked;
 
-            touchButton.Click += (a, b) =>
+            touchButton.Click += (sender, e) =>
             {
                 // The first tap makes the hidden action bar visible; later taps slide the toolbar
                 // in and out.
@@ -216,7 +216,7 @@ namespace MyPay.AndroidApp
                 }
             };
 
-            backspaceButton.Click += (a, b) => BackSpaceClicked();
+            backspaceButton.Click += (sender, e) => BackSpaceClicked();
 
         }
 
@@ -393,7 +393,7 @@ namespace MyPay.AndroidApp
             var alert = new AlertDialog.Builder(this);
             alert.SetMessage(message);
             alert.SetNegativeButton(Resource.String.Settings_Cancel,
-                (a, b) => { (a as AlertDialog)?.Dismiss(); });
+                (sender, e) => { (sender as AlertDialog)?.Dismiss(); });
             alert.SetPositiveButton(Resource.String.Goto_Settings, onPositiveButtonClicked);
             alert.Create().Show();
         }
