@@ -58,7 +58,7 @@ namespace MyPay.AndroidApp
         /// </summary>
         private bool IsReachable(Func<Exception, string, bool> errorHandler)
         {
-            var methodResult = string.Empty;
+            var errorMessage = string.Empty;
 
             // The connectivity service is fetched once and reused for every later check.
             if (_connectivityManager == null)
@@ -70,12 +70,12 @@ namespace MyPay.AndroidApp
 
             if (activeConnection == null || !activeConnection.IsConnected)
             {
-                methodResult = "No internet connection available.";
+                errorMessage = "No internet connection available.";
             }
 
-            if (methodResult != string.Empty)
+            if (errorMessage != string.Empty)
             {
-                errorHandler(null, methodResult);
+                errorHandler(null, errorMessage);
                 return false;
             }
 
