@@ -202,7 +202,7 @@ namespace MyPay.AndroidApp
             FindViewById(Resource.Id.whatismypay_text).Click += ActionButtonClicked;
             FindViewById(Resource.Id.change_login_text).Click += ActionButtonClicked;
 
-            touchButton.Click += (a, b) =>
+            touchButton.Click += (sender, e) =>
             {
                 // The first tap makes the hidden action bar visible; later taps slide the toolbar
                 // in and out.
@@ -216,7 +216,7 @@ namespace MyPay.AndroidApp
                 }
             };
 
-            backspaceButton.Click += (a, b) => BackSpaceClicked();
+            backspaceButton.Click += (sender, e) => BackSpaceClicked();
 
         }
 
@@ -351,8 +351,9 @@ namespace MyPay.AndroidApp
         #region Navigation
         protected override void OnActivityResult(int requestCode, Android.App.Result resultCode, Intent data)
         {
-            // Only request code 100 with an OK result leads to device registration here.
-            if (resultCode == Result.Ok && (requestCode == 100))
+            // Only MfaDeclarationActivity.ACTIVITY_CODE with an OK result leads to device
+            // registration here.
+            if (resultCode == Result.Ok && (requestCode == MfaDeclarationActivity.ACTIVITY_CODE))
             {
                 _loginHelper.RegisterDevice();
             }
@@ -392,7 +393,7 @@ namespace MyPay.AndroidApp
             var alert = new AlertDialog.Builder(this);
             alert.SetMessage(message);
             alert.SetNegativeButton(Resource.String.Settings_Cancel,
-                (a, b) => { (a as AlertDialog)?.Dismiss(); });
+                (sender, e) => { (sender as AlertDialog)?.Dismiss(); });
             alert.SetPositiveButton(Resource.String.Goto_Settings, onPositiveButtonClicked);
             alert.Create().Show();
         }
