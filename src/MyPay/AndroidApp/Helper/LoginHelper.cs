@@ -153,8 +153,8 @@ namespace MyPay.AndroidApp.Helper
 
 		void ShowMfaDeclarationActivity()
 		{
-			// The result comes back to the activity's OnActivityResult with request code 100.
-			_activity.StartActivityForResult(new Intent(_activity, typeof(MfaDeclarationActivity)), 100);
+			// The result comes back to the activity's OnActivityResult with MfaDeclarationActivity.ACTIVITY_CODE.
+			_activity.StartActivityForResult(new Intent(_activity, typeof(MfaDeclarationActivity)), MfaDeclarationActivity.ACTIVITY_CODE);
 		}
 
 		/// <summary>
@@ -205,7 +205,7 @@ namespace MyPay.AndroidApp.Helper
 			}
 			intent.PutExtra("pushBundle", _activity.Intent.GetBundleExtra("pushBundle"));
 
-			_activity.StartActivityForResult(intent, 101);
+			_activity.StartActivityForResult(intent, CodeAuthenticationActivity.ACTIVITY_CODE);
 		}
 
 		public void RegisterDevice()
