@@ -18,9 +18,7 @@ namespace MyPay.AndroidApp.Fragments
         {
             base.OnCreateView(inflater, container, savedInstanceState);
 
-            var view = inflater.Inflate(Resource.Layout.fragment_future_feature, null);
-
-            return view;
+            return inflater.Inflate(Resource.Layout.fragment_future_feature, null);
         }
     }
 }

@@ -15,9 +15,9 @@ namespace MyPay.AndroidApp.Fragments
             base.OnCreateView(inflater, container, savedInstanceState);
 
             var view = inflater.Inflate(Resource.Layout.dialog_incorrect_password, container, false);
-            // Feature 1 is Window.FEATURE_NO_TITLE, so the dialog shows no title bar and the
-            // layout fills the window.
-            Dialog.RequestWindowFeature(1);
+            // With the no-title feature the dialog shows no title bar and the layout fills the
+            // window.
+            Dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
             view.FindViewById<Button>(Resource.Id.okButton).Click += (sender,args) => 
             {
                 Dismiss();

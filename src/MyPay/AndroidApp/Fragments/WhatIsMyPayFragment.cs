@@ -11,7 +11,7 @@ namespace MyPay.AndroidApp.Fragments
         {
             base.OnCreateView(inflater, container, savedInstanceState);
             var customView = inflater.Inflate(Resource.Layout.what_is_mypay, container, false);
-            Dialog.RequestWindowFeature(1);
+            Dialog.RequestWindowFeature((int)WindowFeatures.NoTitle);
             customView.FindViewById<Button>(Resource.Id.button_ok).Click += delegate
             {
                 Dismiss();
@@ -21,9 +21,9 @@ namespace MyPay.AndroidApp.Fragments
 
         public override void OnResume()
         {
-            // -1 is MATCH_PARENT, so the dialog window fills the screen in both directions; set
-            // before base.OnResume runs.
-            Dialog.Window.SetLayout(-1, -1);
+            // MatchParent in both directions makes the dialog window fill the screen; set before
+            // base.OnResume runs.
+            Dialog.Window.SetLayout(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
 
             base.OnResume();
         }

@@ -49,15 +49,15 @@ namespace MyPay.AndroidApp.Fragments.Dialogs
             _listener = fragment as IHoursDialogListener;
 
 
-            View view = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.edit_hours_dialog, null);
-            TextView currentHours = view.FindViewById<TextView>(Resource.Id.tv_currentValue);
+            View view = Activity.LayoutInflater.Inflate(Resource.Layout.edit_hours_dialog, null);
+            TextView currentValueTextView = view.FindViewById<TextView>(Resource.Id.tv_currentValue);
 
             // "Amount" units show up to four decimals without padding, e.g. 1234.5 becomes
             // "1,234.5"; other units use the shared decimal format.
             if (_leaveUnit.Equals("Amount"))            
-                currentHours.Text = $"Current value: {_leaveAmount.ToString("#,##0.####")}";            
+                currentValueTextView.Text = $"Current value: {_leaveAmount.ToString("#,##0.####")}";            
             else            
-                currentHours.Text = $"Current value: {_leaveAmount.ToString("N", _decimalFormat)}";    
+                currentValueTextView.Text = $"Current value: {_leaveAmount.ToString("N", _decimalFormat)}";    
             
             _leaveUnitTextView = view.FindViewById<TextView>(Resource.Id.unitTextView);
             _leaveUnitTextView.Text = $"{_leaveUnit}:";

@@ -34,7 +34,7 @@ namespace MyPay.AndroidApp.Fragments.Dialogs
                                 (Arguments.GetString("SummaryInfo"));
             }
 
-            View view = ((Activity)Activity).LayoutInflater.Inflate(Resource.Layout.lb_dialog, null);
+            View view = Activity.LayoutInflater.Inflate(Resource.Layout.lb_dialog, null);
             _leaveBalancesListView = view.FindViewById<ListView>(Resource.Id.leaveBalancesListView);
 
             if(summaryInfo != null)
