@@ -346,7 +346,7 @@ namespace MyPay.AndroidApp.Fragments
             AlertDialog.Builder dialog;
 
             // Devices below API 21 use a different dialog theme.
-            if (((int)Android.OS.Build.VERSION.SdkInt) < 21)
+            if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
                 dialog = new AlertDialog.Builder(this.Activity, Resource.Style.MyDialogTheme);
             }
@@ -478,9 +478,9 @@ namespace MyPay.AndroidApp.Fragments
                     _listApproveTimesheet = new List<Row>(reporteeTimesheetData.Rows.OrderBy(timesheet => timesheet.Status).ThenBy(timesheetName => timesheetName.Name.Trim()).ToList());
 
                     _btnApproveTimesheet.Text = "Approve All";
-                    // Approval is blocked when every row has status 3 or the selected run is
+                    // Approval is blocked when every row is daily-approved or the selected run is
                     // locked. This uses First, so _payrunId must exist in _onlinePayRuns.
-                    _allApprovedOrLocked = _listApproveTimesheet.All(timesheet => timesheet.Status == 3)
+                    _allApprovedOrLocked = _listApproveTimesheet.All(timesheet => timesheet.Status == TimesheetStatus.DailyApproved)
                                           || _onlinePayRuns.First(payrun => payrun.Id == _payrunId).Locked;
                     _layoutAprroveButton.Visibility = ViewStates.Visible;
 
@@ -679,9 +679,9 @@ namespace MyPay.AndroidApp.Fragments
             // The employee code of every chosen row is always sent, whatever the row's status.
             approveTimesheetModel.EmployeeCodes.Add(approveTimesheet.EmployeeCode);
 
-            // Only rows with status 2 contribute their unsubmitted daily values. Those values are
-            // sent together with the approval.
-            if (approveTimesheet.Status == 2
+            // Only draft rows contribute their unsubmitted daily values. Those values are sent
+            // together with the approval.
+            if (approveTimesheet.Status == TimesheetStatus.Draft
                 && approveTimesheet.UnsubmittedTimesheetValues.IsNotNullValue()
                 && approveTimesheet.UnsubmittedTimesheetValues.Count > 0)
             {

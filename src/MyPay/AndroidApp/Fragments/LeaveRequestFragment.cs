@@ -604,7 +604,7 @@ namespace MyPay.AndroidApp.Fragments
 
         private void ChoosePhoto()
         {
-            if ((int)Build.VERSION.SdkInt >= 23
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M
                 && PermissionChecker.CheckSelfPermission(Activity, Android.Manifest.Permission.ReadExternalStorage) != PermissionChecker.PermissionGranted)
             {
                 RequestPermissions(new[] { Android.Manifest.Permission.ReadExternalStorage }, RequestPermissionReadExternal);

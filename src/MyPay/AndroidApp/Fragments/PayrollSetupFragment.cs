@@ -212,7 +212,7 @@ namespace MyPay.AndroidApp.Fragments
             alertText.Text = "Loading payroll setup unsuccessful. Please try again.";
 
             // Devices older than Lollipop use a different dialog style.
-            var alertBuilder = (int)Android.OS.Build.VERSION.SdkInt < (int)BuildVersionCodes.Lollipop
+            var alertBuilder = Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Lollipop
                 ? new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialogStyle)
                 : new AlertDialog.Builder(Activity, Resource.Style.MyPayAlertDialog);
 

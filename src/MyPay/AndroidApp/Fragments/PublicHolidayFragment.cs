@@ -395,7 +395,7 @@ namespace MyPay.AndroidApp.Fragments
 
             // Items matching no category fall back to the Passed type, so they get the gray SINCE
             // style.
-            return 0;
+            return ItemTypePassed;
         }
 
         // set the color of the scope

@@ -431,7 +431,7 @@ namespace MyPay.AndroidApp.Fragments
         private void HideKeyBoardByView(View view)
         {
             InputMethodManager manager = (InputMethodManager)Context.GetSystemService(Context.InputMethodService);
-            manager.HideSoftInputFromWindow(view.WindowToken, 0);
+            manager.HideSoftInputFromWindow(view.WindowToken, HideSoftInputFlags.None);
         }
 
         /// <summary>
@@ -709,7 +709,7 @@ namespace MyPay.AndroidApp.Fragments
                 errorMessage = "Please select date within a valid pay run date range.";
                 valid = false;
             }
-            else if (dailyTimesheetInfo.Value.Equals(new decimal(-1, -1, -1, true, 0)) || dailyTimesheetInfo.Value == decimal.Zero)
+            else if (dailyTimesheetInfo.Value.Equals(decimal.MinValue) || dailyTimesheetInfo.Value == decimal.Zero)
             {
                 errorMessage = "Please enter a valid timesheet amount.";
                 valid = false;

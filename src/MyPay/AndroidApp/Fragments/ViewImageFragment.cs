@@ -120,7 +120,7 @@ namespace MyPay.AndroidApp.Fragments
             {
                 // Runtime permission requests exist only from API 23; older versions grant the
                 // permission at install.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     if (PermissionChecker.CheckSelfPermission(Activity, Android.Manifest.Permission.WriteExternalStorage) !=
                         PermissionChecker.PermissionGranted)
