@@ -274,10 +274,10 @@ namespace MyPay.AndroidApp.Fragments
         private void ShowWarningDialog(ApproveTimesheetModel approveTimesheetModel,
             string typeApprove, string message)
         {
-            BaseActivity.ShowPrompt("Warning", message, (a, b) =>
+            BaseActivity.ShowPrompt("Warning", message, (sender, args) =>
             {
                 ApproveTimesheet(approveTimesheetModel);
-            }, (a, b) =>
+            }, (sender, args) =>
             {
             }, typeApprove, "Cancel");
         }

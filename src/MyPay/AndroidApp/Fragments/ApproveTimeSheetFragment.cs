@@ -695,11 +695,11 @@ namespace MyPay.AndroidApp.Fragments
         private void ShowWarningDialog(ApproveTimesheetModel approveTimesheetModel, string typeApprove, string message)
         {
             BaseActivity.ShowPrompt("Warning", message,
-                                          (a, b) =>
+                                          (sender, args) =>
                                           {
                                               ApproveTimesheet(approveTimesheetModel);
                                           },
-                                          (a, b) =>
+                                          (sender, args) =>
                                           {
                                               return;
                                           }, typeApprove, "Cancel");
@@ -729,7 +729,7 @@ namespace MyPay.AndroidApp.Fragments
             this.BaseActivity.SendGAEvent(new MyPay.Core.BusinessLayer.GoogleAnalytics.GAEvent() { Action = MyPay.Core.BusinessLayer.GoogleAnalytics.GAEventAction.SendEmailNotifyTimesheets, Category = MyPay.Core.BusinessLayer.GoogleAnalytics.GAEventCategory.ApproveTimesheet, Label = "Send Email To Notify Timesheets" });
 
             BaseActivity.ShowPrompt("Warning", message,
-                                          (a, b) =>
+                                          (sender, args) =>
                                           {
                                               // Nothing is sent while no pay run is loaded.
                                               if (_payrunId != null)
@@ -737,7 +737,7 @@ namespace MyPay.AndroidApp.Fragments
                                                   NotifyEmployeesTimesheet((int.Parse(_payrunId)));
                                               }
                                           },
-                                          (a, b) =>
+                                          (sender, args) =>
                                           {
                                               return;
                                           }, "Yes", "No");

@@ -65,7 +65,7 @@ namespace MyPay.AndroidApp.Fragments
 
             ViewCompat.SetElevation(MyPaySupportActionBar, 0);
 
-            _tvFromToDate.Click += (a, b) =>
+            _tvFromToDate.Click += (sender, e) =>
             {
                 DateRangePickerDialogFragment.NewInstance(this, _startDate, _endDate).Show(Activity.SupportFragmentManager, null);
             };

@@ -322,7 +322,7 @@ namespace MyPay.AndroidApp.Fragments
             BaseActivity.ShowPrompt(
                 "Withdraw Leave",
                 "Are you sure you would like to withdraw the selected leave requests?",
-                (a, b) => ChangeLeaveRequestStatus(leaveRequestsToWithdraw, LeaveStatus.Withdrawn), (a, b) => { }, "Yes", "No");
+                (dialog, args) => ChangeLeaveRequestStatus(leaveRequestsToWithdraw, LeaveStatus.Withdrawn), (dialog, args) => { }, "Yes", "No");
         }
 
         private void ChangeLeaveRequestStatus(IList<KeyValuePair<int, LeaveRequestInfo>> leaveRequests, LeaveStatus status)
@@ -415,8 +415,8 @@ namespace MyPay.AndroidApp.Fragments
             AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
 
             builder.SetMessage("Approve all leave requests?");
-            builder.SetPositiveButton("Approve", (a, b) => ChangeLeaveRequestStatus(leaveRequests, LeaveStatus.Approved));
-            builder.SetNegativeButton(Resource.String.cancel, (a, b) => { });
+            builder.SetPositiveButton("Approve", (sender, args) => ChangeLeaveRequestStatus(leaveRequests, LeaveStatus.Approved));
+            builder.SetNegativeButton(Resource.String.cancel, (sender, args) => { });
 
             Dialog ald = builder.Create();
             ald.Show();

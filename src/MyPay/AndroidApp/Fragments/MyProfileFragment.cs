@@ -143,7 +143,7 @@ namespace MyPay.AndroidApp.Fragments
                     {
                         new AlertDialog.Builder(Activity)
                             .SetMessage("There were validation errors when attempting to save your profile.  Please correct them and try again")
-                            .SetNegativeButton(Resource.String.ok, (e, w) => { }).Create().Show();
+                            .SetNegativeButton(Resource.String.ok, (sender, args) => { }).Create().Show();
                     }
                 });
             }
@@ -222,9 +222,9 @@ namespace MyPay.AndroidApp.Fragments
             {
                 new AlertDialog.Builder(Activity)
                     .SetMessage("Any unsaved changes will be lost. Would you like to save before continuing?")
-                    .SetNegativeButton(Resource.String.cancel, (e, w) => { callback(false); })
-                    .SetNeutralButton(Resource.String.no, (e, w) => { callback(true); })
-                    .SetPositiveButton(Resource.String.yes, (e, w) =>
+                    .SetNegativeButton(Resource.String.cancel, (sender, args) => { callback(false); })
+                    .SetNeutralButton(Resource.String.no, (sender, args) => { callback(true); })
+                    .SetPositiveButton(Resource.String.yes, (sender, args) =>
                     {
                         // The exit proceeds at once without waiting for the save result, so a
                         // failed save does not hold the user on this screen.

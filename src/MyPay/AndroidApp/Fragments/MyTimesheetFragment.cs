@@ -641,11 +641,11 @@ namespace MyPay.AndroidApp.Fragments
         private void ShowWarningDialog(MyPay.Core.BusinessLayer.Model.TimeSheet.SubmitTimesheetModel submitTimesheetModel, string title, string message)
         {
             BaseActivity.ShowPrompt(title, message,
-                (a, b) =>
+                (sender, args) =>
                 {
                     SubmitAllTimeSheet(submitTimesheetModel);
                 },
-                (a, b) =>
+                (sender, args) =>
                 {
                 },
                 "Yes",
@@ -686,11 +686,11 @@ namespace MyPay.AndroidApp.Fragments
             }
 
             BaseActivity.ShowPrompt(title, message,
-                (a, b) =>
+                (dialog, args) =>
                 {
                     DeleteTimeSheet(dailyTimesheetsToDelete);
                 },
-                (a, b) =>
+                (dialog, args) =>
                 {
                 },
                 positiveText,

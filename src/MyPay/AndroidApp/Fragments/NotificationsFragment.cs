@@ -109,12 +109,12 @@ namespace MyPay.AndroidApp.Fragments
                 var alertDialogClearData = new AlertDialog.Builder(Activity, Resource.Style.AlertDialogTheme);
                 alertDialogClearData.SetMessage("Do you want to clear all notifications?");
 
-                alertDialogClearData.SetNegativeButton(Resource.String.No, (a, b) =>
+                alertDialogClearData.SetNegativeButton(Resource.String.No, (sender, args) =>
                 {
                     //nothing to do
                 });
 
-                alertDialogClearData.SetPositiveButton("Clear All", (a, b) =>
+                alertDialogClearData.SetPositiveButton("Clear All", (sender, args) =>
                 {
                     // The list is only emptied after the server confirms the delete; on failure
                     // HandleException runs and the current items stay.

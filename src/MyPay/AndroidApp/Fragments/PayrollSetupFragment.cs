@@ -218,7 +218,7 @@ namespace MyPay.AndroidApp.Fragments
 
             alertBuilder.SetView(dialog);
 
-            alertBuilder.SetPositiveButton(Resource.String.Ok, (a, b) =>
+            alertBuilder.SetPositiveButton(Resource.String.Ok, (sender, args) =>
             {
                 // OK moves away from this screen to whatever fragment the registry gives as the
                 // back target.

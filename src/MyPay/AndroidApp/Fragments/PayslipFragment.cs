@@ -135,13 +135,13 @@ namespace MyPay.AndroidApp.Fragments
             textViewNetValue.Text = payslipLinesDataHelper.Count > 0 ? payslipLinesDataHelper.Sum(l => l.ComponentAmount).ToString("C", formatInfo) : "$0.00";
 
             var prevPayslipButton = _view.FindViewById<ImageView>(Resource.Id.imageViewDayBackward);
-            prevPayslipButton.Click += (a, b) =>
+            prevPayslipButton.Click += (sender, e) =>
             {
                 ExecuteLoadPayslip(true);
             };
 
             var nextPayslipButton = _view.FindViewById<ImageView>(Resource.Id.imageViewDayForward);
-            nextPayslipButton.Click += (a, b) =>
+            nextPayslipButton.Click += (sender, e) =>
             {
                 ExecuteLoadPayslip(false);
             };
@@ -164,7 +164,7 @@ namespace MyPay.AndroidApp.Fragments
         private void SetupEmailPayslipButton()
         {
             TextView emailPayslipButton = _view.FindViewById<TextView>(Resource.Id.textViewEmailPayslip);
-            emailPayslipButton.Click += (a, b) =>
+            emailPayslipButton.Click += (sender, e) =>
             {
                 ShowPayslipPasswordOptionDialog();
             };
@@ -206,7 +206,7 @@ namespace MyPay.AndroidApp.Fragments
                     // dialog shows again with the field cleared.
                     if (_editTextPassword.Text.Trim().Length == 0)
                     {
-                        ShowAlertDialog("Password field can not be blank!", (a, b) =>
+                        ShowAlertDialog("Password field can not be blank!", (dialog, args) =>
                         {
                             _alertDialogPassword?.Show();
                             _editTextPassword.Text = string.Empty;
@@ -234,7 +234,7 @@ namespace MyPay.AndroidApp.Fragments
         /// </summary>
         private bool OnInvalidPassword(System.Exception e, string message)
         {
-            ShowAlertDialog(message, (a, b) =>
+            ShowAlertDialog(message, (sender, args) =>
             {
                 _alertDialogPassword?.Show();
                 _editTextPassword.Text = string.Empty;

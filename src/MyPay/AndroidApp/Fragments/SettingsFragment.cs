@@ -170,7 +170,7 @@ namespace MyPay.AndroidApp.Fragments
 			{	
 				if (FingerprintHelper.GetInstance().CurrentInstance.GetDeviceTouchIdStatus() != FingerprintStatus.HasEnrolledTouchId)
 				{
-					DisplayNoFingerprintEnrolledDialog((a, b) => 
+					DisplayNoFingerprintEnrolledDialog((dialog, args) => 
 					{
 						Intent t = new Intent(Android.Provider.Settings.ActionSecuritySettings);
 						Activity.StartActivityForResult(t,0);
@@ -205,9 +205,9 @@ namespace MyPay.AndroidApp.Fragments
 		{
 			new AlertDialog.Builder(Activity)
 				.SetMessage("Go to 'Settings -> Security -> Fingerprint' and register at least one fingerprint")
-				.SetNegativeButton(Resource.String.Alert_Dialog_Cancel, (a, b) =>
+				.SetNegativeButton(Resource.String.Alert_Dialog_Cancel, (sender, args) =>
 				{
-						(a as AlertDialog).Dismiss();
+						(sender as AlertDialog).Dismiss();
 				})
 				.SetPositiveButton(Resource.String.Common_Settings, onPositiveButtonClicked)
 					.Create().Show();

@@ -103,7 +103,7 @@ namespace MyPay.AndroidApp.Fragments
             }
 
             var viewLastPayslipButton = _paydayView.FindViewById<Button>(Resource.Id.viewLastPayslipButton);
-            viewLastPayslipButton.Click += (a,b) => 
+            viewLastPayslipButton.Click += (sender, e) => 
             {
                 BaseActivity.SendGAEvent(new GAEvent()
                 { 
@@ -115,7 +115,7 @@ namespace MyPay.AndroidApp.Fragments
             };
 
             var changePayrollSetupButton = _paydayView.FindViewById<Button>(Resource.Id.changePayrollSetupButton);
-            changePayrollSetupButton.Click += (a, b) => { 
+            changePayrollSetupButton.Click += (sender, e) => { 
             	GoToViewPayrollSetup(); 
 			};
 

@@ -236,7 +236,7 @@ namespace MyPay.AndroidApp.Fragments
 
         public void InitEventForView()
         {
-            _timesheetLinearLayout.Touch += (a, b) =>
+            _timesheetLinearLayout.Touch += (sender, e) =>
             {
                 if (_txtCommentTimesheet.HasFocus)
                 {
@@ -244,12 +244,12 @@ namespace MyPay.AndroidApp.Fragments
                     _timesheetLinearLayout.RequestFocus();
                 }
             };
-            _txtDate.Click += (a, b) =>
+            _txtDate.Click += (sender, e) =>
             {
                 EditTimesheetDate();
             };
             _spPayType.ItemSelected += PayTypeChanged;
-            _txtAmount.Click += (a, b) =>
+            _txtAmount.Click += (sender, e) =>
             {
                 // Parses with the current culture; an amount shown with group separators can fail
                 // or read differently here.
@@ -365,25 +365,25 @@ namespace MyPay.AndroidApp.Fragments
         private void AddEventForSearchDialog(ListView lvDepartment, DepartmentListAdapter departmentAdapter, RadioButton rbNoSelectDepartment,
             EditText txtSearchDepartment)
         {
-            lvDepartment.ScrollStateChanged += (a, b) =>
+            lvDepartment.ScrollStateChanged += (sender, e) =>
             {
                 HideKeyBoardByView(lvDepartment);
             };
 
-            departmentAdapter.RadioButtonChanged += (a) =>
+            departmentAdapter.RadioButtonChanged += (allUnchecked) =>
             {
                 rbNoSelectDepartment.Checked = false;
             };
 
             // Choosing "none" clears the department so that OK shows the home costing placeholder
             // again.
-            rbNoSelectDepartment.Click += (a, b) =>
+            rbNoSelectDepartment.Click += (sender, e) =>
             {
                 departmentAdapter.SelectedPosition = 0;
                 IdDepartmentSelect = 0;
                 departmentAdapter.NotifyDataSetChanged();
             };
-            txtSearchDepartment.TextChanged += (a, b) =>
+            txtSearchDepartment.TextChanged += (sender, e) =>
             {
                 SearchDepartmentChange(departmentAdapter, txtSearchDepartment);
             };
@@ -786,7 +786,7 @@ namespace MyPay.AndroidApp.Fragments
                 no = "Cancel";
             }
 
-            BaseActivity.ShowPrompt(title, deleteMessage, (a, b) => { DeleteTimeSheet(dailyTimesheetsToDelete); }, (a, b) => { }, yes, no);
+            BaseActivity.ShowPrompt(title, deleteMessage, (dialog, args) => { DeleteTimeSheet(dailyTimesheetsToDelete); }, (dialog, args) => { }, yes, no);
         }
 
         private void DeleteTimeSheet(EmployeeTimesheetDeleteModel dailyTimesheetsToDelete)

@@ -116,7 +116,7 @@ namespace MyPay.AndroidApp.Fragments
         {
             var saveButtonView = v.FindViewById<ImageView>(Resource.Id.save_image_button);
             saveButtonView.Visibility = ViewStates.Visible;
-            saveButtonView.Click += (a, b) =>
+            saveButtonView.Click += (sender, e) =>
             {
                 // Runtime permission requests exist only from API 23; older versions grant the
                 // permission at install.
