@@ -74,12 +74,12 @@ namespace MyPay.AndroidApp.Fragments
 
             if (_isAnnualLeaveAvailable)
             {
-                var getLeaveInfo = Leave.GetAnnualLeaveInformation(HandleException);
+                var annualLeaveInfoTask = Leave.GetAnnualLeaveInformation(HandleException);
                 var availableLeaveTypesTask = Leave.GetAvailableLeaveTypes(HandleException);
 
                 // The task order matters: LeaveWidgetInfoCallback reads index 0 as the annual
                 // leave info and index 1 as the leave types.
-                ApiRequest.ProcessTasks(new Task[] { getLeaveInfo, availableLeaveTypesTask }, LeaveWidgetInfoCallback, HandleException);
+                ApiRequest.ProcessTasks(new Task[] { annualLeaveInfoTask, availableLeaveTypesTask }, LeaveWidgetInfoCallback, HandleException);
             }
             else
             {
@@ -119,20 +119,20 @@ namespace MyPay.AndroidApp.Fragments
         {
             _pagerAdapter.AddNewPage<PublicHolidayFragment>();
 
-            View pos2;
+            View fourthCircle;
             // The third dot is shown only with a leave page, so the dot count keeps matching the
             // page count: 3 without leave, 4 with.
             if(_isAnnualLeaveAvailable)
             {
-                var pos1 = _pageControllerContainer.FindViewById(Resource.Id.landing_fragment_pos3);
-                pos1.Visibility = ViewStates.Visible;
-                _pageControllerCircles.Add(pos1);
+                var thirdCircle = _pageControllerContainer.FindViewById(Resource.Id.landing_fragment_pos3);
+                thirdCircle.Visibility = ViewStates.Visible;
+                _pageControllerCircles.Add(thirdCircle);
             }
 
             _pagerAdapter.AddNewPage<PayrollSummaryFragment>();
-            pos2 = _pageControllerContainer.FindViewById(Resource.Id.landing_fragment_pos4);
-            pos2.Visibility = ViewStates.Visible;
-            _pageControllerCircles.Add(pos2);
+            fourthCircle = _pageControllerContainer.FindViewById(Resource.Id.landing_fragment_pos4);
+            fourthCircle.Visibility = ViewStates.Visible;
+            _pageControllerCircles.Add(fourthCircle);
             _pageControllerContainer.Visibility = ViewStates.Visible;
             _pagerAdapter.SetupViewPager();
 

@@ -69,8 +69,8 @@ namespace MyPay.AndroidApp.Fragments
             // animated.
             if ((int)Android.OS.Build.VERSION.SdkInt > 15)
             {
-                var frameLayout = _view.FindViewById<LinearLayout>(Resource.Id.leaveRequestLinearLayout);
-                ((ViewGroup)frameLayout).LayoutTransition = new Android.Animation.LayoutTransition();
+                var leaveRequestLayout = _view.FindViewById<LinearLayout>(Resource.Id.leaveRequestLinearLayout);
+                leaveRequestLayout.LayoutTransition = new Android.Animation.LayoutTransition();
             }
 
             _isMyLeave = Arguments.GetBoolean("IsMyLeave", false);
@@ -418,8 +418,8 @@ namespace MyPay.AndroidApp.Fragments
             builder.SetPositiveButton("Approve", (sender, args) => ChangeLeaveRequestStatus(leaveRequests, LeaveStatus.Approved));
             builder.SetNegativeButton(Resource.String.cancel, (sender, args) => { });
 
-            Dialog ald = builder.Create();
-            ald.Show();
+            Dialog dialog = builder.Create();
+            dialog.Show();
         }
     }
 }

@@ -39,7 +39,7 @@ namespace MyPay.AndroidApp.Fragments
 
         private GaugeView _gaugeView;
         private AnnualLeaveInfo _annualLeaveInfo;
-        private string _summaryInfo;
+        private string _serialisedSummaryInfo;
         private IList<LeaveTypeSummary> _availableLeaveTypes;
 
         private const string EffectiveDatePrefix = "As at ";
@@ -74,7 +74,7 @@ namespace MyPay.AndroidApp.Fragments
                 }
                 if(Arguments.ContainsKey(nameof(SummaryInfo)))
                 {
-                    _summaryInfo = Arguments.GetString(nameof(SummaryInfo));
+                    _serialisedSummaryInfo = Arguments.GetString(nameof(SummaryInfo));
                 }
                 if(Arguments.ContainsKey("AvailableLeaveTypes"))
                 {
@@ -89,7 +89,7 @@ namespace MyPay.AndroidApp.Fragments
                 }
                 if (savedInstanceState.ContainsKey(nameof(SummaryInfo)))
                 {
-                    _summaryInfo = savedInstanceState.GetString(nameof(SummaryInfo));
+                    _serialisedSummaryInfo = savedInstanceState.GetString(nameof(SummaryInfo));
                 }
                 if (savedInstanceState.ContainsKey("AvailableLeaveTypes"))
                 {
@@ -133,9 +133,9 @@ namespace MyPay.AndroidApp.Fragments
             {
                 outState.PutString(nameof(AnnualLeaveInfo), JsonConvert.SerializeObject(_annualLeaveInfo));
             }
-            if (_summaryInfo != null)
+            if (_serialisedSummaryInfo != null)
             {
-                outState.PutString(nameof(SummaryInfo), _summaryInfo);
+                outState.PutString(nameof(SummaryInfo), _serialisedSummaryInfo);
             }
         }
 
@@ -332,7 +332,7 @@ namespace MyPay.AndroidApp.Fragments
                     Category = GAEventCategory.Balances,
                     Label = item.TitleFormatted.ToString()
                 });
-                Helper.LeaveBalanceHelper.ShowLeaveBalances(this, _summaryInfo);
+                Helper.LeaveBalanceHelper.ShowLeaveBalances(this, _serialisedSummaryInfo);
                 return true;
             }
 

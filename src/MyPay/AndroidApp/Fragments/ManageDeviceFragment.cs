@@ -90,13 +90,13 @@ namespace MyPay.AndroidApp.Fragments
         /// </summary>
         private void SetUpManageDeviceButton(EventHandler onClickHandler, string text, int backgroundResourceId, ViewStates viewState)
         {
-            var registerButton = _view.FindViewById<Button>(Resource.Id.managedevice_manageDeviceButton);
-            registerButton.Click -= OnRegisterClick;
-            registerButton.Click -= OnDeregisterClick;
-            registerButton.Click += onClickHandler;
-            registerButton.Text = text;
-            registerButton.SetBackgroundResource(backgroundResourceId);
-            registerButton.Visibility = viewState;
+            var manageDeviceButton = _view.FindViewById<Button>(Resource.Id.managedevice_manageDeviceButton);
+            manageDeviceButton.Click -= OnRegisterClick;
+            manageDeviceButton.Click -= OnDeregisterClick;
+            manageDeviceButton.Click += onClickHandler;
+            manageDeviceButton.Text = text;
+            manageDeviceButton.SetBackgroundResource(backgroundResourceId);
+            manageDeviceButton.Visibility = viewState;
         }
 
         private void OnDeregisterClick(object sender, System.EventArgs eventArgs)

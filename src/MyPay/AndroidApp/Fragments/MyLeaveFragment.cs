@@ -146,8 +146,7 @@ namespace MyPay.AndroidApp.Fragments
 			};
 			BaseActivity.SendGAEvent(analyticsEvent);
 
-			var LeaveRequestShare = new LeaveRequestShare(this);
-			LeaveRequestShare.ShareLeaveRequest(true);
+			new LeaveRequestShare(this).ShareLeaveRequest(true);
 		}
 		#endregion
 

@@ -11,8 +11,6 @@ using MyPay.AndroidApp.Helper;
 using MyPay.AndroidApp.Helper.Notifications;
 using MyPay.Core;
 using MyPay.Core.API;
-using IId = MyPay.AndroidApp.Resource.Id;
-using ILayout = MyPay.AndroidApp.Resource.Layout;
 
 namespace MyPay.AndroidApp.Fragments
 {
@@ -32,8 +30,8 @@ namespace MyPay.AndroidApp.Fragments
 
         public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
         {
-            var view = inflater.Inflate(ILayout.notifications, null);
-            _listView = view.FindViewById<ListView>(IId.listViewNotifications);
+            var view = inflater.Inflate(Resource.Layout.notifications, null);
+            _listView = view.FindViewById<ListView>(Resource.Id.listViewNotifications);
             // Opening the list counts as reading everything, so the app badge, the home counter
             // and the stored badge number are all reset to zero before loading.
             AppBadgeHelper.SetBadge(Activity, 0);
@@ -63,7 +61,7 @@ namespace MyPay.AndroidApp.Fragments
 
             // The clear button lives in the activity layout, not in this fragment's view, so it
             // has to be looked up on Activity and given back in OnStop.
-            _clearAll = Activity.FindViewById<TextView>(IId.clearNotifications);
+            _clearAll = Activity.FindViewById<TextView>(Resource.Id.clearNotifications);
             _clearAll.Background = null;
             _clearAll.Text = "Clear All";
             _clearAll.SetOnClickListener(this);
@@ -103,7 +101,7 @@ namespace MyPay.AndroidApp.Fragments
 
         public void OnClick(View v)
         {
-            if (v.Id == IId.clearNotifications)
+            if (v.Id == Resource.Id.clearNotifications)
             {
                 // show confirmation dialog
                 var alertDialogClearData = new AlertDialog.Builder(Activity, Resource.Style.AlertDialogTheme);
@@ -121,8 +119,7 @@ namespace MyPay.AndroidApp.Fragments
                     Core.API.PushNotification.DeleteNotifications(DeleteNotificationsSuccess, HandleException);
                 });
 
-                var cancelledAlert = alertDialogClearData.Create();
-                cancelledAlert.Show();
+                alertDialogClearData.Create().Show();
             }
         }
 

@@ -126,16 +126,16 @@ namespace MyPay.AndroidApp.Fragments
         {
             // Navigation only happens when hosted by HomeActivity; any other host makes the button
             // do nothing.
-            HomeActivity act = Activity as HomeActivity;
-            if (act != null)
-                act.ShowPayrollSetupFragment(null);
+            HomeActivity homeActivity = Activity as HomeActivity;
+            if (homeActivity != null)
+                homeActivity.ShowPayrollSetupFragment(null);
         }
 
         private void GoToViewLastPayslip()
         {
-            HomeActivity act = Activity as HomeActivity;
-            if (act != null)
-                act.ShowPayslipFragment(null);
+            HomeActivity homeActivity = Activity as HomeActivity;
+            if (homeActivity != null)
+                homeActivity.ShowPayslipFragment(null);
         }
 
 		#region Android Override Methods
