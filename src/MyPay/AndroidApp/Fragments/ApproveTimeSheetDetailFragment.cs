@@ -150,7 +150,7 @@ namespace MyPay.AndroidApp.Fragments
             // Rows are ordered by day, then by pay component name, so leave rows mix with
             // timesheet rows on the same day. Rows without PayComponentData would throw here.
             _listDailyTimesheet = _listDailyTimesheet.OrderBy(timesheet => timesheet.Day)
-                .ThenBy(timesheetName => timesheetName.PayComponentData.Name).ToList();
+                .ThenBy(timesheet => timesheet.PayComponentData.Name).ToList();
         }
 
         private void GetTimeSheetConfigData(string timeSheetConfigData)
@@ -184,15 +184,15 @@ namespace MyPay.AndroidApp.Fragments
                 return;
             }
 
-            string result;
-            if (!MessageHelper.GetCostingLeafName(timeSheetInfo.CostingName, "->", out result))
+            string leafName;
+            if (!MessageHelper.GetCostingLeafName(timeSheetInfo.CostingName, "->", out leafName))
             {
                 return;
             }
 
-            if (!_inactiveCostBoxes.Contains(result))
+            if (!_inactiveCostBoxes.Contains(leafName))
             {
-                _inactiveCostBoxes.Add(result);
+                _inactiveCostBoxes.Add(leafName);
             }
         }
 

@@ -181,7 +181,7 @@ namespace MyPay.AndroidApp.Fragments
         {
             if (listOnlinePayRun.IsNotNullValue() && listOnlinePayRun.Count > 0)
             {
-                IList<OnlinePayRunInfo> inProgressData = listOnlinePayRun;
+                IList<OnlinePayRunInfo> payRunsToShow = listOnlinePayRun;
                 // Pay groups that have an unlocked "In Progress" run lose their "Pending" runs.
                 // For example, if group A has an unlocked In Progress run and a Pending run, and
                 // group B has only a Pending run, A keeps just the In Progress run and B keeps its
@@ -190,7 +190,7 @@ namespace MyPay.AndroidApp.Fragments
                 if (dontIncludePending.Count > 0) {
                     // This filter runs only when at least one such group exists. Otherwise every
                     // run from the service is kept.
-                    inProgressData = listOnlinePayRun.Where(x => !x.Status.Equals("Pending") || !dontIncludePending.Contains(x.PayGroupId)).ToList();
+                    payRunsToShow = listOnlinePayRun.Where(x => !x.Status.Equals("Pending") || !dontIncludePending.Contains(x.PayGroupId)).ToList();
                 }                
 
                 // These click handlers are attached only after pay runs have loaded. Each handler
@@ -198,7 +198,7 @@ namespace MyPay.AndroidApp.Fragments
                 _txtSelectPayGroupApprove.Click += OnClickSelectPayGroup;
                 _txtSelectPayrunAprrove.Click += OnClickSelectPayRun;
 
-                GetListPayGroup(inProgressData);
+                GetListPayGroup(payRunsToShow);
                 // The list holds at least one run at this point, so there is at least one group.
                 // The first group comes from the order of the first appearance of each PayGroupId
                 // in the filtered list.
@@ -241,15 +241,15 @@ namespace MyPay.AndroidApp.Fragments
         {
             // Runs are grouped by PayGroupId. The group name comes from the first run in each
             // group.
-            foreach (IGrouping<string, OnlinePayRunInfo> payRun in listOnlinePayRun.GroupBy(payrun => payrun.PayGroupId).ToList())
+            foreach (IGrouping<string, OnlinePayRunInfo> payRunGroup in listOnlinePayRun.GroupBy(payrun => payrun.PayGroupId).ToList())
             {
                 PayGroup payGroup = new PayGroup 
                 {
-                    PayGroupId = payRun.First().PayGroupId,
-                    PayGroupName = payRun.First().PayGroup
+                    PayGroupId = payRunGroup.First().PayGroupId,
+                    PayGroupName = payRunGroup.First().PayGroup
                 };
                 IList<OnlinePayRunInfo> onlinePayRunByPayGroup = new List<OnlinePayRunInfo>();
-                foreach (OnlinePayRunInfo olinePayRun in payRun) onlinePayRunByPayGroup.Add(olinePayRun);
+                foreach (OnlinePayRunInfo onlinePayRun in payRunGroup) onlinePayRunByPayGroup.Add(onlinePayRun);
                 // This adds to the existing dictionary and list without clearing them. A
                 // PayGroupId that is already present creates a second, separate PayGroup instance.
                 _dictionaryPayRunByGroup.Add(payGroup, onlinePayRunByPayGroup);
@@ -335,31 +335,31 @@ namespace MyPay.AndroidApp.Fragments
             }
             else
             {
-                var positionSelected = _listApprovePayGroup.IndexOf(_listApprovePayGroup.FirstOrDefault(payrun => payrun.PayGroupId == _paygroupId));
-                PayGroupListAdapter payRunListAdapter = new PayGroupListAdapter(this.Activity, _listApprovePayGroup, positionSelected);
-                lvPayRun.Adapter = payRunListAdapter;
+                var positionSelected = _listApprovePayGroup.IndexOf(_listApprovePayGroup.FirstOrDefault(payGroup => payGroup.PayGroupId == _paygroupId));
+                PayGroupListAdapter payGroupListAdapter = new PayGroupListAdapter(this.Activity, _listApprovePayGroup, positionSelected);
+                lvPayRun.Adapter = payGroupListAdapter;
             }
         }
 
         private void CreateViewDialog(View alertLayout, Button btnCancelDialog, Button btnOkDialog, string typeSelect)
         {
-            AlertDialog.Builder dialog;
+            AlertDialog.Builder dialogBuilder;
 
             // Devices below API 21 use a different dialog theme.
             if (Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Lollipop)
             {
-                dialog = new AlertDialog.Builder(this.Activity, Resource.Style.MyDialogTheme);
+                dialogBuilder = new AlertDialog.Builder(this.Activity, Resource.Style.MyDialogTheme);
             }
             else
             {
-                dialog = new AlertDialog.Builder(this.Activity, Resource.Style.MyPayMobileDialogTheme);
+                dialogBuilder = new AlertDialog.Builder(this.Activity, Resource.Style.MyPayMobileDialogTheme);
             }
 
-            dialog.SetView(alertLayout);
+            dialogBuilder.SetView(alertLayout);
             // The dialog can only be closed with its own buttons, so _isShowDialog is always set
             // on the way out.
-            dialog.SetCancelable(false);
-            var dialogPayRun = dialog.Create();
+            dialogBuilder.SetCancelable(false);
+            var dialogPayRun = dialogBuilder.Create();
 
             InitEventButtonInDialog(dialogPayRun, btnCancelDialog, btnOkDialog, typeSelect);
         }
@@ -475,7 +475,7 @@ namespace MyPay.AndroidApp.Fragments
                     // Rows are ordered by status code, then by trimmed name. The click handler
                     // indexes this same list by position, so the adapter must show the rows in
                     // this order.
-                    _listApproveTimesheet = new List<Row>(reporteeTimesheetData.Rows.OrderBy(timesheet => timesheet.Status).ThenBy(timesheetName => timesheetName.Name.Trim()).ToList());
+                    _listApproveTimesheet = new List<Row>(reporteeTimesheetData.Rows.OrderBy(timesheet => timesheet.Status).ThenBy(timesheet => timesheet.Name.Trim()).ToList());
 
                     _btnApproveTimesheet.Text = "Approve All";
                     // Approval is blocked when every row is daily-approved or the selected run is
@@ -510,10 +510,10 @@ namespace MyPay.AndroidApp.Fragments
             _inactivePayComponents = new Dictionary<string, HashSet<string>>();
             _inactiveCostBoxes = new Dictionary<string, HashSet<string>>();
 
-            foreach (var leaveRequestRow in approveTimesheetRows)
+            foreach (var approveTimesheetRow in approveTimesheetRows)
             {
-                AddInvalidComponentsForWarning(leaveRequestRow);
-                AddInvalidCostBoxesForWarning(leaveRequestRow);
+                AddInvalidComponentsForWarning(approveTimesheetRow);
+                AddInvalidCostBoxesForWarning(approveTimesheetRow);
             }
 
             _warningMessageText.Text = string.Empty;
@@ -542,11 +542,11 @@ namespace MyPay.AndroidApp.Fragments
 
         private void AddInvalidCostBoxesForWarning(Row row)
         {
-            var mCostBox = row.CostBox;
+            var costBox = row.CostBox;
             string leafName;
             // A row counts only if it is flagged inactive, has a costing string, and that string
             // yields a leaf name split on ">>".
-            if (row.InactiveCostBox && !string.IsNullOrEmpty(mCostBox) && MessageHelper.GetCostingLeafName(mCostBox, ">>", out leafName))
+            if (row.InactiveCostBox && !string.IsNullOrEmpty(costBox) && MessageHelper.GetCostingLeafName(costBox, ">>", out leafName))
             {
                 AddInvalidToDictionary(ref _inactiveCostBoxes, leafName, row.Name);
             }

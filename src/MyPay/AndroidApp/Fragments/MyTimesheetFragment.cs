@@ -279,10 +279,10 @@ namespace MyPay.AndroidApp.Fragments
                     // For a non-editable run, the pending message is shown when there is data: any
                     // row for hourly staff, or any saved row for salaried staff. Otherwise the
                     // no-data message is used.
-                    bool checkMessage = _dailyTimesheetData.IsNotNullValue()
+                    bool hasTimesheetData = _dailyTimesheetData.IsNotNullValue()
                         && ((!_dailyTimesheetData.IsSalaried && (_listDailyTimesheet.Count > 0))
                         || (_dailyTimesheetData.IsSalaried && listTimesheetHasId.Any()));
-                    var messageResourceId = checkMessage ? Resource.String.emp_timesheet_show_main_message_inactive_pending : Resource.String.emp_timesheet_show_main_message_inactive_pending_no_data;
+                    var messageResourceId = hasTimesheetData ? Resource.String.emp_timesheet_show_main_message_inactive_pending : Resource.String.emp_timesheet_show_main_message_inactive_pending_no_data;
                     UpdateViewByPayRunEditable(Resources.GetString(messageResourceId));
                 }
             }
@@ -500,8 +500,8 @@ namespace MyPay.AndroidApp.Fragments
                 // A pay component missing from the config's PayComponents is treated as inactive.
                 // The row gets a placeholder component holding only its name, and that name is
                 // added to the inactive-pay warning.
-                var payComponentList = JObject.Parse(_jsonTimesheetInfo)["PayComponents"].Values<JObject>()?.Where(component => component["Id"].Value<string>() == timeSheetInfo.PayComponentId).FirstOrDefault();
-                if (payComponentList == null)
+                var payComponentToken = JObject.Parse(_jsonTimesheetInfo)["PayComponents"].Values<JObject>()?.Where(component => component["Id"].Value<string>() == timeSheetInfo.PayComponentId).FirstOrDefault();
+                if (payComponentToken == null)
                 {
                     var payComponentData = new PayComponent(timeSheetInfo.PayComponentName);
                     timeSheetInfo.PayComponentData = payComponentData;
@@ -512,7 +512,7 @@ namespace MyPay.AndroidApp.Fragments
                 }
                 else
                 {
-                    timeSheetInfo.PayComponentData = payComponentList.ToObject<PayComponent>();
+                    timeSheetInfo.PayComponentData = payComponentToken.ToObject<PayComponent>();
                 }
             }
         }
@@ -558,7 +558,7 @@ namespace MyPay.AndroidApp.Fragments
 
         private void SortListTimesheet()
         {
-            _listDailyTimesheet = _listDailyTimesheet.OrderBy(timesheet => timesheet.Day).ThenBy(timesheetName => timesheetName.PayComponentData.Name).ToList();
+            _listDailyTimesheet = _listDailyTimesheet.OrderBy(timesheet => timesheet.Day).ThenBy(timesheet => timesheet.PayComponentData.Name).ToList();
         }
 
         private void OnClickSelectPayRun(object sender, EventArgs e)
@@ -566,7 +566,7 @@ namespace MyPay.AndroidApp.Fragments
             if (_txtSelectPayRun.Text.IsNotNullValue())
             {
                 SortListPayRun();
-                var viewPayRun = (Activity as Activity).LayoutInflater.Inflate(Resource.Layout.My_Timesheet_SelectPayRun, null);
+                var viewPayRun = Activity.LayoutInflater.Inflate(Resource.Layout.My_Timesheet_SelectPayRun, null);
                 Button btnCancelSelect = (Button)viewPayRun.FindViewById(Resource.Id.btn_cancel_select);
                 Button btnConfirmSelect = (Button)viewPayRun.FindViewById(Resource.Id.btn_confirm_select);
                 ListView lsvPayrun = (ListView)viewPayRun.FindViewById(Resource.Id.lsv_payrun);
@@ -575,10 +575,10 @@ namespace MyPay.AndroidApp.Fragments
                 var positionInit = _onlinePayRunsOrderedByStatus.IndexOf(_onlinePayRunsOrderedByStatus.FirstOrDefault(x => x.Id == _payrunId));
                 var myPayRunListAdapter = new PayRunListAdapter(base.Activity, _onlinePayRunsOrderedByStatus, positionInit, "");
                 lsvPayrun.Adapter = myPayRunListAdapter;
-                var alertDialog = Build.VERSION.SdkInt < BuildVersionCodes.Lollipop ? new AlertDialog.Builder(base.Activity, Resource.Style.TimeSheetDialog) : new AlertDialog.Builder(base.Activity, Resource.Style.TimeSheetDialog_V21);
-                alertDialog.SetView(viewPayRun);
-                alertDialog.SetCancelable(false);
-                var dialogPayRun = alertDialog.Create();
+                var dialogBuilder = Build.VERSION.SdkInt < BuildVersionCodes.Lollipop ? new AlertDialog.Builder(base.Activity, Resource.Style.TimeSheetDialog) : new AlertDialog.Builder(base.Activity, Resource.Style.TimeSheetDialog_V21);
+                dialogBuilder.SetView(viewPayRun);
+                dialogBuilder.SetCancelable(false);
+                var dialogPayRun = dialogBuilder.Create();
                 btnCancelSelect.Click += (object obj, EventArgs ev) => { dialogPayRun.Dismiss(); };
                 btnConfirmSelect.Click += (object obj, EventArgs ev) =>
                 {
@@ -624,12 +624,11 @@ namespace MyPay.AndroidApp.Fragments
                 Label = "Submit Timesheet"
             });
 
-            var dailyTimesheet = _dailyTimesheetData;
             var employeeIds = new List<string>
                 {
                     _employeeCode
                 };
-            var submitTimesheetModel = new MyPay.Core.BusinessLayer.Model.TimeSheet.SubmitTimesheetModel(dailyTimesheet, employeeIds);
+            var submitTimesheetModel = new MyPay.Core.BusinessLayer.Model.TimeSheet.SubmitTimesheetModel(_dailyTimesheetData, employeeIds);
             // The button's label decides the action, so this text must match the label set in
             // UpdateViewByStatus.
             if (button.Text.Equals("Submit for Period"))

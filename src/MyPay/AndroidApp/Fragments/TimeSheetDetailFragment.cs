@@ -288,9 +288,9 @@ namespace MyPay.AndroidApp.Fragments
 
         void PayTypeChanged(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            var selectedPayComponen = _spPayType.GetItemAtPosition(e.Position).Cast<PayComponent>();
+            var selectedPayComponent = _spPayType.GetItemAtPosition(e.Position).Cast<PayComponent>();
             //Notes : get all component that has id = -1 when you first open the app or first screen create timesheet
-            if (int.Parse(selectedPayComponen.Id) == -1 && _isNewTimesheet) return;
+            if (int.Parse(selectedPayComponent.Id) == -1 && _isNewTimesheet) return;
             UpdateSaveButtonEnabled();
         }
 
@@ -592,22 +592,22 @@ namespace MyPay.AndroidApp.Fragments
         {
             // Parses before the empty check, so an empty amount field throws here rather than
             // counting as a change.
-            var amountScreen = _initialTimesheet.Value != decimal.Parse(_txtAmount.Text) || string.IsNullOrEmpty(_txtAmount.Text);
+            var amountChanged = _initialTimesheet.Value != decimal.Parse(_txtAmount.Text) || string.IsNullOrEmpty(_txtAmount.Text);
             // The costing counts as changed when one side has no costing and the other has one, or
             // when both have one with different ids; "no costing" means a null or empty
             // HomeCostBoxId on the entry and id -1 in the spinner.
-            var idCostingScreen = string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id != -1
+            var costingChanged = string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id != -1
                                   || !string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id == -1
                                   || !string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id != -1
                                   && !_initialTimesheet.HomeCostBoxId.Equals(_spCosting.SelectedItem.Cast<ChildrenModel>().Id + "");
             // Same three cases for the comment: added, cleared, or different text; a null comment
             // and an empty comment count as equal.
-            var commentScreen = string.IsNullOrEmpty(_initialTimesheet.Comments) && !string.IsNullOrEmpty(_txtCommentTimesheet.Text)
+            var commentChanged = string.IsNullOrEmpty(_initialTimesheet.Comments) && !string.IsNullOrEmpty(_txtCommentTimesheet.Text)
                                 || !string.IsNullOrEmpty(_initialTimesheet.Comments) && string.IsNullOrEmpty(_txtCommentTimesheet.Text)
                                 || !string.IsNullOrEmpty(_initialTimesheet.Comments) && !string.IsNullOrEmpty(_txtCommentTimesheet.Text) &&
                                 !_initialTimesheet.Comments.Equals(_txtCommentTimesheet.Text);
 
-            return amountScreen || idCostingScreen || commentScreen;
+            return amountChanged || costingChanged || commentChanged;
         }
 
         private void SaveButtonPressed()
