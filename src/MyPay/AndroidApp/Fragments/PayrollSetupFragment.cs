@@ -206,8 +206,8 @@ namespace MyPay.AndroidApp.Fragments
 
         public void ShowErrorPayrollSetupDialog()
         {
-            var dialog = Activity.LayoutInflater.Inflate(Resource.Layout.alert_dialog, null);
-            var alertText = dialog.FindViewById<TextView>(Resource.Id.txtAlertMessage);
+            var dialogView = Activity.LayoutInflater.Inflate(Resource.Layout.alert_dialog, null);
+            var alertText = dialogView.FindViewById<TextView>(Resource.Id.txtAlertMessage);
 
             alertText.Text = "Loading payroll setup unsuccessful. Please try again.";
 
@@ -216,7 +216,7 @@ namespace MyPay.AndroidApp.Fragments
                 ? new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialogStyle)
                 : new AlertDialog.Builder(Activity, Resource.Style.MyPayAlertDialog);
 
-            alertBuilder.SetView(dialog);
+            alertBuilder.SetView(dialogView);
 
             alertBuilder.SetPositiveButton(Resource.String.Ok, (sender, args) =>
             {

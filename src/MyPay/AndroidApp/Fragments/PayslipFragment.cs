@@ -128,11 +128,11 @@ namespace MyPay.AndroidApp.Fragments
             textViewPayDay.Text = payslip.DCDate.ToPayDayDateTimeString();
             textViewPEDate.Text = payslip.PEDate.ToPEDateTimeString();
             //Filter from NetPay category only.
-            var payslipLinesDataHelper = payslip.Lines.Where(l => l.Category.Equals(ComponentCategoryGroup.NetPay)).ToList();
+            var netPayLines = payslip.Lines.Where(l => l.Category.Equals(ComponentCategoryGroup.NetPay)).ToList();
             var formatInfo = FormatHelper.GetMoneyFormat();
             // Net pay is the sum of all NetPay lines. For example, lines of 1200.00 and 50.00 show
             // as 1250.00 in the money format. With no such lines the text is the fixed "$0.00".
-            textViewNetValue.Text = payslipLinesDataHelper.Count > 0 ? payslipLinesDataHelper.Sum(l => l.ComponentAmount).ToString("C", formatInfo) : "$0.00";
+            textViewNetValue.Text = netPayLines.Count > 0 ? netPayLines.Sum(l => l.ComponentAmount).ToString("C", formatInfo) : "$0.00";
 
             var prevPayslipButton = _view.FindViewById<ImageView>(Resource.Id.imageViewDayBackward);
             prevPayslipButton.Click += (sender, e) =>

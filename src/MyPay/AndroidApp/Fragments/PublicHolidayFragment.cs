@@ -399,22 +399,22 @@ namespace MyPay.AndroidApp.Fragments
         }
 
         // set the color of the scope
-        private void SetDateColor(Drawable d, int color)
+        private void SetDateColor(Drawable drawable, int color)
         {
             // Mutate makes the drawable stop sharing state with other users of that resource, so
             // recolouring one row does not recolour the rest.
-            d.Mutate();
+            drawable.Mutate();
             // Only shape, gradient and solid colour drawables are recoloured; any other background
             // keeps its colour.
-            if (d is ShapeDrawable shapeDrawable)
+            if (drawable is ShapeDrawable shapeDrawable)
             {
                 shapeDrawable.Paint.Color = new Color(ContextCompat.GetColor(_baseActivity, color));
             }
-            else if (d is GradientDrawable gradientDrawable)
+            else if (drawable is GradientDrawable gradientDrawable)
             {
-                gradientDrawable.SetColor((int)new Color(ContextCompat.GetColor(_baseActivity, color)));
+                gradientDrawable.SetColor(new Color(ContextCompat.GetColor(_baseActivity, color)));
             }
-            else if (d is ColorDrawable colorDrawable)
+            else if (drawable is ColorDrawable colorDrawable)
             {
                 colorDrawable.Color = new Color(ContextCompat.GetColor(_baseActivity, color));
             }

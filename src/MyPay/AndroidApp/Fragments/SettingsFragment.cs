@@ -156,7 +156,7 @@ namespace MyPay.AndroidApp.Fragments
 				_notificationSwitch.Enabled = false;
 				MyPayApplication.NotificationsEnabled = false;
 				BaseActivity.UnregisterForPush (
-					action => 
+					result => 
 					{
 						_notificationSwitch.Enabled = true;
 					}, 
@@ -172,8 +172,8 @@ namespace MyPay.AndroidApp.Fragments
 				{
 					DisplayNoFingerprintEnrolledDialog((dialog, args) => 
 					{
-						Intent t = new Intent(Android.Provider.Settings.ActionSecuritySettings);
-						Activity.StartActivityForResult(t,0);
+						Intent intent = new Intent(Android.Provider.Settings.ActionSecuritySettings);
+						Activity.StartActivityForResult(intent,0);
 					});
 					// Set back with this handler off, so no disable request goes out.
 					_touchIdSwitch.CheckedChange -= TouchIdSwitchCheckChange;
@@ -215,11 +215,11 @@ namespace MyPay.AndroidApp.Fragments
 
         private bool SubmitFailed(Exception ex, string message)
         {
-            var value = _touchIdSwitch.Checked;
+            var isChecked = _touchIdSwitch.Checked;
             _touchIdSwitch.CheckedChange -= TouchIdSwitchCheckChange;
-            _touchIdSwitch.Checked = !value;
+            _touchIdSwitch.Checked = !isChecked;
             _touchIdSwitch.CheckedChange += TouchIdSwitchCheckChange;
-            MyPayApplication.UseFingerprint = !value;
+            MyPayApplication.UseFingerprint = !isChecked;
 			HideProgressDialog ();
 			return base.HandleException (ex, "Error. Please try again later!");
 		}
