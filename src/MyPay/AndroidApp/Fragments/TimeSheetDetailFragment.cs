@@ -12,6 +12,7 @@ using MyPay.AndroidApp.CustomControls;
 using MyPay.AndroidApp.Fragments.Dialogs;
 using MyPay.AndroidApp.Helper;
 using MyPay.Core;
+using MyPay.Core.BusinessLayer.Constants;
 using MyPay.Core.BusinessLayer.Helper;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
 using TimeSheetApi = MyPay.Core.ServiceAccessLayer.API.TimeSheet;
@@ -308,10 +309,10 @@ namespace MyPay.AndroidApp.Fragments
 
             // Cuts the comment to 255 characters, which sets Text again and runs this handler once
             // more with a valid length.
-            if (!string.IsNullOrEmpty(_txtCommentTimesheet.Text) && _txtCommentTimesheet.Text.Length > 255)
+            if (!string.IsNullOrEmpty(_txtCommentTimesheet.Text) && _txtCommentTimesheet.Text.Length > UIConstants.MaxLengthText)
             {
                 ShowAlertDialog("Please enter a comment with less than 255 characters.", null);
-                _txtCommentTimesheet.Text = _txtCommentTimesheet.Text.Remove(255);
+                _txtCommentTimesheet.Text = _txtCommentTimesheet.Text.Remove(UIConstants.MaxLengthText);
                 _txtCommentTimesheet.ClearFocus();
                 HideKeyBoardByView(_txtCommentTimesheet);
             }
@@ -714,7 +715,7 @@ namespace MyPay.AndroidApp.Fragments
                 errorMessage = "Please enter a valid timesheet amount.";
                 valid = false;
             }
-            else if (dailyTimesheetInfo.Comments.Length > 255)
+            else if (dailyTimesheetInfo.Comments.Length > UIConstants.MaxLengthText)
             {
                 errorMessage = "Please enter a comment with less than 255 characters.";
                 valid = false;
