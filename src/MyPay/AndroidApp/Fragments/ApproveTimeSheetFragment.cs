@@ -633,8 +633,8 @@ namespace MyPay.AndroidApp.Fragments
             // repeats by reference.
             var allEmployeeSelected = (approveTimesheetChecked
                                                          .SelectMany(checkedRow => _listApproveTimesheet, (checkedRow, row) => new { checkedRow, row })
-                                                         .Where(a => a.checkedRow.EmployeeId == a.row.EmployeeId)
-                                                         .Select(a => a.row))
+                                                         .Where(pair => pair.checkedRow.EmployeeId == pair.row.EmployeeId)
+                                                         .Select(pair => pair.row))
                                                          .Distinct()
                                                          .ToList();
 

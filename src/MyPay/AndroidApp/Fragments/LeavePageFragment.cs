@@ -81,7 +81,7 @@ namespace MyPay.AndroidApp.Fragments
                 // Click handlers and the approve-all toolbar are set up only for a manager viewing
                 // the pending status with at least one pending request. In every other case the
                 // buttons have no handlers.
-                if (_leaveRequestStatus.Equals(LeaveStatus.Pending.ToString()) && _leaveRequestData.Values.SelectMany(listRequest => listRequest.LeaveRequests, (listRequest, request) => new { listRequest, request }).Where(a => a.request.Status.Equals(LeaveStatus.Pending.ToString())).Select(a => a.request).ToList().Count > 0)
+                if (_leaveRequestStatus.Equals(LeaveStatus.Pending.ToString()) && _leaveRequestData.Values.SelectMany(listRequest => listRequest.LeaveRequests, (listRequest, request) => new { listRequest, request }).Where(pair => pair.request.Status.Equals(LeaveStatus.Pending.ToString())).Select(pair => pair.request).ToList().Count > 0)
                 {
                     _approveAllButtonToolbar.Visibility = ViewStates.Visible;
 
