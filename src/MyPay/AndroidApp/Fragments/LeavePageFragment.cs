@@ -69,8 +69,8 @@ namespace MyPay.AndroidApp.Fragments
             // animated.
             if ((int)Android.OS.Build.VERSION.SdkInt > 15)
             {
-                var frameLayout = _view.FindViewById<LinearLayout>(Resource.Id.leaveRequestLinearLayout);
-                ((ViewGroup)frameLayout).LayoutTransition = new Android.Animation.LayoutTransition();
+                var leaveRequestLayout = _view.FindViewById<LinearLayout>(Resource.Id.leaveRequestLinearLayout);
+                leaveRequestLayout.LayoutTransition = new Android.Animation.LayoutTransition();
             }
 
             _isMyLeave = Arguments.GetBoolean("IsMyLeave", false);
@@ -81,7 +81,7 @@ namespace MyPay.AndroidApp.Fragments
                 // Click handlers and the approve-all toolbar are set up only for a manager viewing
                 // the pending status with at least one pending request. In every other case the
                 // buttons have no handlers.
-                if (_leaveRequestStatus.Equals(LeaveStatus.Pending.ToString()) && _leaveRequestData.Values.SelectMany(listRequest => listRequest.LeaveRequests, (listRequest, request) => new { listRequest, request }).Where(a => a.request.Status.Equals(LeaveStatus.Pending.ToString())).Select(a => a.request).ToList().Count > 0)
+                if (_leaveRequestStatus.Equals(LeaveStatus.Pending.ToString()) && _leaveRequestData.Values.SelectMany(listRequest => listRequest.LeaveRequests, (listRequest, request) => new { listRequest, request }).Where(pair => pair.request.Status.Equals(LeaveStatus.Pending.ToString())).Select(pair => pair.request).ToList().Count > 0)
                 {
                     _approveAllButtonToolbar.Visibility = ViewStates.Visible;
 
@@ -322,7 +322,7 @@ namespace MyPay.AndroidApp.Fragments
             BaseActivity.ShowPrompt(
                 "Withdraw Leave",
                 "Are you sure you would like to withdraw the selected leave requests?",
-                (a, b) => ChangeLeaveRequestStatus(leaveRequestsToWithdraw, LeaveStatus.Withdrawn), (a, b) => { }, "Yes", "No");
+                (dialog, args) => ChangeLeaveRequestStatus(leaveRequestsToWithdraw, LeaveStatus.Withdrawn), (dialog, args) => { }, "Yes", "No");
         }
 
         private void ChangeLeaveRequestStatus(IList<KeyValuePair<int, LeaveRequestInfo>> leaveRequests, LeaveStatus status)
@@ -415,11 +415,11 @@ namespace MyPay.AndroidApp.Fragments
             AlertDialog.Builder builder = new AlertDialog.Builder(Activity);
 
             builder.SetMessage("Approve all leave requests?");
-            builder.SetPositiveButton("Approve", (a, b) => ChangeLeaveRequestStatus(leaveRequests, LeaveStatus.Approved));
-            builder.SetNegativeButton(Resource.String.cancel, (a, b) => { });
+            builder.SetPositiveButton("Approve", (sender, args) => ChangeLeaveRequestStatus(leaveRequests, LeaveStatus.Approved));
+            builder.SetNegativeButton(Resource.String.cancel, (sender, args) => { });
 
-            Dialog ald = builder.Create();
-            ald.Show();
+            Dialog dialog = builder.Create();
+            dialog.Show();
         }
     }
 }

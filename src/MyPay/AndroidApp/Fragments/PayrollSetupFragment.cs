@@ -206,19 +206,19 @@ namespace MyPay.AndroidApp.Fragments
 
         public void ShowErrorPayrollSetupDialog()
         {
-            var dialog = Activity.LayoutInflater.Inflate(Resource.Layout.alert_dialog, null);
-            var alertText = dialog.FindViewById<TextView>(Resource.Id.txtAlertMessage);
+            var dialogView = Activity.LayoutInflater.Inflate(Resource.Layout.alert_dialog, null);
+            var alertText = dialogView.FindViewById<TextView>(Resource.Id.txtAlertMessage);
 
             alertText.Text = "Loading payroll setup unsuccessful. Please try again.";
 
             // Devices older than Lollipop use a different dialog style.
-            var alertBuilder = (int)Android.OS.Build.VERSION.SdkInt < (int)BuildVersionCodes.Lollipop
+            var alertBuilder = Android.OS.Build.VERSION.SdkInt < BuildVersionCodes.Lollipop
                 ? new AlertDialog.Builder(Activity, Resource.Style.MyAlertDialogStyle)
                 : new AlertDialog.Builder(Activity, Resource.Style.MyPayAlertDialog);
 
-            alertBuilder.SetView(dialog);
+            alertBuilder.SetView(dialogView);
 
-            alertBuilder.SetPositiveButton(Resource.String.Ok, (a, b) =>
+            alertBuilder.SetPositiveButton(Resource.String.Ok, (sender, args) =>
             {
                 // OK moves away from this screen to whatever fragment the registry gives as the
                 // back target.

@@ -103,7 +103,7 @@ namespace MyPay.AndroidApp.Fragments
             }
 
             var viewLastPayslipButton = _paydayView.FindViewById<Button>(Resource.Id.viewLastPayslipButton);
-            viewLastPayslipButton.Click += (a,b) => 
+            viewLastPayslipButton.Click += (sender, e) => 
             {
                 BaseActivity.SendGAEvent(new GAEvent()
                 { 
@@ -115,7 +115,7 @@ namespace MyPay.AndroidApp.Fragments
             };
 
             var changePayrollSetupButton = _paydayView.FindViewById<Button>(Resource.Id.changePayrollSetupButton);
-            changePayrollSetupButton.Click += (a, b) => { 
+            changePayrollSetupButton.Click += (sender, e) => { 
             	GoToViewPayrollSetup(); 
 			};
 
@@ -126,16 +126,16 @@ namespace MyPay.AndroidApp.Fragments
         {
             // Navigation only happens when hosted by HomeActivity; any other host makes the button
             // do nothing.
-            HomeActivity act = Activity as HomeActivity;
-            if (act != null)
-                act.ShowPayrollSetupFragment(null);
+            HomeActivity homeActivity = Activity as HomeActivity;
+            if (homeActivity != null)
+                homeActivity.ShowPayrollSetupFragment(null);
         }
 
         private void GoToViewLastPayslip()
         {
-            HomeActivity act = Activity as HomeActivity;
-            if (act != null)
-                act.ShowPayslipFragment(null);
+            HomeActivity homeActivity = Activity as HomeActivity;
+            if (homeActivity != null)
+                homeActivity.ShowPayslipFragment(null);
         }
 
 		#region Android Override Methods

@@ -12,6 +12,7 @@ using MyPay.AndroidApp.CustomControls;
 using MyPay.AndroidApp.Fragments.Dialogs;
 using MyPay.AndroidApp.Helper;
 using MyPay.Core;
+using MyPay.Core.BusinessLayer.Constants;
 using MyPay.Core.BusinessLayer.Helper;
 using MyPay.Core.BusinessLayer.Model.TimeSheet;
 using TimeSheetApi = MyPay.Core.ServiceAccessLayer.API.TimeSheet;
@@ -236,7 +237,7 @@ namespace MyPay.AndroidApp.Fragments
 
         public void InitEventForView()
         {
-            _timesheetLinearLayout.Touch += (a, b) =>
+            _timesheetLinearLayout.Touch += (sender, e) =>
             {
                 if (_txtCommentTimesheet.HasFocus)
                 {
@@ -244,12 +245,12 @@ namespace MyPay.AndroidApp.Fragments
                     _timesheetLinearLayout.RequestFocus();
                 }
             };
-            _txtDate.Click += (a, b) =>
+            _txtDate.Click += (sender, e) =>
             {
                 EditTimesheetDate();
             };
             _spPayType.ItemSelected += PayTypeChanged;
-            _txtAmount.Click += (a, b) =>
+            _txtAmount.Click += (sender, e) =>
             {
                 // Parses with the current culture; an amount shown with group separators can fail
                 // or read differently here.
@@ -288,9 +289,9 @@ namespace MyPay.AndroidApp.Fragments
 
         void PayTypeChanged(object sender, AdapterView.ItemSelectedEventArgs e)
         {
-            var selectedPayComponen = _spPayType.GetItemAtPosition(e.Position).Cast<PayComponent>();
+            var selectedPayComponent = _spPayType.GetItemAtPosition(e.Position).Cast<PayComponent>();
             //Notes : get all component that has id = -1 when you first open the app or first screen create timesheet
-            if (int.Parse(selectedPayComponen.Id) == -1 && _isNewTimesheet) return;
+            if (int.Parse(selectedPayComponent.Id) == -1 && _isNewTimesheet) return;
             UpdateSaveButtonEnabled();
         }
 
@@ -308,10 +309,10 @@ namespace MyPay.AndroidApp.Fragments
 
             // Cuts the comment to 255 characters, which sets Text again and runs this handler once
             // more with a valid length.
-            if (!string.IsNullOrEmpty(_txtCommentTimesheet.Text) && _txtCommentTimesheet.Text.Length > 255)
+            if (!string.IsNullOrEmpty(_txtCommentTimesheet.Text) && _txtCommentTimesheet.Text.Length > UIConstants.MaxLengthText)
             {
                 ShowAlertDialog("Please enter a comment with less than 255 characters.", null);
-                _txtCommentTimesheet.Text = _txtCommentTimesheet.Text.Remove(255);
+                _txtCommentTimesheet.Text = _txtCommentTimesheet.Text.Remove(UIConstants.MaxLengthText);
                 _txtCommentTimesheet.ClearFocus();
                 HideKeyBoardByView(_txtCommentTimesheet);
             }
@@ -365,25 +366,25 @@ namespace MyPay.AndroidApp.Fragments
         private void AddEventForSearchDialog(ListView lvDepartment, DepartmentListAdapter departmentAdapter, RadioButton rbNoSelectDepartment,
             EditText txtSearchDepartment)
         {
-            lvDepartment.ScrollStateChanged += (a, b) =>
+            lvDepartment.ScrollStateChanged += (sender, e) =>
             {
                 HideKeyBoardByView(lvDepartment);
             };
 
-            departmentAdapter.RadioButtonChanged += (a) =>
+            departmentAdapter.RadioButtonChanged += (allUnchecked) =>
             {
                 rbNoSelectDepartment.Checked = false;
             };
 
             // Choosing "none" clears the department so that OK shows the home costing placeholder
             // again.
-            rbNoSelectDepartment.Click += (a, b) =>
+            rbNoSelectDepartment.Click += (sender, e) =>
             {
                 departmentAdapter.SelectedDepartmentId = 0;
                 IdDepartmentSelect = 0;
                 departmentAdapter.NotifyDataSetChanged();
             };
-            txtSearchDepartment.TextChanged += (a, b) =>
+            txtSearchDepartment.TextChanged += (sender, e) =>
             {
                 SearchDepartmentChange(departmentAdapter, txtSearchDepartment);
             };
@@ -431,7 +432,7 @@ namespace MyPay.AndroidApp.Fragments
         private void HideKeyBoardByView(View view)
         {
             InputMethodManager manager = (InputMethodManager)Context.GetSystemService(Context.InputMethodService);
-            manager.HideSoftInputFromWindow(view.WindowToken, 0);
+            manager.HideSoftInputFromWindow(view.WindowToken, HideSoftInputFlags.None);
         }
 
         /// <summary>
@@ -592,22 +593,22 @@ namespace MyPay.AndroidApp.Fragments
         {
             // Parses before the empty check, so an empty amount field throws here rather than
             // counting as a change.
-            var amountScreen = _initialTimesheet.Value != decimal.Parse(_txtAmount.Text) || string.IsNullOrEmpty(_txtAmount.Text);
+            var amountChanged = _initialTimesheet.Value != decimal.Parse(_txtAmount.Text) || string.IsNullOrEmpty(_txtAmount.Text);
             // The costing counts as changed when one side has no costing and the other has one, or
             // when both have one with different ids; "no costing" means a null or empty
             // HomeCostBoxId on the entry and id -1 in the spinner.
-            var idCostingScreen = string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id != -1
+            var costingChanged = string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id != -1
                                   || !string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id == -1
                                   || !string.IsNullOrEmpty(_initialTimesheet.HomeCostBoxId) && _spCosting.SelectedItem.Cast<ChildrenModel>().Id != -1
                                   && !_initialTimesheet.HomeCostBoxId.Equals(_spCosting.SelectedItem.Cast<ChildrenModel>().Id + "");
             // Same three cases for the comment: added, cleared, or different text; a null comment
             // and an empty comment count as equal.
-            var commentScreen = string.IsNullOrEmpty(_initialTimesheet.Comments) && !string.IsNullOrEmpty(_txtCommentTimesheet.Text)
+            var commentChanged = string.IsNullOrEmpty(_initialTimesheet.Comments) && !string.IsNullOrEmpty(_txtCommentTimesheet.Text)
                                 || !string.IsNullOrEmpty(_initialTimesheet.Comments) && string.IsNullOrEmpty(_txtCommentTimesheet.Text)
                                 || !string.IsNullOrEmpty(_initialTimesheet.Comments) && !string.IsNullOrEmpty(_txtCommentTimesheet.Text) &&
                                 !_initialTimesheet.Comments.Equals(_txtCommentTimesheet.Text);
 
-            return amountScreen || idCostingScreen || commentScreen;
+            return amountChanged || costingChanged || commentChanged;
         }
 
         private void SaveButtonPressed()
@@ -709,12 +710,12 @@ namespace MyPay.AndroidApp.Fragments
                 errorMessage = "Please select date within a valid pay run date range.";
                 valid = false;
             }
-            else if (dailyTimesheetInfo.Value.Equals(new decimal(-1, -1, -1, true, 0)) || dailyTimesheetInfo.Value == decimal.Zero)
+            else if (dailyTimesheetInfo.Value.Equals(decimal.MinValue) || dailyTimesheetInfo.Value == decimal.Zero)
             {
                 errorMessage = "Please enter a valid timesheet amount.";
                 valid = false;
             }
-            else if (dailyTimesheetInfo.Comments.Length > 255)
+            else if (dailyTimesheetInfo.Comments.Length > UIConstants.MaxLengthText)
             {
                 errorMessage = "Please enter a comment with less than 255 characters.";
                 valid = false;
@@ -786,7 +787,7 @@ namespace MyPay.AndroidApp.Fragments
                 no = "Cancel";
             }
 
-            BaseActivity.ShowPrompt(title, deleteMessage, (a, b) => { DeleteTimeSheet(dailyTimesheetsToDelete); }, (a, b) => { }, yes, no);
+            BaseActivity.ShowPrompt(title, deleteMessage, (dialog, args) => { DeleteTimeSheet(dailyTimesheetsToDelete); }, (dialog, args) => { }, yes, no);
         }
 
         private void DeleteTimeSheet(EmployeeTimesheetDeleteModel dailyTimesheetsToDelete)

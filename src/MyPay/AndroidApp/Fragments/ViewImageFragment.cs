@@ -116,11 +116,11 @@ namespace MyPay.AndroidApp.Fragments
         {
             var saveButtonView = v.FindViewById<ImageView>(Resource.Id.save_image_button);
             saveButtonView.Visibility = ViewStates.Visible;
-            saveButtonView.Click += (a, b) =>
+            saveButtonView.Click += (sender, e) =>
             {
                 // Runtime permission requests exist only from API 23; older versions grant the
                 // permission at install.
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     if (PermissionChecker.CheckSelfPermission(Activity, Android.Manifest.Permission.WriteExternalStorage) !=
                         PermissionChecker.PermissionGranted)
