@@ -520,7 +520,7 @@ namespace Android.App
 
         public class Builder : Java.Lang.Object
         {
-            readonly AlertController.AlertParams _p;
+            readonly AlertController.AlertParams _params;
             readonly int _themeResId;
 
             public Builder(Context context) : this(context, 0)
@@ -529,16 +529,16 @@ namespace Android.App
 
             public Builder(Context context, int themeResId)
             {
-                _p = new AlertController.AlertParams(context);
+                _params = new AlertController.AlertParams(context);
                 _themeResId = themeResId;
             }
 
-            public Context Context => _p.Context;
+            public Context Context => _params.Context;
 
             public virtual AlertDialog Create()
             {
-                var dialog = new AlertDialog(_p.Context, _themeResId);
-                _p.Apply(dialog, dialog.Alert);
+                var dialog = new AlertDialog(_params.Context, _themeResId);
+                _params.Apply(dialog, dialog.Alert);
                 return dialog;
             }
 
@@ -549,41 +549,41 @@ namespace Android.App
                 return dialog;
             }
 
-            public virtual Builder SetCancelable(bool cancelable) => Set(() => _p.Cancelable = cancelable);
+            public virtual Builder SetCancelable(bool cancelable) => Set(() => _params.Cancelable = cancelable);
 
-            public virtual Builder SetTitle(string title) => Set(() => _p.Title = title);
+            public virtual Builder SetTitle(string title) => Set(() => _params.Title = title);
 
-            public virtual Builder SetTitle(int titleId) => SetTitle(_p.Context.GetString(titleId));
+            public virtual Builder SetTitle(int titleId) => SetTitle(_params.Context.GetString(titleId));
 
-            public virtual Builder SetMessage(string message) => Set(() => _p.Message = message);
+            public virtual Builder SetMessage(string message) => Set(() => _params.Message = message);
 
-            public virtual Builder SetMessage(int messageId) => SetMessage(_p.Context.GetString(messageId));
+            public virtual Builder SetMessage(int messageId) => SetMessage(_params.Context.GetString(messageId));
 
-            public virtual Builder SetView(View view) => Set(() => _p.View = view);
+            public virtual Builder SetView(View view) => Set(() => _params.View = view);
 
-            public virtual Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Positive, text, handler));
+            public virtual Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _params.SetButton(DialogButtonType.Positive, text, handler));
 
-            public virtual Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_p.Context.GetString(textId), handler);
+            public virtual Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_params.Context.GetString(textId), handler);
 
             public virtual Builder SetPositiveButton(string text, IDialogInterfaceOnClickListener listener) => SetPositiveButton(text, AlertController.AlertParams.Wrap(listener));
 
-            public virtual Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Negative, text, handler));
+            public virtual Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _params.SetButton(DialogButtonType.Negative, text, handler));
 
-            public virtual Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_p.Context.GetString(textId), handler);
+            public virtual Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_params.Context.GetString(textId), handler);
 
             public virtual Builder SetNegativeButton(string text, IDialogInterfaceOnClickListener listener) => SetNegativeButton(text, AlertController.AlertParams.Wrap(listener));
 
-            public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Neutral, text, handler));
+            public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _params.SetButton(DialogButtonType.Neutral, text, handler));
 
-            public virtual Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(_p.Context.GetString(textId), handler);
+            public virtual Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(_params.Context.GetString(textId), handler);
 
             public virtual Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
             {
                 return Set(() =>
                 {
-                    _p.Items = items;
-                    _p.CheckedItem = checkedItem;
-                    _p.ItemHandler = handler;
+                    _params.Items = items;
+                    _params.CheckedItem = checkedItem;
+                    _params.ItemHandler = handler;
                 });
             }
 

@@ -891,7 +891,7 @@ namespace AndroidX.AppCompat.App
 
         public class Builder : Java.Lang.Object
         {
-            readonly Android.App.AlertController.AlertParams _p;
+            readonly Android.App.AlertController.AlertParams _params;
             readonly int _themeResId;
 
             public Builder(Context context) : this(context, 0)
@@ -900,16 +900,16 @@ namespace AndroidX.AppCompat.App
 
             public Builder(Context context, int themeResId)
             {
-                _p = new Android.App.AlertController.AlertParams(context);
+                _params = new Android.App.AlertController.AlertParams(context);
                 _themeResId = themeResId;
             }
 
-            public Context Context => _p.Context;
+            public Context Context => _params.Context;
 
             public virtual AlertDialog Create()
             {
-                var dialog = new AlertDialog(_p.Context, _themeResId);
-                _p.Apply(dialog, dialog.Alert);
+                var dialog = new AlertDialog(_params.Context, _themeResId);
+                _params.Apply(dialog, dialog.Alert);
                 return dialog;
             }
 
@@ -920,23 +920,23 @@ namespace AndroidX.AppCompat.App
                 return dialog;
             }
 
-            public virtual Builder SetCancelable(bool cancelable) => Set(() => _p.Cancelable = cancelable);
+            public virtual Builder SetCancelable(bool cancelable) => Set(() => _params.Cancelable = cancelable);
 
-            public virtual Builder SetTitle(string title) => Set(() => _p.Title = title);
+            public virtual Builder SetTitle(string title) => Set(() => _params.Title = title);
 
-            public virtual Builder SetMessage(string message) => Set(() => _p.Message = message);
+            public virtual Builder SetMessage(string message) => Set(() => _params.Message = message);
 
-            public virtual Builder SetView(View view) => Set(() => _p.View = view);
+            public virtual Builder SetView(View view) => Set(() => _params.View = view);
 
-            public virtual Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Positive, text, handler));
+            public virtual Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _params.SetButton(DialogButtonType.Positive, text, handler));
 
-            public virtual Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_p.Context.GetString(textId), handler);
+            public virtual Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_params.Context.GetString(textId), handler);
 
-            public virtual Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Negative, text, handler));
+            public virtual Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _params.SetButton(DialogButtonType.Negative, text, handler));
 
-            public virtual Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_p.Context.GetString(textId), handler);
+            public virtual Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_params.Context.GetString(textId), handler);
 
-            public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _p.SetButton(DialogButtonType.Neutral, text, handler));
+            public virtual Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Set(() => _params.SetButton(DialogButtonType.Neutral, text, handler));
 
             Builder Set(System.Action set)
             {
