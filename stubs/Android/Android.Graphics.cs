@@ -185,35 +185,35 @@ namespace Android.Graphics
             return new Bitmap(width, height, Bitmap.Config.Argb8888, data);
         }
 
-        static bool TryReadSize(byte[] d, out int width, out int height)
+        static bool TryReadSize(byte[] data, out int width, out int height)
         {
             width = height = 0;
-            if (d.Length >= 24 && d[0] == 0x89 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
             {
-                width = (d[16] << 24) | (d[17] << 16) | (d[18] << 8) | d[19];
-                height = (d[20] << 24) | (d[21] << 16) | (d[22] << 8) | d[23];
+                width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+                height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
                 return true;
             }
-            if (d.Length >= 10 && d[0] == 'G' && d[1] == 'I' && d[2] == 'F')
+            if (data.Length >= 10 && data[0] == 'G' && data[1] == 'I' && data[2] == 'F')
             {
-                width = d[6] | (d[7] << 8);
-                height = d[8] | (d[9] << 8);
+                width = data[6] | (data[7] << 8);
+                height = data[8] | (data[9] << 8);
                 return true;
             }
-            if (d.Length < 4 || d[0] != 0xFF || d[1] != 0xD8)
+            if (data.Length < 4 || data[0] != 0xFF || data[1] != 0xD8)
             {
                 return false;
             }
             // JPEG: walk the segments to a start-of-frame marker (C0 to CF, but not C4, C8, CC).
             var i = 2;
-            while (i + 9 < d.Length && d[i] == 0xFF)
+            while (i + 9 < data.Length && data[i] == 0xFF)
             {
-                var marker = d[i + 1];
-                var length = (d[i + 2] << 8) | d[i + 3];
+                var marker = data[i + 1];
+                var length = (data[i + 2] << 8) | data[i + 3];
                 if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
                 {
-                    height = (d[i + 5] << 8) | d[i + 6];
-                    width = (d[i + 7] << 8) | d[i + 8];
+                    height = (data[i + 5] << 8) | data[i + 6];
+                    width = (data[i + 7] << 8) | data[i + 8];
                     return true;
                 }
                 i += 2 + length;
