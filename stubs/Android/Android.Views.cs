@@ -313,8 +313,7 @@ namespace Android.Views
         {
             get
             {
-                var root = RootView;
-                return root._windowToken ??= new Binder();
+                return RootView._windowToken ??= new Binder();
             }
         }
 

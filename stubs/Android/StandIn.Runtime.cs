@@ -124,7 +124,7 @@ namespace Android.Runtime
         /// <summary>Grants the permissions the manifest asks for, as an install does.</summary>
         public static void GrantManifestPermissions(string manifestPath)
         {
-            XNamespace android = "http://schemas.android.com/apk/res/android";
+            XNamespace android = Util.XmlAttributeSet.AndroidNamespace;
             var names = XDocument.Load(manifestPath).Root.Elements("uses-permission").Select(e => (string)e.Attribute(android + "name"));
             lock (Context.GrantedPermissions)
             {
