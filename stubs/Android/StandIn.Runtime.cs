@@ -213,7 +213,7 @@ namespace Android.Runtime
         /// <summary>A finger on the view (on the UI thread): down, then up to the view that took the down.</summary>
         public static void Touch(View view)
         {
-            var target = (View)null;
+            View target = null;
             for (var v = view; v != null && target == null; v = v.Parent as View)
             {
                 if (v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 0, 0, 0)))
@@ -422,7 +422,7 @@ namespace Android.Runtime
             if (type != null)
             {
                 var singleTop = attribute?.LaunchMode == LaunchMode.SingleTop || intent.Flags.HasFlag(ActivityFlags.SingleTop);
-                var existing = (ActivityRecord)null;
+                ActivityRecord existing = null;
                 if (intent.Flags.HasFlag(ActivityFlags.ClearTask) && intent.Flags.HasFlag(ActivityFlags.NewTask))
                 {
                     leaving.AddRange(_activities);
@@ -686,7 +686,7 @@ namespace Android.Runtime
                 action();
                 return;
             }
-            var error = (ExceptionDispatchInfo)null;
+            ExceptionDispatchInfo error = null;
             using (var done = new ManualResetEventSlim())
             {
                 Enqueue(() =>
