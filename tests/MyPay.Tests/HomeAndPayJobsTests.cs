@@ -7,12 +7,12 @@ using Xunit;
 namespace MyPay.Tests
 {
     /// <summary>
-    /// Step 8: the home pager, pay summary, leave balances, public holidays, payroll summary,
+    /// The home pager, pay summary, leave balances, public holidays, payroll summary,
     /// payslips and payroll setup, each on the device against the payroll server.
     /// </summary>
     public class HomeAndPayJobsTests
     {
-        /// <summary>J14: the page last shown comes back when HOME is shown again.</summary>
+        /// <summary>The page last shown comes back when HOME is shown again.</summary>
         [Fact]
         public void TheHomePagerComesBackOnThePageLastShown()
         {
@@ -37,7 +37,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J15: the days to pay day on the wheel, ben's fortnightly and dan's monthly, then the
+        /// The days to pay day on the wheel, ben's fortnightly and dan's monthly, then the
         /// last payslip and payroll setup links.
         /// </summary>
         [Fact]
@@ -66,7 +66,7 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J16: the leave balances dialog from the leave page's toolbar menu.</summary>
+        /// <summary>The leave balances dialog from the leave page's toolbar menu.</summary>
         [Fact]
         public void LeaveBalancesShowFromTheLeavePage()
         {
@@ -84,7 +84,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J17: the annual leave page: its balance with the gauge's pointer, a new annual leave
+        /// The annual leave page: its balance with the gauge's pointer, a new annual leave
         /// request, sick leave the user does not have, and the approved leave.
         /// </summary>
         [Fact]
@@ -125,7 +125,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J18: the holidays of the user's country, each year after the first under its separator,
+        /// The holidays of the user's country, each year after the first under its separator,
         /// then of another from the chip.
         /// </summary>
         [Fact]
@@ -149,7 +149,7 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J19: earnings and deductions with their shares over a chosen range, then a range with no pay.</summary>
+        /// <summary>Earnings and deductions with their shares over a chosen range, then a range with no pay.</summary>
         [Fact]
         public void PayrollSummaryOverAChosenRange()
         {
@@ -179,7 +179,7 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J20: the latest payslip, an earlier one and back to the later one.</summary>
+        /// <summary>The latest payslip, an earlier one and back to the later one.</summary>
         [Fact]
         public void PayslipsLatestThenEarlierAndLater()
         {
@@ -202,7 +202,7 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J21: the payslip is emailed with the password given.</summary>
+        /// <summary>The payslip is emailed with the password given.</summary>
         [Fact]
         public void EmailAPayslipWithAPassword()
         {
@@ -221,7 +221,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J22: an Australian employee's payroll setup: payroll details, bank account, no
+        /// An Australian employee's payroll setup: payroll details, bank account, no
         /// workplace giving, superannuation; the change request opens the mail app once.
         /// </summary>
         [Fact]

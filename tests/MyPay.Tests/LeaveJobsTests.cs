@@ -7,7 +7,7 @@ using Xunit;
 namespace MyPay.Tests
 {
     /// <summary>
-    /// Step 9: my leave, sharing it, the leave-request screen with its attachment, and a
+    /// My leave, sharing it, the leave-request screen with its attachment, and a
     /// manager's approvals and proxy, each on the device against the payroll server.
     /// </summary>
     public class LeaveJobsTests
@@ -15,7 +15,7 @@ namespace MyPay.Tests
         const int MyLeave = 2;
         const int ApproveLeave = 3;
 
-        /// <summary>J23: ben's pending, approved and withdrawn tabs, then another date range.</summary>
+        /// <summary>Ben's pending, approved and withdrawn tabs, then another date range.</summary>
         [Fact]
         public void J23_MyLeaveShowsEachStatusOverAnotherRange()
         {
@@ -50,7 +50,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J24: dan's new leave shared from the pending tab goes to the share chooser as text;
+        /// Dan's new leave shared from the pending tab goes to the share chooser as text;
         /// coming back from it needs no login.
         /// </summary>
         [Fact]
@@ -76,7 +76,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J25: dan asks for annual leave (type, dates, amount through the keypad, reason,
+        /// Dan asks for annual leave (type, dates, amount through the keypad, reason,
         /// comment), then changes its dates and comment, then withdraws it.
         /// </summary>
         [Fact]
@@ -123,7 +123,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J26: a photo chosen in the picker is shown, saved with the request and uploaded; the
+        /// A photo chosen in the picker is shown, saved with the request and uploaded; the
         /// saved request fetches it from the server, and the viewer saves it to the pictures; after
         /// a failed download the viewer has nothing to save.
         /// </summary>
@@ -163,7 +163,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J27: aroha approves and withdraws her reportees' pending leave: one with the negative
+        /// Aroha approves and withdraws her reportees' pending leave: one with the negative
         /// balance warning, the selected, and all; the approved tab shares each employee once.
         /// </summary>
         [Fact]
@@ -211,7 +211,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J28: aroha's own leave needs an approver; an unknown name gives its error and the
+        /// Aroha's own leave needs an approver; an unknown name gives its error and the
         /// entry again, a known one is made her proxy for the leave's dates once it is saved.
         /// </summary>
         [Fact]

@@ -16,12 +16,12 @@ using Xunit;
 namespace MyPay.Tests
 {
     /// <summary>
-    /// Step 11: the profile, a reportee's profile, notifications, the settings and the two-factor
+    /// The profile, a reportee's profile, notifications, the settings and the two-factor
     /// device, each on the device against the payroll server, and the Core calls with no screen.
     /// </summary>
     public class ProfileAndSettingsJobsTests
     {
-        /// <summary>J34: the field checks hold the save back; saved values come back on the next visit.</summary>
+        /// <summary>The field checks hold the save back; saved values come back on the next visit.</summary>
         [Fact]
         public void MyProfileChecksItsFieldsAndKeepsWhatIsSaved()
         {
@@ -64,7 +64,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J35: a manager picks a reportee by name (a wrong name asks again), reads their profile
+        /// A manager picks a reportee by name (a wrong name asks again), reads their profile
         /// read-only, switches to another and goes back up to their own.
         /// </summary>
         [Fact]
@@ -101,7 +101,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J36: a push to the device's PIN user raises the counter and the badge; the list clears
+        /// A push to the device's PIN user raises the counter and the badge; the list clears
         /// both, a row opened is read on the server too, and Clear All empties it there.
         /// </summary>
         [Fact]
@@ -135,7 +135,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J37: the switch asks for a PIN first; with one it registers the device for the server's
+        /// The switch asks for a PIN first; with one it registers the device for the server's
         /// pushes and removes it; a failed registration turns the switch off without sending a removal.
         /// </summary>
         [Fact]
@@ -173,7 +173,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J38: fingerprint login on keeps the server's token, which showing the switch again
+        /// Fingerprint login on keeps the server's token, which showing the switch again
         /// leaves as it is; off drops it; a failed request sets the switch back without sending
         /// the opposite one.
         /// </summary>
@@ -203,7 +203,7 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J39: the PIN is asked twice and saved with the password; the next start logs in with it.</summary>
+        /// <summary>The PIN is asked twice and saved with the password; the next start logs in with it.</summary>
         [Fact]
         public void ChangingThePinNeedsThePasswordAndLogsInNextTime()
         {
@@ -230,7 +230,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J40: a wrong old password, a new one the server refuses, then a change; the new
+        /// A wrong old password, a new one the server refuses, then a change; the new
         /// password logs in after logging out.
         /// </summary>
         [Fact]
@@ -258,7 +258,7 @@ namespace MyPay.Tests
             }
         }
 
-        /// <summary>J41: register this device, then one tap asks only to deregister it, which logs out.</summary>
+        /// <summary>Register this device, then one tap asks only to deregister it, which logs out.</summary>
         [Fact]
         public void TheDeviceIsRegisteredThenDeregisteredWithOnePrompt()
         {

@@ -8,7 +8,7 @@ using Xunit;
 namespace MyPay.Tests
 {
     /// <summary>
-    /// Step 7: first launch, sign-in, two-factor, PIN and fingerprint, push approval and log out,
+    /// First launch, sign-in, two-factor, PIN and fingerprint, push approval and log out,
     /// run on the device against the payroll server as a user runs them.
     /// </summary>
     public class SignInJobsTests

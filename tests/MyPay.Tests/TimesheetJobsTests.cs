@@ -17,7 +17,7 @@ namespace MyPay.Tests
     public class TimesheetJobsTests
     {
         /// <summary>
-        /// J29: aroha's own timesheet opens on the newest run, the picker shows another run and
+        /// Aroha's own timesheet opens on the newest run, the picker shows another run and
         /// back; with an overtime entry she submits the period, then withdraws the entry. A
         /// service that gives no user info leaves the page blank.
         /// </summary>
@@ -66,7 +66,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J30: ben edits a submitted entry on his home costing, adds one with the date picker, a
+        /// Ben edits a submitted entry on his home costing, adds one with the date picker, a
         /// costing from the dialog and a note, then deletes it with the time entry put on its day.
         /// The inactive pay type of the closed run he looked at first is no warning on this one.
         /// </summary>
@@ -125,7 +125,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J31: aroha approves chloe's draft timesheet alone, then all of ben's pay group; each
+        /// Aroha approves chloe's draft timesheet alone, then all of ben's pay group; each
         /// employee hears of it.
         /// </summary>
         [Fact]
@@ -154,7 +154,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J32: aroha reminds the pay group whose run still has a draft; chloe gets the push and
+        /// Aroha reminds the pay group whose run still has a draft; chloe gets the push and
         /// the mail. While a service with no pay run gives the blank page, a reminder sends nothing.
         /// </summary>
         [Fact]
@@ -180,7 +180,7 @@ namespace MyPay.Tests
         }
 
         /// <summary>
-        /// J33: aroha opens ben's timesheet, reads the comment of a row and approves it there.
+        /// Aroha opens ben's timesheet, reads the comment of a row and approves it there.
         /// </summary>
         [Fact]
         public void J33_OneEmployeesTimesheetIsApprovedFromItsDetail()
