@@ -22,7 +22,7 @@ namespace MyPay.Tests
         static readonly Lazy<string> Server = new Lazy<string>(StartServer);
         static readonly HttpClient Http = new HttpClient();
 
-        readonly string _data = Path.Combine(Path.GetTempPath(), "mypay-device-" + Guid.NewGuid().ToString("N"));
+        readonly string _dataFolder = Path.Combine(Path.GetTempPath(), "mypay-device-" + Guid.NewGuid().ToString("N"));
 
         public AppSession()
         {
@@ -32,7 +32,7 @@ namespace MyPay.Tests
             ApiRequest.BaseUrl = null;
             ApiRequest.Token = null;
             ApiRequest.MfaToken = null;
-            Device = new Device(_data);
+            Device = new Device(_dataFolder);
         }
 
         public static string ServerUrl => Server.Value;
@@ -40,7 +40,7 @@ namespace MyPay.Tests
         public Device Device { get; private set; }
 
         /// <summary>The device's data folder (its preferences are under shared_prefs).</summary>
-        public string DataFolder => _data;
+        public string DataFolder => _dataFolder;
 
         /// <summary>What the server answers on one of its routes, e.g. a stand-in route.</summary>
         public static string Get(string path) => Http.GetStringAsync(ServerUrl + path).Result;
@@ -103,16 +103,16 @@ namespace MyPay.Tests
         public string Restart()
         {
             Device.Dispose();
-            Device = new Device(_data);
+            Device = new Device(_dataFolder);
             return Device.Start();
         }
 
         public void Dispose()
         {
             Device.Dispose();
-            if (Directory.Exists(_data))
+            if (Directory.Exists(_dataFolder))
             {
-                Directory.Delete(_data, true);
+                Directory.Delete(_dataFolder, true);
             }
         }
 

@@ -16,21 +16,21 @@ namespace MyPay.Tests
         [Fact]
         public void TheHomePagerComesBackOnThePageLastShown()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.Device.Start();
-                s.Device.Tap("tv_accept");
-                s.Device.Tap("btnAccept");
-                var home = LogInSettingUpPin(s, "dan", "Rimu2026!");
+                session.Device.Start();
+                session.Device.Tap("tv_accept");
+                session.Device.Tap("btnAccept");
+                var home = LogInSettingUpPin(session, "dan", "Rimu2026!");
                 Assert.Contains("landing_fragment_viewpager page 0 of 4", home);
-                Assert.StartsWith("HomeActivity \"LEAVE\"", s.Device.Pick("landing_fragment_viewpager", 1));
-                Assert.StartsWith("HomeActivity \"Public Holiday\"", s.Device.Pick("landing_fragment_viewpager", 2));
-                Assert.StartsWith("HomeActivity \"Payroll Summary\"", s.Device.Pick("landing_fragment_viewpager", 3));
+                Assert.StartsWith("HomeActivity \"LEAVE\"", session.Device.Pick("landing_fragment_viewpager", 1));
+                Assert.StartsWith("HomeActivity \"Public Holiday\"", session.Device.Pick("landing_fragment_viewpager", 2));
+                Assert.StartsWith("HomeActivity \"Payroll Summary\"", session.Device.Pick("landing_fragment_viewpager", 3));
 
-                s.Device.Menu("home");
-                Assert.StartsWith("HomeActivity \"PAYSLIP\"", s.Device.Pick("drawer_list", 1));
-                s.Device.Menu("home");
-                home = s.Device.Pick("drawer_list", 0);
+                session.Device.Menu("home");
+                Assert.StartsWith("HomeActivity \"PAYSLIP\"", session.Device.Pick("drawer_list", 1));
+                session.Device.Menu("home");
+                home = session.Device.Pick("drawer_list", 0);
                 Assert.StartsWith("HomeActivity \"Payroll Summary\"", home);
                 Assert.Contains("landing_fragment_viewpager page 3 of 4", home);
             }
@@ -43,26 +43,26 @@ namespace MyPay.Tests
         [Fact]
         public void ThePayPageCountsTheDaysToPayDayAndLinksOn()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                var home = s.SignIn("ben", "Tui2026!");
+                var home = session.SignIn("ben", "Tui2026!");
                 Assert.StartsWith("HomeActivity \"PAY\"", home);
                 Assert.Matches("NextPayDateTextView \"\\d\\d \\w+ \\d{4}\"", home);
                 AssertWheel(home, payDay => 14);
                 Assert.DoesNotContain("menu_balances", home);
 
-                var payslip = s.Device.Tap("viewLastPayslipButton");
+                var payslip = session.Device.Tap("viewLastPayslipButton");
                 Assert.StartsWith("HomeActivity \"PAYSLIP\"", payslip);
                 Assert.Contains("textViewDayValue \"PAY DAY 9TH DEC 2026\"", payslip);
                 Assert.Contains("ec=Payslip el=View Last Payslip", payslip);
 
-                Assert.StartsWith("HomeActivity \"PAY\"", s.Device.Back());
-                Assert.StartsWith("HomeActivity \"PAYROLL SETUP\"", s.Device.Tap("changePayrollSetupButton"));
+                Assert.StartsWith("HomeActivity \"PAY\"", session.Device.Back());
+                Assert.StartsWith("HomeActivity \"PAYROLL SETUP\"", session.Device.Tap("changePayrollSetupButton"));
             }
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
                 // dan is paid monthly on the period's last day, so that day counts the period's days.
-                AssertWheel(s.SignIn("dan", "Rimu2026!"), payDay => payDay.Day);
+                AssertWheel(session.SignIn("dan", "Rimu2026!"), payDay => payDay.Day);
             }
         }
 
@@ -70,16 +70,16 @@ namespace MyPay.Tests
         [Fact]
         public void LeaveBalancesShowFromTheLeavePage()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                Assert.Contains("menu: leave_balances \"Leave Balances\"", s.Device.Pick("landing_fragment_viewpager", 1));
-                var balances = s.Device.Menu("leave_balances");
+                session.SignIn("dan", "Rimu2026!");
+                Assert.Contains("menu: leave_balances \"Leave Balances\"", session.Device.Pick("landing_fragment_viewpager", 1));
+                var balances = session.Device.Menu("leave_balances");
                 Assert.Contains("dialog \"Leave Balances\"", balances);
                 Assert.Contains("leaveBalancesListView 1 rows", balances);
                 Assert.Contains("LeaveAggregatedBalance_LeaveText \"Annual Leave\"", balances);
                 Assert.Contains("LeaveAggregatedBalance_LeaveBalanceHeaderText \"2 Days\"", balances);
-                Assert.DoesNotContain("dialog \"Leave Balances\"", s.Device.Back());
+                Assert.DoesNotContain("dialog \"Leave Balances\"", session.Device.Back());
             }
         }
 
@@ -90,35 +90,35 @@ namespace MyPay.Tests
         [Fact]
         public void TheLeavePageStartsRequestsAndShowsDetails()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                var leave = s.Device.Pick("landing_fragment_viewpager", 1);
+                session.SignIn("dan", "Rimu2026!");
+                var leave = session.Device.Pick("landing_fragment_viewpager", 1);
                 Assert.Contains("leave_balance_value \"2\"", leave);
                 Assert.Contains("leave_balance_unit \"DAYS\"", leave);
                 // Both dan and ben are entitled to the seeded 20 days a year.
                 AssertGaugePointer(leave, 2m / 20);
 
-                var request = s.Device.Tap("needABreak");
+                var request = session.Device.Tap("needABreak");
                 Assert.StartsWith("HomeActivity \"NEW LEAVE\"", request);
                 Assert.Contains("leaveRequestLeaveType \"Annual Leave\"", request);
 
-                Assert.StartsWith("HomeActivity \"MY LEAVE\"", s.Device.Back());
-                s.Device.Dialog("positive");
-                s.Device.Menu("home");
-                s.Device.Pick("drawer_list", 0);
-                s.Device.Pick("landing_fragment_viewpager", 1);
-                Assert.Contains("This leave type is unavailable. Please contact your payroll administrator for assistance.", s.Device.Tap("sickToday"));
-                s.Device.Dialog("positive");
+                Assert.StartsWith("HomeActivity \"MY LEAVE\"", session.Device.Back());
+                session.Device.Dialog("positive");
+                session.Device.Menu("home");
+                session.Device.Pick("drawer_list", 0);
+                session.Device.Pick("landing_fragment_viewpager", 1);
+                Assert.Contains("This leave type is unavailable. Please contact your payroll administrator for assistance.", session.Device.Tap("sickToday"));
+                session.Device.Dialog("positive");
 
-                var details = s.Device.Tap("viewDetails");
+                var details = session.Device.Tap("viewDetails");
                 Assert.StartsWith("HomeActivity \"MY LEAVE\"", details);
                 Assert.Contains("ec=MyLeave el=View details", details);
             }
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                var leave = s.Device.Pick("landing_fragment_viewpager", 1);
+                session.SignIn("ben", "Tui2026!");
+                var leave = session.Device.Pick("landing_fragment_viewpager", 1);
                 Assert.Contains("leave_balance_value \"5\"", leave);
                 AssertGaugePointer(leave, 5m / 20);
             }
@@ -131,17 +131,17 @@ namespace MyPay.Tests
         [Fact]
         public void PublicHolidaysOfAnotherCountry()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                var holidays = s.Device.Pick("landing_fragment_viewpager", 2);
+                session.SignIn("dan", "Rimu2026!");
+                var holidays = session.Device.Pick("landing_fragment_viewpager", 2);
                 Assert.Contains("toolbar_country \"NZ\"", holidays);
                 Assert.Contains("holiday_title \"Waitangi Day\"", holidays);
                 Assert.Contains("tv_next_year \"LAST YEAR\"", holidays);
                 Assert.Contains("tv_next_year \"NEXT YEAR\"", holidays);
 
-                Assert.Contains("popup menu: action_country \"Select Country\", item \"New Zealand\", item \"Australia\"", s.Device.Tap("toolbar_country"));
-                holidays = s.Device.Menu("Australia");
+                Assert.Contains("popup menu: action_country \"Select Country\", item \"New Zealand\", item \"Australia\"", session.Device.Tap("toolbar_country"));
+                holidays = session.Device.Menu("Australia");
                 Assert.Contains("toolbar_country \"AU\"", holidays);
                 Assert.Contains("holiday_title \"Australia Day\"", holidays);
                 Assert.DoesNotContain("Waitangi Day", holidays);
@@ -153,17 +153,17 @@ namespace MyPay.Tests
         [Fact]
         public void PayrollSummaryOverAChosenRange()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                var summary = s.Device.Pick("landing_fragment_viewpager", 3);
+                session.SignIn("ben", "Tui2026!");
+                var summary = session.Device.Pick("landing_fragment_viewpager", 3);
                 Assert.Contains("tv_from_to \"From ", summary);
 
-                s.Device.Tap("tv_from_to");
-                s.Device.Date("startDatePicker", new System.DateTime(2026, 11, 1));
-                s.Device.Pick("tabHost", 1);
-                s.Device.Date("endDatePicker", new System.DateTime(2026, 11, 30));
-                summary = s.Device.Tap("btnSetDateRange");
+                session.Device.Tap("tv_from_to");
+                session.Device.Date("startDatePicker", new System.DateTime(2026, 11, 1));
+                session.Device.Pick("tabHost", 1);
+                session.Device.Date("endDatePicker", new System.DateTime(2026, 11, 30));
+                summary = session.Device.Tap("btnSetDateRange");
                 Assert.Contains("tv_from_to \"From 1 Nov 2026 to 30 Nov 2026\"", summary);
                 Assert.Contains("tv_total_earnings \"$5,351.56\"", summary);
                 // Each row's slice is its share of the earnings: $1,284 is 24% (86°), $161 is 3% (11°).
@@ -171,11 +171,11 @@ namespace MyPay.Tests
                 Assert.Matches("SimplePieChart pie_chart\\s+circle .*\\s+arc 0\\.\\.11° to centre\\s+TextView tv_tax_name \"KiwiSaver Employee 3%\"\\s+TextView tv_tax_amount \"\\$161\"", summary);
                 Assert.DoesNotContain("ln_warning", summary);
 
-                s.Device.Tap("tv_from_to");
-                s.Device.Date("startDatePicker", new System.DateTime(2020, 11, 1));
-                s.Device.Pick("tabHost", 1);
-                s.Device.Date("endDatePicker", new System.DateTime(2020, 11, 30));
-                Assert.Contains("tv_total_earnings \"$0.00\"", s.Device.Tap("btnSetDateRange"));
+                session.Device.Tap("tv_from_to");
+                session.Device.Date("startDatePicker", new System.DateTime(2020, 11, 1));
+                session.Device.Pick("tabHost", 1);
+                session.Device.Date("endDatePicker", new System.DateTime(2020, 11, 30));
+                Assert.Contains("tv_total_earnings \"$0.00\"", session.Device.Tap("btnSetDateRange"));
             }
         }
 
@@ -183,22 +183,22 @@ namespace MyPay.Tests
         [Fact]
         public void PayslipsLatestThenEarlierAndLater()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                s.Device.Menu("home");
-                var payslip = s.Device.Pick("drawer_list", 1);
+                session.SignIn("ben", "Tui2026!");
+                session.Device.Menu("home");
+                var payslip = session.Device.Pick("drawer_list", 1);
                 Assert.Contains("textViewDayValue \"PAY DAY 9TH DEC 2026\"", payslip);
                 Assert.Contains("imageViewDayForward disabled", payslip);
                 Assert.Contains("textViewNetValue \"$1,876.33\"", payslip);
-                Assert.Contains("Payslip_ExpandableChildComponentText \"Overtime x1.5\"", s.Device.Pick("listViewPayslipData", 0));
+                Assert.Contains("Payslip_ExpandableChildComponentText \"Overtime x1.5\"", session.Device.Pick("listViewPayslipData", 0));
 
-                payslip = s.Device.Tap("imageViewDayBackward");
+                payslip = session.Device.Tap("imageViewDayBackward");
                 Assert.Contains("textViewDayValue \"PAY DAY 25TH NOV 2026\"", payslip);
                 Assert.Contains("textViewNetValue \"$1,893.44\"", payslip);
                 Assert.DoesNotContain("imageViewDayForward disabled", payslip);
 
-                Assert.Contains("textViewDayValue \"PAY DAY 9TH DEC 2026\"", s.Device.Tap("imageViewDayForward"));
+                Assert.Contains("textViewDayValue \"PAY DAY 9TH DEC 2026\"", session.Device.Tap("imageViewDayForward"));
             }
         }
 
@@ -206,14 +206,14 @@ namespace MyPay.Tests
         [Fact]
         public void EmailAPayslipWithAPassword()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                s.Device.Tap("viewLastPayslipButton");
-                Assert.Contains("dialog \"Your payslip will be password protected.\"", s.Device.Tap("textViewEmailPayslip"));
-                s.Device.Dialog("Enter Password");
-                s.Device.Type("editTextPassword", "Secret99");
-                Assert.Contains("message \"Payslip has been sent\"", s.Device.Dialog("positive"));
+                session.SignIn("ben", "Tui2026!");
+                session.Device.Tap("viewLastPayslipButton");
+                Assert.Contains("dialog \"Your payslip will be password protected.\"", session.Device.Tap("textViewEmailPayslip"));
+                session.Device.Dialog("Enter Password");
+                session.Device.Type("editTextPassword", "Secret99");
+                Assert.Contains("message \"Payslip has been sent\"", session.Device.Dialog("positive"));
 
                 var outbox = AppSession.Get("/standin/outbox");
                 Assert.Contains("\"Attachment\":\"Payslip_E1002_20261206.pdf\",\"Password\":\"Secret99\"", outbox);
@@ -227,14 +227,14 @@ namespace MyPay.Tests
         [Fact]
         public void PayrollSetupAndAChangeRequest()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("mia", "Banksia2026!");
-                s.Device.Tap("changePayrollSetupButton");
-                s.Device.Tap("headertextview");
-                s.Device.Tap("headertextview#1");
-                s.Device.Tap("headertextview#2");
-                var setup = s.Device.Tap("headertextview#3");
+                session.SignIn("mia", "Banksia2026!");
+                session.Device.Tap("changePayrollSetupButton");
+                session.Device.Tap("headertextview");
+                session.Device.Tap("headertextview#1");
+                session.Device.Tap("headertextview#2");
+                var setup = session.Device.Tap("headertextview#3");
                 Assert.Contains("txt_MyProfileItemContent \"E1005\"", setup);
                 Assert.Contains("txt_MyProfileItemContent \"$31.80\"", setup);
                 Assert.Contains("txt_PayrollSetupBankAccountNumber \"032-001 87654321\"", setup);
@@ -242,8 +242,8 @@ namespace MyPay.Tests
                 Assert.Contains("txt_PayrollSetupValueDetailItem \"Harbour Super\"", setup);
                 Assert.Contains("\"Superannuation Guarantee 12%\"", setup);
 
-                Assert.StartsWith("(another app shows android.intent.action.CHOOSER \"Send mail...\")", s.Device.Tap("buttonRequestChange"));
-                Assert.StartsWith("HomeActivity \"PAYROLL SETUP\"", s.Device.Back());
+                Assert.StartsWith("(another app shows android.intent.action.CHOOSER \"Send mail...\")", session.Device.Tap("buttonRequestChange"));
+                Assert.StartsWith("HomeActivity \"PAYROLL SETUP\"", session.Device.Back());
             }
         }
 
@@ -255,25 +255,25 @@ namespace MyPay.Tests
         [Fact]
         public void WithoutAnnualLeaveThePagerHasThreePages()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.Device.Start();
-                s.Device.Tap("tv_accept");
-                s.Device.Tap("btnAccept");
+                session.Device.Start();
+                session.Device.Tap("tv_accept");
+                session.Device.Tap("btnAccept");
                 Android.App.Application.Context.GetSharedPreferences("MyPayPreferences", Android.Content.FileCreationMode.Private)
                     .Edit().PutInt("landingpage", 3).Commit();
-                var home = LogInSettingUpPin(s, "mia", "Banksia2026!");
+                var home = LogInSettingUpPin(session, "mia", "Banksia2026!");
                 Assert.StartsWith("HomeActivity \"Payroll Summary\"", home);
                 Assert.Contains("landing_fragment_viewpager page 2 of 3", home);
                 Assert.Contains("TextView payroll_summary_date", home);
 
-                Assert.Contains("menu: menu_balances \"Balances\"", s.Device.Pick("landing_fragment_viewpager", 0));
-                var holidays = s.Device.Pick("landing_fragment_viewpager", 1);
+                Assert.Contains("menu: menu_balances \"Balances\"", session.Device.Pick("landing_fragment_viewpager", 0));
+                var holidays = session.Device.Pick("landing_fragment_viewpager", 1);
                 Assert.StartsWith("HomeActivity \"Public Holiday\"", holidays);
                 Assert.DoesNotContain("menu:", holidays);
                 Assert.DoesNotContain("payroll_summary_date", holidays);
-                Assert.Contains("menu: menu_balances \"Balances\"", s.Device.Pick("landing_fragment_viewpager", 0));
-                var balances = s.Device.Menu("menu_balances");
+                Assert.Contains("menu: menu_balances \"Balances\"", session.Device.Pick("landing_fragment_viewpager", 0));
+                var balances = session.Device.Menu("menu_balances");
                 Assert.Contains("LeaveAggregatedBalance_LeaveText \"Personal/Carer's Leave\"", balances);
                 Assert.Contains("LeaveAggregatedBalance_LeaveBalanceHeaderText \"22.8 Hours\"", balances);
             }
@@ -287,28 +287,28 @@ namespace MyPay.Tests
         [Fact]
         public void BadPasswordsAndRangesAreRefused()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                s.Device.Tap("viewLastPayslipButton");
-                s.Device.Tap("textViewEmailPayslip");
-                s.Device.Dialog("Enter Password");
-                Assert.Contains("message \"Password field can not be blank!\"", s.Device.Dialog("positive"));
-                Assert.Contains("EditText editTextPassword hint \"Password\"", s.Device.Dialog("positive"));
-                s.Device.Type("editTextPassword", "abc");
-                Assert.Contains("message \"The payslip password must be at least 6 characters long.\"", s.Device.Dialog("positive"));
-                Assert.Contains("EditText editTextPassword hint \"Password\"", s.Device.Dialog("positive"));
-                s.Device.Dialog("negative");
+                session.SignIn("ben", "Tui2026!");
+                session.Device.Tap("viewLastPayslipButton");
+                session.Device.Tap("textViewEmailPayslip");
+                session.Device.Dialog("Enter Password");
+                Assert.Contains("message \"Password field can not be blank!\"", session.Device.Dialog("positive"));
+                Assert.Contains("EditText editTextPassword hint \"Password\"", session.Device.Dialog("positive"));
+                session.Device.Type("editTextPassword", "abc");
+                Assert.Contains("message \"The payslip password must be at least 6 characters long.\"", session.Device.Dialog("positive"));
+                Assert.Contains("EditText editTextPassword hint \"Password\"", session.Device.Dialog("positive"));
+                session.Device.Dialog("negative");
                 Assert.Equal("[]", AppSession.Get("/standin/outbox"));
 
-                s.Device.Menu("home");
-                s.Device.Pick("drawer_list", 0);
-                s.Device.Pick("landing_fragment_viewpager", 3);
-                s.Device.Tap("tv_from_to");
-                s.Device.Date("startDatePicker", new System.DateTime(2026, 12, 1));
-                s.Device.Pick("tabHost", 1);
-                s.Device.Date("endDatePicker", new System.DateTime(2026, 11, 1));
-                Assert.Contains("message \"The start date must not be after the end date.\"", s.Device.Tap("btnSetDateRange"));
+                session.Device.Menu("home");
+                session.Device.Pick("drawer_list", 0);
+                session.Device.Pick("landing_fragment_viewpager", 3);
+                session.Device.Tap("tv_from_to");
+                session.Device.Date("startDatePicker", new System.DateTime(2026, 12, 1));
+                session.Device.Pick("tabHost", 1);
+                session.Device.Date("endDatePicker", new System.DateTime(2026, 11, 1));
+                Assert.Contains("message \"The start date must not be after the end date.\"", session.Device.Tap("btnSetDateRange"));
             }
         }
 
@@ -319,17 +319,17 @@ namespace MyPay.Tests
         [Fact]
         public void ANewStarterHasNoPayslipsAndLittleSetup()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                Assert.Contains("toast: No payslip available", s.Device.Tap("viewLastPayslipButton"));
+                session.SignIn("dan", "Rimu2026!");
+                Assert.Contains("toast: No payslip available", session.Device.Tap("viewLastPayslipButton"));
 
-                s.Device.Menu("home");
-                s.Device.Pick("drawer_list", 7);
-                s.Device.Tap("headertextview");
-                s.Device.Tap("headertextview#1");
-                s.Device.Tap("headertextview#2");
-                var setup = s.Device.Tap("headertextview#3");
+                session.Device.Menu("home");
+                session.Device.Pick("drawer_list", 7);
+                session.Device.Tap("headertextview");
+                session.Device.Tap("headertextview#1");
+                session.Device.Tap("headertextview#2");
+                var setup = session.Device.Tap("headertextview#3");
                 Assert.Contains("You do not have access to view your payroll details.", setup);
                 Assert.Contains("You have no bank account setup.", setup);
                 Assert.Contains("You have no payroll giving setup.", setup);
@@ -367,17 +367,17 @@ namespace MyPay.Tests
         }
 
         /// <summary>Logs in from the login screen and sets up the PIN 4321 when asked; returns home.</summary>
-        static string LogInSettingUpPin(AppSession s, string username, string password)
+        static string LogInSettingUpPin(AppSession session, string username, string password)
         {
-            s.Device.Type("username", username);
-            s.Device.Type("password", password);
-            Assert.Contains("dialog \"Set up PIN\"", s.Device.Tap("login_button"));
-            s.Device.Dialog("positive");
-            s.Device.Type("pinEditText", "4321");
-            s.Device.Tap("pinContinueButton");
-            s.Device.Type("pinEditText", "4321");
-            Assert.Contains("PIN setup is successful.", s.Device.Tap("pinContinueButton"));
-            return s.Device.Dialog("positive");
+            session.Device.Type("username", username);
+            session.Device.Type("password", password);
+            Assert.Contains("dialog \"Set up PIN\"", session.Device.Tap("login_button"));
+            session.Device.Dialog("positive");
+            session.Device.Type("pinEditText", "4321");
+            session.Device.Tap("pinContinueButton");
+            session.Device.Type("pinEditText", "4321");
+            Assert.Contains("PIN setup is successful.", session.Device.Tap("pinContinueButton"));
+            return session.Device.Dialog("positive");
         }
     }
 }

@@ -25,36 +25,36 @@ namespace MyPay.Tests
         [Fact]
         public void MyProfileChecksItsFieldsAndKeepsWhatIsSaved()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                var profile = Open(s, "EMPLOYEE INFO");
+                session.SignIn("dan", "Rimu2026!");
+                var profile = Open(session, "EMPLOYEE INFO");
                 Assert.Contains("action_save \"Save\" disabled", profile);
-                s.Device.Tap("headertextview#1");
-                profile = s.Device.Tap("headertextview#2");
+                session.Device.Tap("headertextview#1");
+                profile = session.Device.Tap("headertextview#2");
                 Assert.Contains("txt_MyProfileItemContent \"dan.fraser@kauribay.example\"", profile);
                 Assert.Contains("txt_MyProfileItemContent \"Mere Fraser\"", profile);
 
-                s.Device.Type("txt_MyProfileItemContent", "dan.fraser@");
-                s.Device.Type("txt_MyProfileItemContent#1", "027 555 0499");
-                s.Device.Type("txt_MyProfileItemContent#3", "");
-                profile = s.Device.Type("txt_MyProfileItemContent#4", "027 555 0402");
+                session.Device.Type("txt_MyProfileItemContent", "dan.fraser@");
+                session.Device.Type("txt_MyProfileItemContent#1", "027 555 0499");
+                session.Device.Type("txt_MyProfileItemContent#3", "");
+                profile = session.Device.Type("txt_MyProfileItemContent#4", "027 555 0402");
                 Assert.Contains("txt_error_msg \"This field should be an e-mail address", profile);
                 Assert.Contains("txt_error_msg \"This field is required.\"", profile);
-                Assert.Contains("There were validation errors when attempting to save your profile.", s.Device.Menu("action_save"));
-                s.Device.Dialog("OK");
+                Assert.Contains("There were validation errors when attempting to save your profile.", session.Device.Menu("action_save"));
+                session.Device.Dialog("OK");
 
-                s.Device.Type("txt_MyProfileItemContent", "dan@kauribay.example");
-                s.Device.Type("txt_MyProfileItemContent#3", "Mere Fraser-Hall");
-                s.Device.Pick("profile_spinner", 2);
-                profile = s.Device.Menu("action_save");
+                session.Device.Type("txt_MyProfileItemContent", "dan@kauribay.example");
+                session.Device.Type("txt_MyProfileItemContent#3", "Mere Fraser-Hall");
+                session.Device.Pick("profile_spinner", 2);
+                profile = session.Device.Menu("action_save");
                 Assert.Contains("toast: Saved successfully", profile);
                 Assert.DoesNotContain("txt_error_msg", profile);
 
-                Open(s, "HOME");
-                Open(s, "EMPLOYEE INFO");
-                s.Device.Tap("headertextview#1");
-                profile = s.Device.Tap("headertextview#2");
+                Open(session, "HOME");
+                Open(session, "EMPLOYEE INFO");
+                session.Device.Tap("headertextview#1");
+                profile = session.Device.Tap("headertextview#2");
                 Assert.Contains("txt_MyProfileItemContent \"dan@kauribay.example\"", profile);
                 Assert.Contains("txt_MyProfileItemContent \"027 555 0499\"", profile);
                 Assert.Contains("txt_MyProfileItemContent \"Mere Fraser-Hall\"", profile);
@@ -70,33 +70,33 @@ namespace MyPay.Tests
         [Fact]
         public void AManagerReadsAReporteesProfile()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("aroha", "Kowhai2026!");
-                Open(s, "EMPLOYEE INFO");
-                Assert.Contains("AutoCompleteTextView autocomplete_table", s.Device.Tap("buttonReportee"));
-                s.Device.Type("autocomplete_table", "Nobody Here");
-                Assert.Contains("does not match anyone in the list", s.Device.Dialog("positive"));
-                Assert.Contains("AutoCompleteTextView autocomplete_table", s.Device.Dialog("positive"));
-                s.Device.Type("autocomplete_table", "ben walker");
+                session.SignIn("aroha", "Kowhai2026!");
+                Open(session, "EMPLOYEE INFO");
+                Assert.Contains("AutoCompleteTextView autocomplete_table", session.Device.Tap("buttonReportee"));
+                session.Device.Type("autocomplete_table", "Nobody Here");
+                Assert.Contains("does not match anyone in the list", session.Device.Dialog("positive"));
+                Assert.Contains("AutoCompleteTextView autocomplete_table", session.Device.Dialog("positive"));
+                session.Device.Type("autocomplete_table", "ben walker");
 
-                Assert.StartsWith("ProfileReporteeActivity \"Ben Walker\"", s.Device.Dialog("positive"));
-                var reportee = s.Device.Tap("headertextview#1");
+                Assert.StartsWith("ProfileReporteeActivity \"Ben Walker\"", session.Device.Dialog("positive"));
+                var reportee = session.Device.Tap("headertextview#1");
                 Assert.Contains("txt_MyProfileItemContent \"ben.walker@kauribay.example\" disabled", reportee);
                 Assert.Contains("Switch swh_ToggleMyProfile unchecked disabled", reportee);
-                Assert.Contains("Switch swh_ToggleMyProfile unchecked disabled", s.Device.Tap("txt_MyProfileItemTitle#4"));
+                Assert.Contains("Switch swh_ToggleMyProfile unchecked disabled", session.Device.Tap("txt_MyProfileItemTitle#4"));
 
-                s.Device.Tap("btnReporteeDetail");
-                s.Device.Type("autocomplete_table", "Chloe Martin");
-                Assert.StartsWith("ProfileReporteeActivity \"Chloe Martin\"", s.Device.Dialog("positive"));
-                Assert.Contains("txt_MyProfileItemContent \"Chloe\" disabled", s.Device.Tap("headertextview"));
+                session.Device.Tap("btnReporteeDetail");
+                session.Device.Type("autocomplete_table", "Chloe Martin");
+                Assert.StartsWith("ProfileReporteeActivity \"Chloe Martin\"", session.Device.Dialog("positive"));
+                Assert.Contains("txt_MyProfileItemContent \"Chloe\" disabled", session.Device.Tap("headertextview"));
 
-                Assert.StartsWith("HomeActivity \"EMPLOYEE INFO\"", s.Device.Menu("home"));
-                s.Device.Tap("headertextview#1");
-                s.Device.Type("txt_MyProfileItemContent#1", "027 555 0111");
-                Assert.Contains("toast: Saved successfully", s.Device.Menu("action_save"));
-                s.Device.Tap("headertextview");
-                Assert.DoesNotContain("dialog \"Date of birth\"", s.Device.Tap("txt_MyProfileItemTitle#3"));
+                Assert.StartsWith("HomeActivity \"EMPLOYEE INFO\"", session.Device.Menu("home"));
+                session.Device.Tap("headertextview#1");
+                session.Device.Type("txt_MyProfileItemContent#1", "027 555 0111");
+                Assert.Contains("toast: Saved successfully", session.Device.Menu("action_save"));
+                session.Device.Tap("headertextview");
+                Assert.DoesNotContain("dialog \"Date of birth\"", session.Device.Tap("txt_MyProfileItemTitle#3"));
             }
         }
 
@@ -107,30 +107,30 @@ namespace MyPay.Tests
         [Fact]
         public void NotificationsAreCountedListedReadAndCleared()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!", "1357");
+                session.SignIn("ben", "Tui2026!", "1357");
                 var push = JObject.Parse(AppSession.Post("/standin/weblogin?username=ben&browser=Firefox"))["Push"].ToObject<Dictionary<string, string>>();
-                var home = s.Device.Push(push);
+                var home = session.Device.Push(push);
                 Assert.Contains("notification_counter \"1\"", home);
                 Assert.Contains("badge: 1", home);
 
-                var list = Open(s, "NOTIFICATIONS");
+                var list = Open(session, "NOTIFICATIONS");
                 Assert.Contains("badge: 0", list);
                 Assert.DoesNotContain("notification_counter", list);
                 Assert.Contains("listViewNotifications 3 rows", list);
                 Assert.Matches("\\[0\\]\\s+TextView notification_unread \"●\"\\s+TextView notification_title \"Login request\"", list);
                 Assert.Matches("\\[1\\]\\s+TextView notification_unread \"●\"\\s+TextView notification_title \"Payslip\"", list);
 
-                s.Device.Pick("listViewNotifications", 1);
-                Open(s, "HOME");
-                list = Open(s, "NOTIFICATIONS");
+                session.Device.Pick("listViewNotifications", 1);
+                Open(session, "HOME");
+                list = Open(session, "NOTIFICATIONS");
                 Assert.Matches("\\[1\\]\\s+TextView notification_title \"Payslip\"", list);
 
-                Assert.Contains("Do you want to clear all notifications?", s.Device.Tap("clearNotifications"));
-                Assert.Contains("listViewNotifications 0 rows", s.Device.Dialog("Clear All"));
-                Open(s, "HOME");
-                Assert.Contains("listViewNotifications 0 rows", Open(s, "NOTIFICATIONS"));
+                Assert.Contains("Do you want to clear all notifications?", session.Device.Tap("clearNotifications"));
+                Assert.Contains("listViewNotifications 0 rows", session.Device.Dialog("Clear All"));
+                Open(session, "HOME");
+                Assert.Contains("listViewNotifications 0 rows", Open(session, "NOTIFICATIONS"));
             }
         }
 
@@ -141,34 +141,34 @@ namespace MyPay.Tests
         [Fact]
         public void ThePushSwitchRegistersAndRemovesTheDevice()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                Open(s, "SETTINGS");
-                var refused = s.Device.Check("notificationSwitch", true);
+                session.SignIn("dan", "Rimu2026!");
+                Open(session, "SETTINGS");
+                var refused = session.Device.Check("notificationSwitch", true);
                 Assert.Single(Regex.Matches(refused, "^dialog", RegexOptions.Multiline));
                 Assert.Contains("In order to receive push notifications, a PIN must first be set up.", refused);
-                var closed = s.Device.Dialog("positive");
+                var closed = session.Device.Dialog("positive");
                 Assert.Contains("notificationSwitch \"Notifications\" unchecked", closed);
                 Assert.DoesNotContain("dialog", closed);
                 Assert.Empty(HandlesOfAPushTo("dan"));
 
-                Open(s, "LOGOUT");
-                s.LogIn("dan", "Rimu2026!", "2580");
-                Assert.Contains("notificationSwitch \"Notifications\" unchecked", Open(s, "SETTINGS"));
-                Assert.Contains("notificationSwitch \"Notifications\" checked", s.Device.Check("notificationSwitch", true));
+                Open(session, "LOGOUT");
+                session.LogIn("dan", "Rimu2026!", "2580");
+                Assert.Contains("notificationSwitch \"Notifications\" unchecked", Open(session, "SETTINGS"));
+                Assert.Contains("notificationSwitch \"Notifications\" checked", session.Device.Check("notificationSwitch", true));
                 Assert.NotEmpty(HandlesOfAPushTo("dan"));
-                Open(s, "HOME");
-                Assert.Contains("notificationSwitch \"Notifications\" checked", Open(s, "SETTINGS"));
+                Open(session, "HOME");
+                Assert.Contains("notificationSwitch \"Notifications\" checked", Open(session, "SETTINGS"));
 
-                Assert.Contains("notificationSwitch \"Notifications\" unchecked", s.Device.Check("notificationSwitch", false));
+                Assert.Contains("notificationSwitch \"Notifications\" unchecked", session.Device.Check("notificationSwitch", false));
                 Assert.Empty(HandlesOfAPushTo("dan"));
 
                 AppSession.Post("/standin/reset");
-                var failed = s.Device.Check("notificationSwitch", true);
+                var failed = session.Device.Check("notificationSwitch", true);
                 Assert.Single(Regex.Matches(failed, "^dialog", RegexOptions.Multiline));
                 Assert.Contains("Session expired", failed);
-                Assert.Contains("notificationSwitch \"Notifications\" unchecked", s.Device.Dialog("positive"));
+                Assert.Contains("notificationSwitch \"Notifications\" unchecked", session.Device.Dialog("positive"));
             }
         }
 
@@ -180,26 +180,26 @@ namespace MyPay.Tests
         [Fact]
         public void TheFingerprintSwitchAsksTheServerOnce()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                Assert.Contains("touchIdSwitch \"Fingerprint Login\" unchecked", Open(s, "SETTINGS"));
-                Assert.Contains("touchIdSwitch \"Fingerprint Login\" checked", s.Device.Check("touchIdSwitch", true));
-                var token = Regex.Match(Preferences(s), "<string name=\"touchidtoken\">[^<]+</string>").Value;
+                session.SignIn("dan", "Rimu2026!");
+                Assert.Contains("touchIdSwitch \"Fingerprint Login\" unchecked", Open(session, "SETTINGS"));
+                Assert.Contains("touchIdSwitch \"Fingerprint Login\" checked", session.Device.Check("touchIdSwitch", true));
+                var token = Regex.Match(Preferences(session), "<string name=\"touchidtoken\">[^<]+</string>").Value;
                 Assert.NotEmpty(token);
-                Open(s, "HOME");
-                Assert.Contains("touchIdSwitch \"Fingerprint Login\" checked", Open(s, "SETTINGS"));
-                Assert.Contains(token, Preferences(s));
+                Open(session, "HOME");
+                Assert.Contains("touchIdSwitch \"Fingerprint Login\" checked", Open(session, "SETTINGS"));
+                Assert.Contains(token, Preferences(session));
 
-                Assert.Contains("touchIdSwitch \"Fingerprint Login\" unchecked", s.Device.Check("touchIdSwitch", false));
-                Assert.Contains("<boolean name=\"FingerPrint\" value=\"false\" />", Preferences(s));
+                Assert.Contains("touchIdSwitch \"Fingerprint Login\" unchecked", session.Device.Check("touchIdSwitch", false));
+                Assert.Contains("<boolean name=\"FingerPrint\" value=\"false\" />", Preferences(session));
 
                 AppSession.Post("/standin/reset");
-                var failed = s.Device.Check("touchIdSwitch", true);
+                var failed = session.Device.Check("touchIdSwitch", true);
                 Assert.Single(Regex.Matches(failed, "^dialog", RegexOptions.Multiline));
                 Assert.Contains("Error. Please try again later!", failed);
-                Assert.Contains("touchIdSwitch \"Fingerprint Login\" unchecked", s.Device.Dialog("positive"));
-                Assert.Contains("<boolean name=\"FingerPrint\" value=\"false\" />", Preferences(s));
+                Assert.Contains("touchIdSwitch \"Fingerprint Login\" unchecked", session.Device.Dialog("positive"));
+                Assert.Contains("<boolean name=\"FingerPrint\" value=\"false\" />", Preferences(session));
             }
         }
 
@@ -207,25 +207,25 @@ namespace MyPay.Tests
         [Fact]
         public void ChangingThePinNeedsThePasswordAndLogsInNextTime()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                Open(s, "SETTINGS");
-                Assert.StartsWith("HomeActivity \"CHANGE PIN\"", s.Device.Tap("changePinSetting"));
-                EnterPin(s, "Kereru2026!", "2580");
-                Assert.Contains("The password is incorrect.", s.Device.Tap("pinContinueButton"));
-                Assert.Contains("pinPasswordEditText", s.Device.Dialog("positive"));
+                session.SignIn("ben", "Tui2026!");
+                Open(session, "SETTINGS");
+                Assert.StartsWith("HomeActivity \"CHANGE PIN\"", session.Device.Tap("changePinSetting"));
+                EnterPin(session, "Kereru2026!", "2580");
+                Assert.Contains("The password is incorrect.", session.Device.Tap("pinContinueButton"));
+                Assert.Contains("pinPasswordEditText", session.Device.Dialog("positive"));
 
-                EnterPin(s, "Tui2026!", "2580");
-                Assert.Contains("You have successfully saved the PIN.", s.Device.Tap("pinContinueButton"));
-                Assert.StartsWith("HomeActivity \"SETTINGS\"", s.Device.Dialog("positive"));
+                EnterPin(session, "Tui2026!", "2580");
+                Assert.Contains("You have successfully saved the PIN.", session.Device.Tap("pinContinueButton"));
+                Assert.StartsWith("HomeActivity \"SETTINGS\"", session.Device.Dialog("positive"));
 
-                Assert.StartsWith("LoginPinActivity", s.Restart());
+                Assert.StartsWith("LoginPinActivity", session.Restart());
                 foreach (var digit in "2580")
                 {
-                    s.Device.Tap("keypadBtn" + digit);
+                    session.Device.Tap("keypadBtn" + digit);
                 }
-                Assert.StartsWith("CodeAuthenticationActivity", s.Device.Screen());
+                Assert.StartsWith("CodeAuthenticationActivity", session.Device.Screen());
             }
         }
 
@@ -236,25 +236,25 @@ namespace MyPay.Tests
         [Fact]
         public void ChangingThePasswordShowsEachOutcome()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                Open(s, "SETTINGS");
-                Assert.StartsWith("HomeActivity \"CHANGE PASSWORD\"", s.Device.Tap("changePasswordSetting"));
-                var screen = ChangePassword(s, "Kauri2026!", "Totara2027");
+                session.SignIn("dan", "Rimu2026!");
+                Open(session, "SETTINGS");
+                Assert.StartsWith("HomeActivity \"CHANGE PASSWORD\"", session.Device.Tap("changePasswordSetting"));
+                var screen = ChangePassword(session, "Kauri2026!", "Totara2027");
                 Assert.Contains("The password you entered is incorrect.", screen);
-                Assert.Contains("EditText oldPasswordEditText hint", s.Device.Dialog("OK"));
+                Assert.Contains("EditText oldPasswordEditText hint", session.Device.Dialog("OK"));
 
-                screen = ChangePassword(s, "Rimu2026!", "totara");
+                screen = ChangePassword(session, "Rimu2026!", "totara");
                 Assert.Contains("toast: The new password must be at least 8 characters long", screen);
                 Assert.Contains("Your password could not be changed.", screen);
-                Assert.StartsWith("HomeActivity \"CHANGE PASSWORD\"", s.Device.Dialog("Done"));
+                Assert.StartsWith("HomeActivity \"CHANGE PASSWORD\"", session.Device.Dialog("Done"));
 
-                Assert.Contains("Your password has been changed successfully.", ChangePassword(s, "Rimu2026!", "Totara2027"));
-                Assert.StartsWith("HomeActivity \"SETTINGS\"", s.Device.Dialog("Done"));
+                Assert.Contains("Your password has been changed successfully.", ChangePassword(session, "Rimu2026!", "Totara2027"));
+                Assert.StartsWith("HomeActivity \"SETTINGS\"", session.Device.Dialog("Done"));
 
-                Assert.StartsWith("LoginActivity", Open(s, "LOGOUT"));
-                s.LogIn("dan", "Totara2027");
+                Assert.StartsWith("LoginActivity", Open(session, "LOGOUT"));
+                session.LogIn("dan", "Totara2027");
             }
         }
 
@@ -262,20 +262,20 @@ namespace MyPay.Tests
         [Fact]
         public void TheDeviceIsRegisteredThenDeregisteredWithOnePrompt()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("dan", "Rimu2026!");
-                Open(s, "SETTINGS");
-                Assert.Contains("You have not registered MyPay on any devices.", s.Device.Tap("manageDeviceSetting"));
-                Assert.Contains("dialog \"Enable Two-Factor Authentication\"", s.Device.Tap("managedevice_manageDeviceButton"));
-                var registered = s.Device.Dialog("positive");
+                session.SignIn("dan", "Rimu2026!");
+                Open(session, "SETTINGS");
+                Assert.Contains("You have not registered MyPay on any devices.", session.Device.Tap("manageDeviceSetting"));
+                Assert.Contains("dialog \"Enable Two-Factor Authentication\"", session.Device.Tap("managedevice_manageDeviceButton"));
+                var registered = session.Device.Dialog("positive");
                 Assert.Contains("managedevice_modelText \"Stand-in device\"", registered);
                 Assert.Contains("managedevice_manageDeviceButton \"Deregister this device\"", registered);
 
-                var prompt = s.Device.Tap("managedevice_manageDeviceButton");
+                var prompt = session.Device.Tap("managedevice_manageDeviceButton");
                 Assert.Single(Regex.Matches(prompt, "^dialog", RegexOptions.Multiline));
                 Assert.Contains("dialog \"Deregister Device\"", prompt);
-                Assert.StartsWith("LoginActivity", s.Device.Dialog("positive"));
+                Assert.StartsWith("LoginActivity", session.Device.Dialog("positive"));
             }
         }
 
@@ -286,9 +286,9 @@ namespace MyPay.Tests
         [Fact]
         public void CoreCallsWithNoScreenAnswerFromTheServer()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                var home = s.SignIn("dan", "Rimu2026!");
+                var home = session.SignIn("dan", "Rimu2026!");
                 SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
 
                 var latest = Call<string>(Configuration.GetLatestMyPayVersion);
@@ -344,28 +344,28 @@ namespace MyPay.Tests
             Assert.Equal(available, MyPayVersionHelper.IsUpdateAvailable(latest, current));
         }
 
-        static string Open(AppSession s, string menuTitle)
+        static string Open(AppSession session, string menuTitle)
         {
-            var drawer = s.Device.Menu("home");
+            var drawer = session.Device.Menu("home");
             var row = Regex.Match(drawer, "\\[(\\d+)\\] TextView \"" + menuTitle + "\"");
             Assert.True(row.Success, menuTitle + " is not in the drawer");
-            return s.Device.Pick("drawer_list", int.Parse(row.Groups[1].Value));
+            return session.Device.Pick("drawer_list", int.Parse(row.Groups[1].Value));
         }
 
-        static void EnterPin(AppSession s, string password, string pin)
+        static void EnterPin(AppSession session, string password, string pin)
         {
-            s.Device.Type("pinPasswordEditText", password);
-            s.Device.Type("pinEditText", pin);
-            s.Device.Tap("pinContinueButton");
-            s.Device.Type("pinEditText", pin);
+            session.Device.Type("pinPasswordEditText", password);
+            session.Device.Type("pinEditText", pin);
+            session.Device.Tap("pinContinueButton");
+            session.Device.Type("pinEditText", pin);
         }
 
-        static string ChangePassword(AppSession s, string oldPassword, string newPassword)
+        static string ChangePassword(AppSession session, string oldPassword, string newPassword)
         {
-            s.Device.Type("oldPasswordEditText", oldPassword);
-            s.Device.Type("newPasswordEditText", newPassword);
-            s.Device.Type("confirmPasswordEditText", newPassword);
-            return s.Device.Tap("changePasswordButton");
+            session.Device.Type("oldPasswordEditText", oldPassword);
+            session.Device.Type("newPasswordEditText", newPassword);
+            session.Device.Type("confirmPasswordEditText", newPassword);
+            return session.Device.Tap("changePasswordButton");
         }
 
         /// <summary>The devices the server sends a new push for the user to.</summary>
@@ -375,9 +375,9 @@ namespace MyPay.Tests
             return (JArray)JArray.Parse(AppSession.Get("/standin/pushes?username=" + username)).Last["Handles"];
         }
 
-        static string Preferences(AppSession s)
+        static string Preferences(AppSession session)
         {
-            return File.ReadAllText(Path.Combine(s.DataFolder, "shared_prefs", "MyPayPreferences.xml"));
+            return File.ReadAllText(Path.Combine(session.DataFolder, "shared_prefs", "MyPayPreferences.xml"));
         }
 
         /// <summary>Makes the call from this thread and waits for its answer; a failure fails the test.</summary>

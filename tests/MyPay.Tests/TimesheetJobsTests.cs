@@ -24,41 +24,41 @@ namespace MyPay.Tests
         [Fact]
         public void J29_MyTimesheetPicksARunSubmitsThePeriodAndWithdraws()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("aroha", "Kowhai2026!");
+                session.SignIn("aroha", "Kowhai2026!");
                 using (new RecordingServer("null"))
                 {
-                    var blank = Open(s, "MY TIMESHEET");
+                    var blank = Open(session, "MY TIMESHEET");
                     Assert.Contains("LinearLayout txt_timesheet_blank", blank);
                     Assert.DoesNotContain("dialog progress", blank);
                 }
 
-                var sheet = Open(s, "MY TIMESHEET");
+                var sheet = Open(session, "MY TIMESHEET");
                 Assert.Contains("txt_select_payrun \"PE 20 Dec 2026, Pay Run 303\"", sheet);
                 Assert.Contains("list_my_timesheet 10 rows", sheet);
                 Assert.Contains("\"Submit for Period\" disabled", sheet);
 
-                var closed = PickRun(s, 1);
+                var closed = PickRun(session, 1);
                 Assert.Contains("txt_select_payrun \"PE 6 Dec 2026, Pay Run 302\"", closed);
                 Assert.Contains("This pay run is closed. No timesheet was entered for this period.", closed);
                 Assert.Contains("menu_new \"New\" disabled", closed);
-                PickRun(s, 0);
+                PickRun(session, 0);
 
-                s.Device.Menu("menu_new");
-                s.Device.Pick("spin_PayType", 2);
-                EnterAmount(s, "2");
-                sheet = s.Device.Menu("action_save");
+                session.Device.Menu("menu_new");
+                session.Device.Pick("spin_PayType", 2);
+                EnterAmount(session, "2");
+                sheet = session.Device.Menu("action_save");
                 Assert.Contains("toast: Timesheet has been saved.", sheet);
                 Assert.DoesNotContain("\"Submit for Period\" disabled", sheet);
 
-                Assert.Contains("dialog \"Submit for Period\"", s.Device.Tap("btn_submit_all_timesheet"));
-                sheet = s.Device.Dialog("Yes");
+                Assert.Contains("dialog \"Submit for Period\"", session.Device.Tap("btn_submit_all_timesheet"));
+                sheet = session.Device.Dialog("Yes");
                 Assert.Contains("txt_message_submit \"Your timesheet for this period has been submitted.\"", sheet);
 
-                s.Device.Check("cbDetailApproveTimesheet#" + RowOf(sheet, "Overtime x1.5"), true);
-                Assert.Contains("dialog \"Withdraw Timesheet\"", s.Device.Tap("btn_withdraw_timesheet"));
-                sheet = s.Device.Dialog("Yes");
+                session.Device.Check("cbDetailApproveTimesheet#" + RowOf(sheet, "Overtime x1.5"), true);
+                Assert.Contains("dialog \"Withdraw Timesheet\"", session.Device.Tap("btn_withdraw_timesheet"));
+                sheet = session.Device.Dialog("Yes");
                 Assert.Contains("toast: Timesheet withdrawn successfully.", sheet);
                 Assert.Contains("list_my_timesheet 10 rows", sheet);
                 Assert.DoesNotContain("Overtime", sheet);
@@ -73,36 +73,36 @@ namespace MyPay.Tests
         [Fact]
         public void J30_AnEntryIsEditedAddedAndDeleted()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                Open(s, "MY TIMESHEET");
-                Assert.Contains("\"On Call Allowance\"", PickRun(s, 1));
-                var sheet = PickRun(s, 0);
+                session.SignIn("ben", "Tui2026!");
+                Open(session, "MY TIMESHEET");
+                Assert.Contains("\"On Call Allowance\"", PickRun(session, 1));
+                var sheet = PickRun(session, 0);
                 Assert.Contains("txt_message_submit \"Your timesheet for this period has been submitted.\"", sheet);
-                var entry = s.Device.Pick("list_my_timesheet", RowOf(sheet, "Overtime x1.5"));
+                var entry = session.Device.Pick("list_my_timesheet", RowOf(sheet, "Overtime x1.5"));
                 Assert.StartsWith("HomeActivity \"My Timesheet Details\"", entry);
                 Assert.Contains("items: Kauri Bay Foods->Auckland->Operations (Home Costing)", entry);
                 Assert.Contains("txt_Comment \"Stocktake\"", entry);
                 Assert.DoesNotContain("notificationMessage", entry);
-                EnterAmount(s, "2");
-                sheet = s.Device.Menu("action_save");
+                EnterAmount(session, "2");
+                sheet = session.Device.Menu("action_save");
                 Assert.Contains("toast: Timesheet has been updated.", sheet);
                 Assert.Contains("Your timesheet for this period has been submitted.", sheet);
                 Assert.Contains("tvDetailApprovedTimesheetShowValue \"2\"", sheet);
 
-                Assert.StartsWith("HomeActivity \"New Timesheet\"", s.Device.Menu("menu_new"));
-                s.Device.Pick("spin_PayType", 3);
-                s.Device.Tap("txt_Date");
-                s.Device.Date("txt_Date", new DateTime(2026, 12, 10));
-                Assert.Contains("txt_Date \"Thu, 10 Dec 2026\"", s.Device.Dialog("positive"));
-                EnterAmount(s, "1.5");
-                var costing = s.Device.Tap("spin_Costing");
+                Assert.StartsWith("HomeActivity \"New Timesheet\"", session.Device.Menu("menu_new"));
+                session.Device.Pick("spin_PayType", 3);
+                session.Device.Tap("txt_Date");
+                session.Device.Date("txt_Date", new DateTime(2026, 12, 10));
+                Assert.Contains("txt_Date \"Thu, 10 Dec 2026\"", session.Device.Dialog("positive"));
+                EnterAmount(session, "1.5");
+                var costing = session.Device.Tap("spin_Costing");
                 Assert.Contains("lbl_HomeDepartment \"Kauri Bay Foods->Auckland->Operations\"", costing);
-                s.Device.Tap("rbSelectDepartment#" + RowOf(costing, "Payroll"));
-                Assert.Contains("items: Kauri Bay Foods->Auckland->Payroll", s.Device.Tap("btn_Ok"));
-                s.Device.Type("txt_Comment", "Stock count");
-                sheet = s.Device.Menu("action_save");
+                session.Device.Tap("rbSelectDepartment#" + RowOf(costing, "Payroll"));
+                Assert.Contains("items: Kauri Bay Foods->Auckland->Payroll", session.Device.Tap("btn_Ok"));
+                session.Device.Type("txt_Comment", "Stock count");
+                sheet = session.Device.Menu("action_save");
                 Assert.Contains("toast: Timesheet has been saved.", sheet);
                 Assert.Contains("txtTimesheetHomeCostBoxId \"Kauri Bay Foods->Auckland->Payroll\"", sheet);
 
@@ -112,11 +112,11 @@ namespace MyPay.Tests
                 {
                     Date = new DateTime(2026, 12, 10), StartTime = new TimeSpan(9, 0, 0), EndTime = new TimeSpan(10, 0, 0), JobCostBoxId = 521
                 }, c, e));
-                sheet = Open(s, "MY TIMESHEET");
-                entry = s.Device.Pick("list_my_timesheet", RowOf(sheet, "Payroll"));
+                sheet = Open(session, "MY TIMESHEET");
+                entry = session.Device.Pick("list_my_timesheet", RowOf(sheet, "Payroll"));
                 Assert.Contains("txt_Amount \"1.5\"", entry);
-                Assert.Contains("Time entries already exist on this day. If you choose to continue they will be deleted.", s.Device.Tap("btn_WithdrawTimesheetEdit"));
-                sheet = s.Device.Dialog("OK");
+                Assert.Contains("Time entries already exist on this day. If you choose to continue they will be deleted.", session.Device.Tap("btn_WithdrawTimesheetEdit"));
+                sheet = session.Device.Dialog("OK");
                 Assert.Contains("toast: Timesheet withdrawn.", sheet);
                 Assert.DoesNotContain("Payroll", sheet);
                 var week = Call<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(new DateTime(2026, 12, 7), DisplayFrequencyType.Weekly, c, e));
@@ -131,24 +131,24 @@ namespace MyPay.Tests
         [Fact]
         public void J31_ReporteesTimesheetsAreApprovedSelectedAndAll()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("aroha", "Kowhai2026!");
-                OpenApproval(s);
-                var list = PickPayGroup(s, 1);
+                session.SignIn("aroha", "Kowhai2026!");
+                OpenApproval(session);
+                var list = PickPayGroup(session, 1);
                 Assert.Contains("edittextSelectPayrunApprove \"PE 20 Dec 2026, Pay Run 402\"", list);
                 Assert.Contains("tvApproveTimesheetName \"Chloe Martin\"", list);
-                Assert.Contains("btnApproveTimesheet \"Approve Selected\"", s.Device.Check("cbApproveTimesheet", true));
-                Assert.Contains("Are you sure you want to approve this timesheet?", s.Device.Tap("btnApproveTimesheet"));
-                list = s.Device.Dialog("Approve");
+                Assert.Contains("btnApproveTimesheet \"Approve Selected\"", session.Device.Check("cbApproveTimesheet", true));
+                Assert.Contains("Are you sure you want to approve this timesheet?", session.Device.Tap("btnApproveTimesheet"));
+                list = session.Device.Dialog("Approve");
                 Assert.Contains("toast: Timesheet has been approved.", list);
                 Assert.Contains("btnApproveTimesheet \"Approve All\" disabled", list);
                 Assert.Contains("has approved your timesheet", AppSession.Get("/standin/pushes?username=chloe"));
 
-                list = PickPayGroup(s, 0);
+                list = PickPayGroup(session, 0);
                 Assert.Contains("tvApproveTimesheetName \"Ben Walker\"", list);
-                Assert.Contains("Are you sure you want to approve all timesheet(s)?", s.Device.Tap("btnApproveTimesheet"));
-                Assert.Contains("btnApproveTimesheet \"Approve All\" disabled", s.Device.Dialog("Approve All"));
+                Assert.Contains("Are you sure you want to approve all timesheet(s)?", session.Device.Tap("btnApproveTimesheet"));
+                Assert.Contains("btnApproveTimesheet \"Approve All\" disabled", session.Device.Dialog("Approve All"));
                 Assert.Contains("has approved your timesheet", AppSession.Get("/standin/pushes?username=ben"));
             }
         }
@@ -160,20 +160,20 @@ namespace MyPay.Tests
         [Fact]
         public void J32_EmployeesAreNotifiedToEnterTimesheets()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("aroha", "Kowhai2026!");
+                session.SignIn("aroha", "Kowhai2026!");
                 using (new RecordingServer("[]"))
                 {
-                    Assert.Contains("LinearLayout linearlayoutBlank", Open(s, "APPROVE TIMESHEET"));
-                    s.Device.Menu("action_notifyTimesheet");
-                    Assert.DoesNotContain("crash:", s.Device.Dialog("Yes"));
+                    Assert.Contains("LinearLayout linearlayoutBlank", Open(session, "APPROVE TIMESHEET"));
+                    session.Device.Menu("action_notifyTimesheet");
+                    Assert.DoesNotContain("crash:", session.Device.Dialog("Yes"));
                 }
 
-                OpenApproval(s);
-                PickPayGroup(s, 1);
-                Assert.Contains("notify employees to enter their timesheets?", s.Device.Menu("action_notifyTimesheet"));
-                Assert.Contains("toast: Employees have been notified.", s.Device.Dialog("Yes"));
+                OpenApproval(session);
+                PickPayGroup(session, 1);
+                Assert.Contains("notify employees to enter their timesheets?", session.Device.Menu("action_notifyTimesheet"));
+                Assert.Contains("toast: Employees have been notified.", session.Device.Dialog("Yes"));
                 Assert.Contains("\"To\":\"chloe.martin@kauribay.example\",\"Subject\":\"Timesheet reminder\"", AppSession.Get("/standin/outbox"));
                 Assert.Contains("EmployeeEnterTimesheetReminder", AppSession.Get("/standin/pushes?username=chloe"));
             }
@@ -185,20 +185,20 @@ namespace MyPay.Tests
         [Fact]
         public void J33_OneEmployeesTimesheetIsApprovedFromItsDetail()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("aroha", "Kowhai2026!");
-                OpenApproval(s);
-                PickPayGroup(s, 0);
-                var detail = s.Device.Pick("lvTimesheet", 0);
+                session.SignIn("aroha", "Kowhai2026!");
+                OpenApproval(session);
+                PickPayGroup(session, 0);
+                var detail = session.Device.Pick("lvTimesheet", 0);
                 Assert.StartsWith("HomeActivity \"Approve Timesheet\"", detail);
                 Assert.Contains("lvDetailTimesheetApprove 6 rows", detail);
-                var comment = s.Device.Pick("lvDetailTimesheetApprove", RowOf(detail, "Overtime x1.5"));
+                var comment = session.Device.Pick("lvDetailTimesheetApprove", RowOf(detail, "Overtime x1.5"));
                 Assert.Contains("dialog \"Comment\"", comment);
                 Assert.Contains("message \"Stocktake\"", comment);
-                s.Device.Dialog("positive");
-                Assert.Contains("approve this timesheet?", s.Device.Tap("btnDetailTimesheetApprove"));
-                var list = s.Device.Dialog("Approve");
+                session.Device.Dialog("positive");
+                Assert.Contains("approve this timesheet?", session.Device.Tap("btnDetailTimesheetApprove"));
+                var list = session.Device.Dialog("Approve");
                 Assert.StartsWith("HomeActivity \"APPROVE TIMESHEET\"", list);
                 Assert.Contains("toast: Timesheet has been approved.", list);
                 Assert.Contains("btnApproveTimesheet \"Approve All\" disabled", list);
@@ -214,45 +214,45 @@ namespace MyPay.Tests
         [Fact]
         public void TheEntryFormChecksWhatItSends()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
-                Open(s, "MY TIMESHEET");
-                s.Device.Menu("menu_new");
-                var note = s.Device.Type("txt_Comment", new string('n', 260));
+                session.SignIn("ben", "Tui2026!");
+                Open(session, "MY TIMESHEET");
+                session.Device.Menu("menu_new");
+                var note = session.Device.Type("txt_Comment", new string('n', 260));
                 Assert.Contains("message \"Please enter a comment with less than 255 characters.\"", note);
-                Assert.Contains("txt_Comment \"" + new string('n', 255) + "\"", s.Device.Dialog("positive"));
+                Assert.Contains("txt_Comment \"" + new string('n', 255) + "\"", session.Device.Dialog("positive"));
 
-                Assert.Contains("message \"Please select a pay type.\"", s.Device.Menu("action_save"));
-                s.Device.Dialog("positive");
-                s.Device.Pick("spin_PayType", 2);
-                Assert.Contains("message \"Please enter a valid timesheet amount.\"", s.Device.Menu("action_save"));
-                s.Device.Dialog("positive");
+                Assert.Contains("message \"Please select a pay type.\"", session.Device.Menu("action_save"));
+                session.Device.Dialog("positive");
+                session.Device.Pick("spin_PayType", 2);
+                Assert.Contains("message \"Please enter a valid timesheet amount.\"", session.Device.Menu("action_save"));
+                session.Device.Dialog("positive");
 
-                s.Device.Tap("txt_Date");
-                Assert.Contains("dialog \"From: 20 Dec 2026\"", s.Device.Date("txt_Date", new DateTime(2026, 12, 21)));
-                Assert.Contains("txt_Date \"Sun, 20 Dec 2026\"", s.Device.Dialog("positive"));
+                session.Device.Tap("txt_Date");
+                Assert.Contains("dialog \"From: 20 Dec 2026\"", session.Device.Date("txt_Date", new DateTime(2026, 12, 21)));
+                Assert.Contains("txt_Date \"Sun, 20 Dec 2026\"", session.Device.Dialog("positive"));
 
-                EnterAmount(s, "25");
-                Assert.Contains("message \"Timesheet could not be saved.\"", s.Device.Menu("action_save"));
-                s.Device.Dialog("positive");
+                EnterAmount(session, "25");
+                Assert.Contains("message \"Timesheet could not be saved.\"", session.Device.Menu("action_save"));
+                session.Device.Dialog("positive");
 
-                s.Device.Tap("txt_Date");
-                s.Device.Date("txt_Date", new DateTime(2026, 12, 8));
-                s.Device.Dialog("positive");
-                EnterAmount(s, "1");
-                var duplicate = s.Device.Menu("action_save");
+                session.Device.Tap("txt_Date");
+                session.Device.Date("txt_Date", new DateTime(2026, 12, 8));
+                session.Device.Dialog("positive");
+                EnterAmount(session, "1");
+                var duplicate = session.Device.Menu("action_save");
                 Assert.Contains("message \"A timesheet entry already exists for the same PGCP/day/costing/employee.\"", duplicate);
                 Assert.DoesNotContain("dialog progress", duplicate);
 
-                s.Device.Dialog("positive");
-                var sheet = s.Device.Back();
+                session.Device.Dialog("positive");
+                var sheet = session.Device.Back();
                 CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
                 try
                 {
-                    Assert.Contains("txt_Amount \"1,5\"", s.Device.Pick("list_my_timesheet", RowOf(sheet, "Overtime x1.5")));
-                    s.Device.Type("txt_Comment", "Stocktake and tidy");
-                    Assert.Contains("tvDetailApprovedTimesheetShowValue \"1,5\"", s.Device.Menu("action_save"));
+                    Assert.Contains("txt_Amount \"1,5\"", session.Device.Pick("list_my_timesheet", RowOf(sheet, "Overtime x1.5")));
+                    session.Device.Type("txt_Comment", "Stocktake and tidy");
+                    Assert.Contains("tvDetailApprovedTimesheetShowValue \"1,5\"", session.Device.Menu("action_save"));
                 }
                 finally
                 {
@@ -269,9 +269,9 @@ namespace MyPay.Tests
         [Fact]
         public void SmartTimesheetCallsWorkAgainstTheServer()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
+                session.SignIn("ben", "Tui2026!");
                 SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
                 var monday = new DateTime(2026, 12, 14);
 
@@ -313,9 +313,9 @@ namespace MyPay.Tests
         [Fact]
         public void SmartTimesheetRefusalsComeBackAsMessages()
         {
-            using (var s = new AppSession())
+            using (var session = new AppSession())
             {
-                s.SignIn("ben", "Tui2026!");
+                session.SignIn("ben", "Tui2026!");
                 SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
                 var monday = new DateTime(2026, 12, 14);
 
@@ -324,52 +324,52 @@ namespace MyPay.Tests
             }
         }
 
-        static string Open(AppSession s, string menuTitle)
+        static string Open(AppSession session, string menuTitle)
         {
-            var drawer = s.Device.Menu("home");
+            var drawer = session.Device.Menu("home");
             var row = Regex.Match(drawer, "\\[(\\d+)\\] TextView \"" + menuTitle + "\"");
             Assert.True(row.Success, menuTitle + " is not in the drawer");
-            return s.Device.Pick("drawer_list", int.Parse(row.Groups[1].Value));
+            return session.Device.Pick("drawer_list", int.Parse(row.Groups[1].Value));
         }
 
         /// <summary>
         /// The approval opens on a run of a pay group (the one chosen before, else the newest of the
         /// first) and loads it.
         /// </summary>
-        static void OpenApproval(AppSession s)
+        static void OpenApproval(AppSession session)
         {
-            var list = Open(s, "APPROVE TIMESHEET");
+            var list = Open(session, "APPROVE TIMESHEET");
             Assert.Matches("edittextSelectPayrunApprove \"PE [^\"]+, Pay Run \\d+\"", list);
             Assert.DoesNotContain("dialog progress", list);
         }
 
         /// <summary>The pay run at that place among the runs of the picker (its status headers not counted).</summary>
-        static string PickRun(AppSession s, int run)
+        static string PickRun(AppSession session, int run)
         {
-            s.Device.Tap("txt_select_payrun");
-            s.Device.Tap("rb_SelectPayRun#" + run);
-            return s.Device.Tap("btn_confirm_select");
+            session.Device.Tap("txt_select_payrun");
+            session.Device.Tap("rb_SelectPayRun#" + run);
+            return session.Device.Tap("btn_confirm_select");
         }
 
         /// <summary>The pay group at that place in the approval's group picker.</summary>
-        static string PickPayGroup(AppSession s, int group)
+        static string PickPayGroup(AppSession session, int group)
         {
-            s.Device.Tap("edittextSelectPayGroupApprove");
-            s.Device.Tap("rbSelectPayGroup#" + group);
-            return s.Device.Tap("buttonOkDialog");
+            session.Device.Tap("edittextSelectPayGroupApprove");
+            session.Device.Tap("rbSelectPayGroup#" + group);
+            return session.Device.Tap("buttonOkDialog");
         }
 
         /// <summary>Types the amount on the amount dialog's keys and confirms it.</summary>
-        static void EnterAmount(AppSession s, string amount)
+        static void EnterAmount(AppSession session, string amount)
         {
             var keys = new[] { "zero", "one", "two", "three", "four", "five", "six", "seven", "eight", "nine" };
-            s.Device.Tap("txt_Amount");
-            s.Device.Tap("btn_clear");
+            session.Device.Tap("txt_Amount");
+            session.Device.Tap("btn_clear");
             foreach (var key in amount)
             {
-                s.Device.Tap(key == '.' ? "btn_doublezerovalue" : "btn_" + keys[key - '0'] + "value");
+                session.Device.Tap(key == '.' ? "btn_doublezerovalue" : "btn_" + keys[key - '0'] + "value");
             }
-            s.Device.Dialog("positive");
+            session.Device.Dialog("positive");
         }
 
         /// <summary>The number of the first list row on the screen showing the text.</summary>
