@@ -381,7 +381,7 @@ namespace PayrollServer
                 groups.AddRange(Api.Store.Employees.Where(e => groups.All(g => g.Employee != e) && e != caller
                     && Api.Store.ProxyFor(caller, e, DateTime.Today) != null).Select(e => (e, true)));
             }
-            var result = groups.Select(g => new LeaveRequestData
+            return Api.Json(groups.Select(g => new LeaveRequestData
             {
                 EmployeeId = g.Employee.EmployeeId,
                 EmployeeCode = g.Employee.Code,
@@ -390,8 +390,7 @@ namespace PayrollServer
                 LeaveRequests = Api.Store.LeaveRequests.Where(r => r.EmployeeId == g.Employee.EmployeeId
                     && (start == null || r.EndDate >= start) && (end == null || r.StartDate <= end))
                     .OrderBy(r => r.StartDate).Select(r => Info(r, g.Employee)).ToList()
-            }).Where(g => target == 1 || g.LeaveRequests.Count > 0).ToList();
-            return Api.Json(result);
+            }).Where(g => target == 1 || g.LeaveRequests.Count > 0).ToList());
         }
 
         private static LeaveRequestInfo Info(LeaveRequest request, Employee employee)
