@@ -108,10 +108,10 @@ namespace MyPay.Tests
 
                 // A time entry on its day goes with it, after a warning.
                 SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-                Call<string>((c, e) => Timesheet.CreateSmartTimesheetEntry(new SmartTimesheetEntryModel
+                Call<string>((callback, error) => Timesheet.CreateSmartTimesheetEntry(new SmartTimesheetEntryModel
                 {
                     Date = new DateTime(2026, 12, 10), StartTime = new TimeSpan(9, 0, 0), EndTime = new TimeSpan(10, 0, 0), JobCostBoxId = 521
-                }, c, e));
+                }, callback, error));
                 sheet = Open(session, "MY TIMESHEET");
                 entry = session.Device.Pick("list_my_timesheet", RowOf(sheet, "Payroll"));
                 Assert.Contains("txt_Amount \"1.5\"", entry);
@@ -119,7 +119,7 @@ namespace MyPay.Tests
                 sheet = session.Device.Dialog("OK");
                 Assert.Contains("toast: Timesheet withdrawn.", sheet);
                 Assert.DoesNotContain("Payroll", sheet);
-                var week = Call<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(new DateTime(2026, 12, 7), DisplayFrequencyType.Weekly, c, e));
+                var week = Call<WeeklyTimesheetSummaryInfo>((callback, error) => Summary.GetWeeklyTimesheetSummary(new DateTime(2026, 12, 7), DisplayFrequencyType.Weekly, callback, error));
                 Assert.Equal(0m, week.DailyHours[3]);
             }
         }
@@ -278,30 +278,30 @@ namespace MyPay.Tests
                 var levels = Call<IList<JobCostBoxLevel>>(MyPay.Core.API.SmartTimesheet.JobCostBox.GetJobCostBoxes);
                 Assert.Equal(new[] { "Packing", "Delivery", "Documentation" }, levels[2].JobCostBoxes.Select(b => b.Name));
 
-                var week = Call<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(monday, DisplayFrequencyType.Weekly, c, e));
+                var week = Call<WeeklyTimesheetSummaryInfo>((callback, error) => Summary.GetWeeklyTimesheetSummary(monday, DisplayFrequencyType.Weekly, callback, error));
                 Assert.Equal(new DateTime(2026, 12, 20), week.EndDate);
 
-                var day = Call<DailyTimesheetSummaryInfo>((c, e) => Summary.GetDailyTimesheetSummary(monday, c, e));
+                var day = Call<DailyTimesheetSummaryInfo>((callback, error) => Summary.GetDailyTimesheetSummary(monday, callback, error));
                 Assert.Equal(new[] { "Jobs", "Fresh Produce", "Delivery" }, day.DailyTimeSheetInfos[1].JobCostBoxDisplayName);
 
-                var entry = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(day.DailyTimeSheetInfos[0].Id, c, e));
+                var entry = Call<SmartTimesheetEntryModel>((callback, error) => Timesheet.GetSmartTimesheetEntry(day.DailyTimeSheetInfos[0].Id, callback, error));
                 Assert.Equal(511, entry.JobCostBoxId);
                 entry.EndTime = new TimeSpan(11, 30, 0);
                 entry.Hours = 0;
-                Assert.Equal("Time entry updated", Call<string>((c, e) => Timesheet.UpdateSmartTimesheetEntry(entry, c, e)));
+                Assert.Equal("Time entry updated", Call<string>((callback, error) => Timesheet.UpdateSmartTimesheetEntry(entry, callback, error)));
 
-                var id = Call<string>((c, e) => Timesheet.CreateSmartTimesheetEntry(new SmartTimesheetEntryModel
+                var id = Call<string>((callback, error) => Timesheet.CreateSmartTimesheetEntry(new SmartTimesheetEntryModel
                 {
                     Date = monday.AddDays(1), StartTime = new TimeSpan(9, 0, 0), EndTime = new TimeSpan(12, 0, 0), JobCostBoxId = 521, Note = "Customs forms"
-                }, c, e));
-                var made = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(int.Parse(id), c, e));
+                }, callback, error));
+                var made = Call<SmartTimesheetEntryModel>((callback, error) => Timesheet.GetSmartTimesheetEntry(int.Parse(id), callback, error));
                 Assert.Equal("Customs forms", made.Note);
 
                 var delivery = day.DailyTimeSheetInfos[1];
-                Assert.Equal("Time entry deleted", Call<string>((c, e) => Timesheet.DeleteSmartTimesheetEntry(new DeleteModel { Id = delivery.Id, Version = delivery.Version }, c, e)));
+                Assert.Equal("Time entry deleted", Call<string>((callback, error) => Timesheet.DeleteSmartTimesheetEntry(new DeleteModel { Id = delivery.Id, Version = delivery.Version }, callback, error)));
 
-                Call<string>((c, e) => Summary.SubmitSmartTimesheets(monday, DisplayFrequencyType.Weekly, c, e));
-                made = Call<SmartTimesheetEntryModel>((c, e) => Timesheet.GetSmartTimesheetEntry(int.Parse(id), c, e));
+                Call<string>((callback, error) => Summary.SubmitSmartTimesheets(monday, DisplayFrequencyType.Weekly, callback, error));
+                made = Call<SmartTimesheetEntryModel>((callback, error) => Timesheet.GetSmartTimesheetEntry(int.Parse(id), callback, error));
                 Assert.Equal(BaseSmartTimesheetEntry.EntryStatus.Submitted, made.Status);
             }
         }
@@ -320,7 +320,7 @@ namespace MyPay.Tests
                 var monday = new DateTime(2026, 12, 14);
 
                 Assert.Equal("Incorrect DisplayFrequencyType for getting Weekly Timesheet Summary",
-                    Refusal<WeeklyTimesheetSummaryInfo>((c, e) => Summary.GetWeeklyTimesheetSummary(monday, DisplayFrequencyType.Daily, c, e)));
+                    Refusal<WeeklyTimesheetSummaryInfo>((callback, error) => Summary.GetWeeklyTimesheetSummary(monday, DisplayFrequencyType.Daily, callback, error)));
             }
         }
 
