@@ -17,7 +17,7 @@ namespace MyPay.Tests
 
         /// <summary>Ben's pending, approved and withdrawn tabs, then another date range.</summary>
         [Fact]
-        public void J23_MyLeaveShowsEachStatusOverAnotherRange()
+        public void MyLeaveShowsEachStatusOverAnotherRange()
         {
             using (var session = new AppSession())
             {
@@ -54,7 +54,7 @@ namespace MyPay.Tests
         /// coming back from it needs no login.
         /// </summary>
         [Fact]
-        public void J24_SharingUpcomingLeaveSendsItsDates()
+        public void SharingUpcomingLeaveSendsItsDates()
         {
             using (var session = new AppSession())
             {
@@ -80,7 +80,7 @@ namespace MyPay.Tests
         /// comment), then changes its dates and comment, then withdraws it.
         /// </summary>
         [Fact]
-        public void J25_ANewLeaveRequestIsSavedChangedAndWithdrawn()
+        public void ANewLeaveRequestIsSavedChangedAndWithdrawn()
         {
             using (var session = new AppSession())
             {
@@ -128,7 +128,7 @@ namespace MyPay.Tests
         /// a failed download the viewer has nothing to save.
         /// </summary>
         [Fact]
-        public void J26_AnAttachmentIsUploadedViewedAndSavedToThePictures()
+        public void AnAttachmentIsUploadedViewedAndSavedToThePictures()
         {
             using (var session = new AppSession())
             {
@@ -167,7 +167,7 @@ namespace MyPay.Tests
         /// balance warning, the selected, and all; the approved tab shares each employee once.
         /// </summary>
         [Fact]
-        public void J27_AManagerApprovesAndWithdrawsReporteesLeave()
+        public void AManagerApprovesAndWithdrawsReporteesLeave()
         {
             using (var session = new AppSession())
             {
@@ -215,7 +215,7 @@ namespace MyPay.Tests
         /// entry again, a known one is made her proxy for the leave's dates once it is saved.
         /// </summary>
         [Fact]
-        public void J28_AManagersLeaveAssignsAProxyForItsDates()
+        public void AManagersLeaveAssignsAProxyForItsDates()
         {
             using (var session = new AppSession())
             {

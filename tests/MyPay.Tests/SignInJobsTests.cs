@@ -14,7 +14,7 @@ namespace MyPay.Tests
     public class SignInJobsTests
     {
         [Fact]
-        public void J1_TheTermsComeAgainUntilAcceptedThenTheLogin()
+        public void TheTermsComeAgainUntilAcceptedThenTheLogin()
         {
             using (var session = new AppSession())
             {
@@ -28,7 +28,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J2_TheKeyboardsDoneKeyLogsInWithThePasswordTyped()
+        public void TheKeyboardsDoneKeyLogsInWithThePasswordTyped()
         {
             using (var session = new AppSession())
             {
@@ -43,7 +43,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J3_APinLogsIn()
+        public void APinLogsIn()
         {
             using (var session = new AppSession())
             {
@@ -54,7 +54,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J4_AFingerprintLogsInOnceTurnedOn()
+        public void AFingerprintLogsInOnceTurnedOn()
         {
             using (var session = new AppSession())
             {
@@ -71,7 +71,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J5_ForgotPinAndChangeLoginLeadToThePasswordLoginAndHome()
+        public void ForgotPinAndChangeLoginLeadToThePasswordLoginAndHome()
         {
             using (var session = new AppSession())
             {
@@ -94,7 +94,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J6_ForgotPasswordTellsWhereToResetIt()
+        public void ForgotPasswordTellsWhereToResetIt()
         {
             using (var session = new AppSession())
             {
@@ -105,7 +105,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J7_WhatIsMyPayExplainsTheApp()
+        public void WhatIsMyPayExplainsTheApp()
         {
             using (var session = new AppSession())
             {
@@ -116,7 +116,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J8_ARegisteredDeviceIsTheSecondFactorOnTheNextLogin()
+        public void ARegisteredDeviceIsTheSecondFactorOnTheNextLogin()
         {
             using (var session = new AppSession())
             {
@@ -131,7 +131,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J9_TheDeclarationRegistersThisDeviceOnlyWhenConfirmed()
+        public void TheDeclarationRegistersThisDeviceOnlyWhenConfirmed()
         {
             using (var session = new AppSession())
             {
@@ -152,7 +152,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J10_AWrongAuthenticatorCodeIsRefusedAndTheRightOneLogsIn()
+        public void AWrongAuthenticatorCodeIsRefusedAndTheRightOneLogsIn()
         {
             using (var session = new AppSession())
             {
@@ -178,7 +178,7 @@ namespace MyPay.Tests
         /// push itself.
         /// </summary>
         [Fact]
-        public void J11_ThePushsApproveLetsTheWaitingWebLoginIn()
+        public void ThePushsApproveLetsTheWaitingWebLoginIn()
         {
             using (var session = new AppSession())
             {
@@ -210,7 +210,7 @@ namespace MyPay.Tests
         /// the PIN and the authenticator code, is done.
         /// </summary>
         [Fact]
-        public void J12_ATappedPushOpensTheScreenItNames()
+        public void ATappedPushOpensTheScreenItNames()
         {
             using (var session = new AppSession())
             {
@@ -233,7 +233,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J13_APinIsSetUpAfterThePasswordLoginAndAsksForItAtTheNextStart()
+        public void APinIsSetUpAfterThePasswordLoginAndAsksForItAtTheNextStart()
         {
             using (var session = new AppSession())
             {
@@ -253,7 +253,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J42_LogOutEndsTheSessionAndItsPushes()
+        public void LogOutEndsTheSessionAndItsPushes()
         {
             using (var session = new AppSession())
             {
@@ -264,7 +264,7 @@ namespace MyPay.Tests
         }
 
         [Fact]
-        public void J43_ComingBackToTheAppAsksForTheLoginAgain()
+        public void ComingBackToTheAppAsksForTheLoginAgain()
         {
             using (var session = new AppSession())
             {

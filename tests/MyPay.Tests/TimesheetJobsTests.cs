@@ -22,7 +22,7 @@ namespace MyPay.Tests
         /// service that gives no user info leaves the page blank.
         /// </summary>
         [Fact]
-        public void J29_MyTimesheetPicksARunSubmitsThePeriodAndWithdraws()
+        public void MyTimesheetPicksARunSubmitsThePeriodAndWithdraws()
         {
             using (var session = new AppSession())
             {
@@ -71,7 +71,7 @@ namespace MyPay.Tests
         /// The inactive pay type of the closed run he looked at first is no warning on this one.
         /// </summary>
         [Fact]
-        public void J30_AnEntryIsEditedAddedAndDeleted()
+        public void AnEntryIsEditedAddedAndDeleted()
         {
             using (var session = new AppSession())
             {
@@ -129,7 +129,7 @@ namespace MyPay.Tests
         /// employee hears of it.
         /// </summary>
         [Fact]
-        public void J31_ReporteesTimesheetsAreApprovedSelectedAndAll()
+        public void ReporteesTimesheetsAreApprovedSelectedAndAll()
         {
             using (var session = new AppSession())
             {
@@ -158,7 +158,7 @@ namespace MyPay.Tests
         /// the mail. While a service with no pay run gives the blank page, a reminder sends nothing.
         /// </summary>
         [Fact]
-        public void J32_EmployeesAreNotifiedToEnterTimesheets()
+        public void EmployeesAreNotifiedToEnterTimesheets()
         {
             using (var session = new AppSession())
             {
@@ -183,7 +183,7 @@ namespace MyPay.Tests
         /// Aroha opens ben's timesheet, reads the comment of a row and approves it there.
         /// </summary>
         [Fact]
-        public void J33_OneEmployeesTimesheetIsApprovedFromItsDetail()
+        public void OneEmployeesTimesheetIsApprovedFromItsDetail()
         {
             using (var session = new AppSession())
             {
