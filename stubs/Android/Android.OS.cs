@@ -11,6 +11,7 @@ namespace Android.OS
 {
     public enum BuildVersionCodes
     {
+        IceCreamSandwichMr1 = 15,
         Lollipop = 21,
         M = 23,
         O = 26,

@@ -65,9 +65,9 @@ namespace MyPay.AndroidApp.Fragments
 
             _gaEvent = new GAEvent { Category = GAEventCategory.LeaveRequest };
 
-            // A value above 15 means API 16 or later. On older devices layout changes are not
-            // animated.
-            if ((int)Android.OS.Build.VERSION.SdkInt > 15)
+            // Above IceCreamSandwichMr1 (API 15) means API 16 or later. On older devices layout
+            // changes are not animated.
+            if (Android.OS.Build.VERSION.SdkInt > Android.OS.BuildVersionCodes.IceCreamSandwichMr1)
             {
                 var leaveRequestLayout = _view.FindViewById<LinearLayout>(Resource.Id.leaveRequestLinearLayout);
                 leaveRequestLayout.LayoutTransition = new Android.Animation.LayoutTransition();
